@@ -1,0 +1,4 @@
+namespace Console
+{
+    public delegate void InformationHandler(object sender, InformationArgs e);
+}

@@ -1,0 +1,13 @@
+using System.Windows.Forms;
+
+namespace JniorSupportTool
+{
+    public class UserControlWithMainMenu : UserControl
+    {
+
+        public virtual ContextMenuStrip GetMenuStrip()
+        {
+            return null;
+        }
+    }
+}
