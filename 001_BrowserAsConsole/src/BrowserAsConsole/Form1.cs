@@ -112,8 +112,8 @@ namespace BrowserAsConsole
         private bool _reconnect = false;
         private bool _reconnecting = false;
         /// <summary>
-        /// Toggled by the status bar labels; _echo copies typed keys into the view and _sendLf
-        /// makes Enter send CR LF instead of CR alone.
+        /// Toggled by the status bar labels; _echo copies typed keys into the view, _sendLf
+        /// makes Enter send CR LF instead of CR alone and _appendLf shows each received CR as CR LF.
         /// </summary>
         private bool _echo = false;
         private bool _sendLf = false;
@@ -313,15 +313,15 @@ namespace BrowserAsConsole
         /// </summary>
         private void _connection_Error(object sender, EventArgs e)
         {
-            TelnetSocket telnet = (TelnetSocket)sender;
+            TelnetSocket telnet = sender as TelnetSocket;
 
             this.Invoke(new MethodInvoker(delegate
            {
-               SetStatus(telnet.Exception.Message);
-               DisplayText("\r\n" + telnet.Exception.ToString() + "\r\n\r\n\r\n");
+               SetStatus(((Connection)sender).Exception.Message);
+               DisplayText("\r\n" + ((Connection)sender).Exception.ToString() + "\r\n\r\n\r\n");
            }));
 
-            if (_reconnecting)
+            if (_reconnecting && telnet != null)
             {
                 System.Threading.Thread.Sleep(5000);
                 this.Connect(telnet.IPEndPoint.Address.ToString(), telnet.IPEndPoint.Port, telnet.IsSecure);
@@ -400,11 +400,12 @@ namespace BrowserAsConsole
 
         /// <summary>
         /// Bytes are decoded as ASCII, so each byte maps to one character and values above 127
-        /// become '?'.
+        /// become '?'; with APPEND LF on, a line feed is added after each carriage return.
         /// </summary>
         private void _connection_ReceivedData(object sender, byte[] data, int receivedBytes)
         {
             string t = Encoding.ASCII.GetString(data, 0, receivedBytes);
+            if (_appendLf) t = t.Replace("\r", "\r\n");
             DisplayText(t);
         }
         #endregion
@@ -475,7 +476,7 @@ namespace BrowserAsConsole
             string lastIP = "";
 
             if (JsonSettings["IPList"] != null)
-                lastIP = (string)((JArray)JsonSettings["IPList"])[((JArray)JsonSettings["IPList"]).Count - 1];
+                lastIP = ((string)((JArray)JsonSettings["IPList"])[((JArray)JsonSettings["IPList"]).Count - 1]).TrimEnd(' ', '*');
 
             DialogResult result = InputBox("Enter Connection Information", "Enter IP Address[:Port]", ref lastIP);
             if (result == DialogResult.OK)
@@ -563,7 +564,8 @@ namespace BrowserAsConsole
 
         private void copyToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Clipboard.SetText(fastColoredTextBox1.SelectedText);
+            if (fastColoredTextBox1.SelectedText.Length > 0)
+                Clipboard.SetText(fastColoredTextBox1.SelectedText);
         }
 
         private void disconnectToolStripMenuItem_Click(object sender, EventArgs e)
@@ -647,7 +649,7 @@ namespace BrowserAsConsole
 
                 if (lastIP.EndsWith("*"))
                     lastIP = lastIP.TrimEnd(' ', '*');
-                lastIP = lastIP.Replace(":23", "");
+                lastIP = lastIP.EndsWith(":23") ? lastIP.Remove(lastIP.Length - 3) : lastIP;
             }
             catch (Exception)
             {
@@ -791,7 +793,8 @@ namespace BrowserAsConsole
             if (JsonSettings["IPList"] != null)
                 lastIP = (string)((JArray)JsonSettings["IPList"])[((JArray)JsonSettings["IPList"]).Count - 1];
 
-            lastIP = lastIP.Replace(":23", "");
+            lastIP = lastIP.TrimEnd(' ', '*');
+            lastIP = lastIP.EndsWith(":23") ? lastIP.Remove(lastIP.Length - 3) : lastIP;
             DialogResult result = InputBox("Enter Connection Information", "Enter IP Address[:Port]", ref lastIP);
             if (result == DialogResult.OK)
             {
@@ -809,7 +812,7 @@ namespace BrowserAsConsole
 
         private void serialToolStripMenuItem_DropDownOpening(object sender, EventArgs e)
         {
-            OpenSerialMenu(serialToolStripMenuItem1);
+            OpenSerialMenu(serialToolStripMenuItem);
         }
 
         private void serialToolStripMenuItem1_DropDownOpening(object sender, EventArgs e)
@@ -856,6 +859,8 @@ namespace BrowserAsConsole
         {
             ToolStripMenuItem item = (ToolStripMenuItem)sender;
             string portName = item.Text;
+            if (_connection != null)
+                _connection.Disconnect();
             if (portName.Contains("COM"))
             {
                 int index = portName.IndexOf("(COM") + 1;
