@@ -20,14 +20,13 @@ using System.IO;
 using JniorUpdateLibrary.LoaderTypes;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.GZip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Tar;
 using System.Collections;
 using JniorUpdateLibrary.FTP;
 using System.Security.Cryptography;
 using System.Diagnostics;
 using System.ComponentModel;
-using JniorUpdateLibrary.ACP;
 using System.Windows.Forms;
 
 namespace JniorUpdateLibrary

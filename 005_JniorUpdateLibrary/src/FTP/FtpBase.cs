@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Net;
 using Evraria;
-using JniorUpdateLibrary.Jnior;
 using System.IO;
 using System.Diagnostics;
 using System.Threading;
@@ -80,6 +79,11 @@ namespace JniorUpdateLibrary.FTP
         {
             get { return _ipAddress; }
         }
+
+        /// <summary>
+        /// The failure of the latest attempt, for callers that report it.
+        /// </summary>
+        public Exception LastError { get; protected set; }
 
         /// <summary>
         /// Both flags are needed: Download calls ReportProgress, which throws
@@ -458,6 +462,7 @@ namespace JniorUpdateLibrary.FTP
             }
             catch (Exception ex)
             {
+                LastError = ex;
                 ReportInformation(ExceptionDetail.GetInfo(ex), SourceLevels.Error);
                 ReportProgress(-1, ExceptionDetail.GetInfo(ex));
                 if (ex is WebException)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using JniorUpdateLibrary.FTP;
-using JniorUpdateLibrary.Telnet;
 using System.Threading;
 
 namespace JniorUpdateLibrary.LoaderTypes

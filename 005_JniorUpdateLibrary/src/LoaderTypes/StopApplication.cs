@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Microsoft.Win32;
 using System.ComponentModel;
-using JniorUpdateLibrary.Telnet;
 using Evraria;
 
 namespace JniorUpdateLibrary.LoaderTypes

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.IO;
 using System.Net;
-using JniorUpdateLibrary.CompactFlash.emul;
 using Evraria;
 using Evraria.Ftp;
 using ICSharpCode.SharpZipLib.Zip;

@@ -1,5 +1,4 @@
 using System;
-using JniorUpdateLibrary.Telnet;
 using System.IO;
 using Evraria;
 using System.ComponentModel;

@@ -2,9 +2,7 @@ using System;
 using System.Text;
 using JniorUpdateLibrary.FTP;
 using System.ComponentModel;
-using JniorUpdateLibrary.Constants;
 using System.IO.Ports;
-using JniorUpdateLibrary.Telnet;
 using Evraria;
 
 namespace JniorUpdateLibrary.LoaderTypes

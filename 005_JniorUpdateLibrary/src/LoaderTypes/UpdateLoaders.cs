@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.IO.Ports;
 using JniorUpdateLibrary.FTP;
 using Evraria;
-using JniorUpdateLibrary.Jnior;
 
 namespace JniorUpdateLibrary.LoaderTypes
 {

@@ -14,7 +14,6 @@ using System.IO;
 using System.IO.Ports;
 using JniorUpdateLibrary.FTP;
 using Evraria;
-using JniorUpdateLibrary.Jnior;
 
 namespace JniorUpdateLibrary.LoaderTypes
 {
