@@ -74,4 +74,21 @@ class Utils
         value = textBox.Text;
         return dialogResult;
     }
+
+    // drops a time zone name at the end of a time, e.g. "01/15/24 10:11:12.345 EST", so that
+    // DateTime.Parse reads it as the unit's own time
+    public static string ReplaceTimezoneWithNoOffset(string time)
+    {
+        int index = time.LastIndexOf(' ');
+        if (index != -1 && System.Text.RegularExpressions.Regex.IsMatch(time.Substring(index + 1), "^[A-Za-z]{3,}$"))
+            return time.Substring(0, index);
+        return time;
+    }
+
+    // the class and method that called this one
+    public static string GetCurrentLocation()
+    {
+        System.Reflection.MethodBase method = new System.Diagnostics.StackFrame(1).GetMethod();
+        return method.DeclaringType.Name + "." + method.Name;
+    }
 }

@@ -9,6 +9,7 @@ using System.Text;
 using Evraria;
 using Evraria.Telnet;
 using JniorUpdateLibrary.FTP;
+using JniorUpdateLibrary;
 using Common;
 
 using ICSharpCode.SharpZipLib.Zip;

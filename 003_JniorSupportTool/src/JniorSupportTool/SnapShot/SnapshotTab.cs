@@ -16,6 +16,7 @@ using Evraria;
 using Evraria.Ftp;
 using Evraria.Telnet;
 using JniorSupportTool.Common;
+using JniorUpdateLibrary;
 using JniorUpdateLibrary.LoaderTypes;
 
 namespace JniorSupportTool.SnapShot
