@@ -1,7 +1,8 @@
 /*
  * Reads the version information of an OS update file. Such a file starts with one ASCII line,
- * "OSUPD 0x<build tag>", before the image. The build tag holds the version as 0xMMmmbbbb (major
- * byte, minor byte, 16-bit build), the form in which the unit reports its $BuildTag.
+ * "OSUPD 0x<build tag>", before the image. The build tag holds the version as 0xMMmmbbrr (major,
+ * minor and build bytes, then a revision byte the version leaves out), the form in which the unit
+ * reports its $BuildTag.
  */
 using System;
 using System.IO;
@@ -33,12 +34,12 @@ namespace JniorSupportTool
         }
 
         /// <summary>
-        /// "0x01020003" gives "1.2.3".
+        /// "0x01020300" gives "1.2.3".
         /// </summary>
         public static string GetVersionFromBuildTag(string buildTag)
         {
             uint tag = Convert.ToUInt32(buildTag.Trim(), 16);
-            return String.Format("{0}.{1}.{2}", tag >> 24, (tag >> 16) & 0xFF, tag & 0xFFFF);
+            return String.Format("{0}.{1}.{2}", tag >> 24, (tag >> 16) & 0xFF, (tag >> 8) & 0xFF);
         }
 
         private static string ReadBuildTag(FileInfo fi)
