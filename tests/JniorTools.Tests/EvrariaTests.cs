@@ -127,11 +127,11 @@ namespace JniorTools.Tests
         [Theory]
         [InlineData("jnior", true)]
         [InlineData("wrong", false)]
-        public async Task TelnetConnectionLogsIn(string password, bool expected)
+        public void TelnetConnectionLogsIn(string password, bool expected)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            Task device = Task.Run(() =>
+            Thread device = new Thread(() =>
             {
                 using (TcpClient client = listener.AcceptTcpClient())
                 {
@@ -145,6 +145,7 @@ namespace JniorTools.Tests
                     reader.ReadLine();
                 }
             });
+            device.Start();
             using (TelnetConnection tc = new TelnetConnection("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port))
             {
                 Assert.Equal("Welcome\r\nlogin:", tc.ReadTo(2000, "login:"));
@@ -152,7 +153,7 @@ namespace JniorTools.Tests
                 Assert.Null(tc.ReadTo(300, "never"));
                 tc.WriteLine("bye");
             }
-            await device;
+            device.Join(5000);
             listener.Stop();
         }
     }

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Serialization;
+using JniorUpdateLibrary;
+using JniorUpdateLibrary.LoaderTypes;
+using Xunit;
+
+namespace JniorTools.Tests
+{
+    public class UpdateLibraryTests
+    {
+        [Fact]
+        public async Task UpdateProjectRunsItsStepsOnTheDevice()
+        {
+            using (StandInDevice device = new StandInDevice("127.0.0.5"))
+            {
+                string temp = device.Root + "-project";
+                string files = Path.Combine(temp, "Site_Update");
+                Directory.CreateDirectory(files);
+                File.WriteAllText(Path.Combine(files, "index.html"), "<html>updated</html>");
+                // The OS the stand-in runs (1.9.0), so the OS step finds the update not needed.
+                File.WriteAllText(Path.Combine(files, "core.upd"), "OSUPD 0x01090000\n image");
+                Directory.CreateDirectory(Path.Combine(device.Root, "temp"));
+                File.WriteAllText(Path.Combine(device.Root, "temp", "a.old"), "old");
+                File.WriteAllText(Path.Combine(device.Root, "temp", "keep.txt"), "keep");
+
+                LoadProperties project = new LoadProperties();
+                project.Title = "Site Update";
+                project.Steps.Add(new MkDirFtpProperty("Make folder", "/flash/www"));
+                LoadFtpProperty upload = new LoadFtpProperty("Upload page");
+                upload.LocalFile = "index.html";
+                upload.RemoteFolder = "/flash/www";
+                project.Steps.Add(upload);
+                LoadRegistryProperty key = new LoadRegistryProperty("Set key", "AppData/Greeting", "hello world");
+                key.RebootRequired = true;
+                project.Steps.Add(key);
+                TelnetProperty command = new TelnetProperty("Command");
+                command.Command = "mkdir /temp/done";
+                project.Steps.Add(command);
+                DeleteFileProperty delete = new DeleteFileProperty("Delete old", "/temp");
+                delete.RemoteFile = "*.old";
+                project.Steps.Add(delete);
+                UpdateSeries4OSProperty os = new UpdateSeries4OSProperty("Update OS");
+                os.LocalFile = "core.upd";
+                project.Steps.Add(os);
+                project.Steps.Add(new RebootProperty("Reboot"));
+                string ldr = Path.Combine(temp, "Site_Update.ldr");
+                using (FileStream fs = new FileStream(ldr, FileMode.Create))
+                    new XmlSerializer(typeof(LoadProperties), new Type[] { typeof(LoadProperty) }).Serialize(fs, project);
+
+                JniorUpdate update = new JniorUpdate(IPAddress.Parse(device.Address));
+                update.TEMP_FOLDER = temp;
+                update.TEMP_FILES_FOLDER = files;
+                update.FileComparison = true;
+                List<string> messages = new List<string>();
+                update.Information += (s, e) => { lock (messages) messages.Add(e.Message); };
+                update.GetShouldPerformStep += (s, step) => true;
+                ManualResetEvent done = new ManualResetEvent(false);
+                Exception error = null;
+                update.RunWorkerCompleted += (s, e) => { error = e.Error; done.Set(); };
+                await Task.Run(() => update.Update(ldr));
+
+                Assert.True(done.WaitOne(TimeSpan.FromMinutes(3)), "the update did not finish");
+                Assert.True(error == null, error + "\n" + string.Join("\n", messages));
+                Assert.Equal(7, update._loadProps.Steps.Count);
+                Assert.Contains("Update Not Needed", messages);
+                Assert.Equal("<html>updated</html>", File.ReadAllText(Path.Combine(device.Root, "flash", "www", "index.html")));
+                Assert.Contains("Greeting = hello world", File.ReadAllText(Path.Combine(device.Root, "flash", "jnior.ini")));
+                Assert.True(Directory.Exists(Path.Combine(device.Root, "temp", "done")));
+                Assert.False(File.Exists(Path.Combine(device.Root, "temp", "a.old")));
+                Assert.True(File.Exists(Path.Combine(device.Root, "temp", "keep.txt")));
+                Assert.Equal(2, Regex.Matches(File.ReadAllText(Path.Combine(device.Root, "jniorsys.log")), "System booted").Count);
+                Directory.Delete(temp, true);
+            }
+        }
+    }
+}
