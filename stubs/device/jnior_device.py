@@ -35,7 +35,7 @@ class Device:
                        '$BuildTag': '0x%02x%02x%02x00' % version}  # read-only keys
         self.lock, self.booted = threading.RLock(), threading.Event()
         self.auth, self.users, self.procs, self.next_pid = DummyAuthorizer(), {}, {}, 1
-        self.sessions, self.listeners = set(), []
+        self.sessions, self.listeners, self.pending_update = set(), [], None
         os.makedirs(self.root, exist_ok=True)
         self.reset_users()
         self.boot(False)
@@ -64,13 +64,17 @@ class Device:
         with self.lock:
             self.boot_time = time.time()
             self.procs.clear()
+            if self.pending_update:  # an OS update file's "OSUPD 0x<build tag>" takes effect at boot
+                tag = int(self.pending_update, 16)
+                self.system['$BuildTag'], self.pending_update = self.pending_update, None
+                self.system['$Version'] = '%d.%d.%d' % (tag >> 24, tag >> 16 & 255, tag >> 8 & 255)
             for d in ('flash', 'temp'):
                 os.makedirs(os.path.join(self.root, d), exist_ok=True)
             boot_log = os.path.join(self.root, 'jniorboot.log')
             if again or not os.path.exists(boot_log):
                 open(boot_log, 'w').close()
                 for line in ('Model %s s/n %s starting' % (self.a.model, self.a.serial),
-                             'OS version %s' % self.a.os_version,
+                             'OS version %s' % self.system['$Version'],
                              'Registry loaded, %d keys' % len(self.reg_load()), 'Boot complete'):
                     self.syslog(line, 'jniorboot.log')
             self.syslog('System booted')
@@ -330,7 +334,7 @@ class Shell(socketserver.BaseRequestHandler):
         up = int(time.time() - dev.boot_time)
         ram = os.sysconf('SC_AVPHYS_PAGES') * os.sysconf('SC_PAGE_SIZE') // 1024
         return '\n'.join(['Model %s' % a.model, 'Serial Number %s' % a.serial, 'Host Name %s' % a.host,
-                          'OS Version %s' % a.os_version, 'Boot Time %s' % stamp(dev.boot_time),
+                          'OS Version %s' % dev.system['$Version'], 'Boot Time %s' % stamp(dev.boot_time),
                           'Uptime %d days %02d:%02d:%02d' % (up // 86400, up // 3600 % 24, up // 60 % 60, up % 60),
                           'Free RAM: %dKB' % ram, 'Free Disk: %dKB' % (shutil.disk_usage(dev.root).free // 1024),
                           'Processes: %d' % len(dev.procs), 'Sessions: %d' % len(dev.sessions)])
@@ -409,8 +413,13 @@ class Shell(socketserver.BaseRequestHandler):
         v, l = self.dev.path(self.cwd, p)
         if '-u' not in args or not os.path.isfile(l):
             return '%s does not exist' % (p or 'update file')
+        with open(l, 'rb') as f:
+            head = f.readline().decode('latin-1').split()
+        if len(head) != 2 or head[0] != 'OSUPD':
+            return '%s is not an OS update file' % v
         if not self.confirm('Update to %s, ok to proceed?' % posixpath.basename(v)):
             return 'cancelled'
+        self.dev.pending_update = head[1]
         self.dev.syslog('OS update %s (%d bytes) applied' % (v, os.path.getsize(l)))
         return 'update %s applied, reboot to run it' % v
 

@@ -23,8 +23,8 @@ namespace JniorTools.Tests
                 string files = Path.Combine(temp, "Site_Update");
                 Directory.CreateDirectory(files);
                 File.WriteAllText(Path.Combine(files, "index.html"), "<html>updated</html>");
-                // The OS the stand-in runs (1.9.0), so the OS step finds the update not needed.
-                File.WriteAllText(Path.Combine(files, "core.upd"), "OSUPD 0x01090000\n image");
+                // Newer than the OS the stand-in runs (1.9.0): the OS step updates and reboots it.
+                File.WriteAllText(Path.Combine(files, "core.upd"), "OSUPD 0x010a0000\n image");
                 Directory.CreateDirectory(Path.Combine(device.Root, "temp"));
                 File.WriteAllText(Path.Combine(device.Root, "temp", "a.old"), "old");
                 File.WriteAllText(Path.Combine(device.Root, "temp", "keep.txt"), "keep");
@@ -68,7 +68,7 @@ namespace JniorTools.Tests
                 Assert.True(done.WaitOne(TimeSpan.FromMinutes(3)), "the update did not finish");
                 Assert.True(error == null, error + "\n" + string.Join("\n", messages));
                 Assert.Equal(7, update._loadProps.Steps.Count);
-                Assert.Contains("Update Not Needed", messages);
+                Assert.Contains("OS version 1.10.0", File.ReadAllText(Path.Combine(device.Root, "jniorboot.log")));
                 Assert.Equal("<html>updated</html>", File.ReadAllText(Path.Combine(device.Root, "flash", "www", "index.html")));
                 Assert.Contains("Greeting = hello world", File.ReadAllText(Path.Combine(device.Root, "flash", "jnior.ini")));
                 Assert.True(Directory.Exists(Path.Combine(device.Root, "temp", "done")));
