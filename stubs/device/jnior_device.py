@@ -1,9 +1,10 @@
 #!/usr/bin/python3
-# Stand-in for the network device these tools manage: a telnet shell (plain and TLS), FTP and the HTTP access query,
-# all doing their work on a local folder that plays the device's file system. The registry lives in flash/jnior.ini.
+# Stand-in for the network device these tools manage: a telnet shell (plain and TLS), FTP, the HTTP access query and
+# the binary protocol port (login, registry list/read/write, monitor), all doing their work on a local folder that plays
+# the device's file system. The registry lives in flash/jnior.ini; telnet and the protocol port share it.
 # Start: /usr/bin/python3 stubs/device/jnior_device.py ROOT [--address 127.0.0.1] [--telnet-port 23] ...  (see --help)
-import argparse, fnmatch, logging, os, posixpath, re, shutil, socket, socketserver, ssl, stat, struct, subprocess
-import tempfile, threading, time, zipfile
+import argparse, binascii, fnmatch, io, logging, os, posixpath, re, shutil, socket, socketserver, ssl, stat, struct
+import subprocess, tempfile, threading, time, zipfile
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from pyftpdlib.authorizers import DummyAuthorizer
 from pyftpdlib.handlers import FTPHandler
@@ -462,12 +463,108 @@ class Shell(socketserver.BaseRequestHandler):
         return None
 
 
+def net_string(s):
+    """A string as .NET's BinaryWriter writes it: its UTF-8 length in 7-bit groups, then the bytes."""
+    b, n, head = s.encode(), len(s.encode()), bytearray()
+    while n >= 0x80:
+        head.append(n & 0x7f | 0x80)
+        n >>= 7
+    return bytes(head + bytes([n])) + b
+
+
+class Protocol(Shell):
+    """One connection to the binary protocol port. A frame is 01 | size u16 | crc u16 | command | data (big-endian,
+    size counts command and data); the telnet session's bookkeeping (boot wait, closed by a reboot) is shared."""
+    LEVELS = {'a': 0x80, 'c': 0x40, 'g': 0x20}
+
+    def take(self, n):
+        while len(self.buf) < n:
+            data = self.request.recv(4096)
+            if not data:
+                raise EOFError
+            self.buf += data
+        out, self.buf[:n] = bytes(self.buf[:n]), b''
+        return out
+
+    def short(self):
+        return struct.unpack('>h', self.data.read(2))[0]
+
+    def string(self):
+        """A .NET string (see net_string), kept to Latin-1 like the registry file."""
+        n = shift = 0
+        while True:
+            b = self.data.read(1)[0]
+            n, shift = n | (b & 0x7f) << shift, shift + 7
+            if b < 0x80:
+                return self.data.read(n).decode('utf-8', 'replace').encode('latin-1', 'replace').decode('latin-1')
+
+    def reply(self, command, data):
+        body = bytes([command]) + data
+        self.request.sendall(struct.pack('>BHH', 1, len(body), binascii.crc_hqx(body, 0xffff)) + body)
+
+    def monitor(self):
+        """Model and version, 8 inputs of 8 bytes and 8 output bytes (all off: no I/O here), time in ms."""
+        text = 'jr%s %s' % (self.dev.a.model, self.dev.system['$Version'])
+        self.reply(0x01, net_string(text) + bytes(8 * 8 + 8) + struct.pack('>q', int(time.time() * 1000)))
+
+    def session(self):
+        dev, self.level, self.nonce = self.dev, 0xff, os.urandom(8).hex()
+        self.monitor()
+        while True:
+            if self.take(1)[0] != 1:  # keep-alive 0x06, or anything else between frames
+                continue
+            size = struct.unpack('>HH', self.take(4))[0]
+            body = self.take(size)
+            self.data, command = io.BytesIO(body[1:]), body[0]
+            if command == 0x7e:  # clear-text login: the user's level, or ff (none)
+                name, password = self.string(), self.string()
+                user = dev.users.get(name.lower())
+                self.level = self.LEVELS[user[2]] if user and user[1] == password and user[2] != 'd' else 0xff
+                log.info('%s: protocol login as %s, level %02x', self.client_address[0], name, self.level)
+                self.reply(0x7d, bytes([self.level]))
+            elif command == 0x80:  # nonce request
+                self.reply(0x7f, net_string(self.nonce))
+            elif command == 0x0a:  # output command: the monitor shows the outputs, which stay off
+                self.monitor()
+            elif command == 0x10:  # list a folder: child names, folders ending with /
+                node, names = self.string().strip('/'), set()
+                with dev.lock:
+                    for k in dev.reg_load():
+                        if not node or k.startswith(node + '/'):
+                            head, slash, _ = k[len(node) + 1 if node else 0:].partition('/')
+                            names.add(head + slash)
+                self.reply(0x11, struct.pack('>h', len(names)) + b''.join(map(net_string, sorted(names))))
+            elif command == 0x0b:  # read keys: every id is echoed, an unknown key with an empty value
+                with dev.lock:
+                    out, keys = [], dev.reg_load()
+                for _ in range(self.short()):
+                    uid, k = self.short(), self.string().strip('/')
+                    v = ((dev.system if k.startswith('$') else keys).get(k) or '').encode('latin-1')
+                    out.append(struct.pack('>hB', uid, len(v[:255])) + v[:255])
+                self.reply(0x0c, struct.pack('>h', len(out)) + b''.join(out))
+            elif command == 0x0d:  # write keys (an empty value removes the key); only an administrator may
+                written = 0
+                with dev.lock:
+                    keys = dev.reg_load()
+                    for _ in range(self.short()):
+                        k, v = self.string().strip('/'), self.string()
+                        if self.level == 0x80 and k and not k.startswith('$'):
+                            written += 1
+                            if v:
+                                keys[k] = v
+                            else:
+                                keys.pop(k, None)
+                    if written:
+                        dev.reg_save(keys)
+                self.reply(0x0e, struct.pack('>h', written))
+
+
 class ShellServer(socketserver.ThreadingTCPServer):
     allow_reuse_address = daemon_threads = True
 
-    def __init__(self, dev, address, tls=None):
+    def __init__(self, dev, address, tls=None, handler=Shell):
         self.dev, self.tls = dev, tls
-        super().__init__(address, Shell)
+        super().__init__(address, handler)
 
 
 class Http(BaseHTTPRequestHandler):
@@ -513,7 +610,7 @@ def main():
     p.add_argument('--tls-port', type=int, default=992, help='telnet over TLS')
     p.add_argument('--ftp-port', type=int, default=21)
     p.add_argument('--http-port', type=int, default=80)
-    p.add_argument('--protocol-port', type=int, default=9200, help='announced by /query.cgi?access')
+    p.add_argument('--protocol-port', type=int, default=9200, help='binary protocol, announced by /query.cgi?access')
     p.add_argument('--model', default='410')
     p.add_argument('--serial', default='614000001')
     p.add_argument('--host', default='jnior', help='host name, shown in the prompt')
@@ -534,6 +631,8 @@ def main():
         servers.append((a.http_port, http))
     if a.tls_port:
         servers.append((a.tls_port, ShellServer(dev, (a.address, a.tls_port), tls_context(a.host))))
+    if a.protocol_port:
+        servers.append((a.protocol_port, ShellServer(dev, (a.address, a.protocol_port), handler=Protocol)))
     servers.append((a.telnet_port, ShellServer(dev, (a.address, a.telnet_port))))
     for port, server in servers:
         dev.listeners.append((a.address, port))
