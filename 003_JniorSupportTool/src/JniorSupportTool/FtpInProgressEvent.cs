@@ -1,7 +1,5 @@
 using System.Net.Sockets;
 using System.Windows.Forms;
-using Evraria.Logging;
-using JniorDll;
 using JniorSupportTool.Properties;
 using JniorUpdateLibrary.FTP;
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using JniorUpdateLibrary;
 using JniorUpdateLibrary.LoaderTypes;
-using System.HostUtils;
 
 using Aga.Controls.Tree;
 using Aga.Controls.Tree.NodeControls;
@@ -20,7 +19,7 @@ namespace JniorSupportTool
     private bool m_checked=true;
     private System.Drawing.Color _foreColor = System.Drawing.Color.Black;
 
-    private LoaderTypes.LoadProperty m_property;
+    private LoadProperty m_property;
     public StepNode(string name):base(name)
     {
     }
@@ -29,7 +28,7 @@ namespace JniorSupportTool
     public string Status{get{return m_status;} set{if(value.Contains("\r"))m_status=value.Substring(0,value.IndexOf('\r'));else m_status=value;NotifyModel();}}
     public string Elapsed{get{return m_elapsed;} set{m_elapsed=value;NotifyModel();}}
     public string Progress{get{return m_progress;} set{m_progress=value;NotifyModel();}}
-    public LoaderTypes.LoadProperty Property{get{return m_property;} set{m_property=value;}}
+    public LoadProperty Property{get{return m_property;} set{m_property=value;}}
     public System.Drawing.Color ForeColor { get { return _foreColor; } set { _foreColor = value; } }
 
   }

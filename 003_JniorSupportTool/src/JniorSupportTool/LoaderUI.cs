@@ -15,10 +15,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
 
 using Common;
-using Json;
-using JNIORSupportTool.Loader.Steps;
-using JNIORSupportTool.Loader;
-using JNIORSupportTool.SupportSearch;
 using JniorSupportTool.Loader;
 using JniorUpdateLibrary;
 using JniorUpdateLibrary.LoaderTypes;

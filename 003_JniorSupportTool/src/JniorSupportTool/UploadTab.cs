@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using System.Net;
 using Aga.Controls.Tree;
 using Aga.Controls.Tree.NodeControls;
-using CSharpJniorDll;
-using JniorDll;
 using Common;
 using JniorUpdateLibrary;
 using System.Net.Sockets;
@@ -172,7 +170,7 @@ namespace JniorSupportTool
 					}
 					if (String.IsNullOrEmpty(ret))
 					{
-						ret					= LoaderTypes.LoadProperty.readUpdateVersion(fi.FullName);
+						ret					= JniorUpdateLibrary.LoaderTypes.LoadProperty.readUpdateVersion(fi.FullName);
 					}
 				}
 			}

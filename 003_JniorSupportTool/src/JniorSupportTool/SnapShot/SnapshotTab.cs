@@ -15,7 +15,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using Evraria;
 using Evraria.Ftp;
 using Evraria.Telnet;
-using JniorSupportTool.Common;
+using Common;
 using JniorUpdateLibrary;
 using JniorUpdateLibrary.LoaderTypes;
 
@@ -637,7 +637,7 @@ namespace JniorSupportTool.SnapShot
         private DialogResult PromptForLogin(ref JniorInfo jniorInfo)
         {
 
-            Common.LoginDialog dlg = new JniorSupportTool.Common.LoginDialog(jniorInfo.IPAddress);
+            Common.LoginDialog dlg = new Common.LoginDialog(jniorInfo.IPAddress);
             DialogResult result = DialogResult.Abort;
 
             if (this.InvokeRequired)
