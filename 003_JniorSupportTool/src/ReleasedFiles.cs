@@ -5,6 +5,7 @@
 using System;
 using Newtonsoft.Json.Linq;
 using Evraria;
+using Microsoft.Win32;
 
 public class ReleasedFiles
 {
@@ -12,7 +13,7 @@ public class ReleasedFiles
     {
         try
         {
-            string url = "http://releases.example/releases/public/all-releases.json";
+            string url = GetReleasesUrl("http://releases.example/releases/public/") + "all-releases.json";
             HttpGet getter = new HttpGet();
             getter.Do(url);
             // Echoes the raw body to the console.
@@ -30,5 +31,16 @@ public class ReleasedFiles
             AppLog.Error("Error getting release information", ex);
         }
         return null;
+    }
+
+    /// <summary>
+    /// The folder that holds the release list and the released files: the registry value ReleasesUrl under the
+    /// tool's key when it is set (a server on this machine, say), else defaultUrl.
+    /// </summary>
+    public static string GetReleasesUrl(string defaultUrl)
+    {
+        RegistryKey regKey = Registry.CurrentUser.OpenSubKey(JniorSupportTool.Constants.JniorSupportToolKey);
+        object releasesUrl = regKey != null ? regKey.GetValue("ReleasesUrl") : null;
+        return releasesUrl != null ? releasesUrl.ToString() : defaultUrl;
     }
 }

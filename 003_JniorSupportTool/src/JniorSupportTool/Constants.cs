@@ -125,6 +125,7 @@ namespace JniorSupportTool
             EnsureExists(UPDATE_PROJECTS_FOLDER);
             EnsureExists(MACRO_FILES_FOLDER);
             EnsureExists(DEVICE_FILES_FOLDER);
+            EnsureExists(MEMORY_LOGS);
             EnsureExists(TEMP_PATH);
         }
 

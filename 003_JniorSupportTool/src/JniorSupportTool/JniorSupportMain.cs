@@ -624,11 +624,11 @@ namespace JniorSupportTool
             {
                 if (!checkSettings)
                 {
-                    MessageBox.Show(this, "Error executing " + processStartInfo.FileName, ex.ToString());
+                    MessageBox.Show(this, "Error executing " + processStartInfo.FileName + "\r\n\r\n" + ex.Message);
                 }
                 else
                 {
-                    MessageBox.Show(this, "Error launching PuTTY.  Please make sure you have it installed and that you can launch it from the Windows command line.", ex.ToString());
+                    MessageBox.Show(this, "Error launching PuTTY.  Please make sure you have it installed and that you can launch it from the Windows command line.\r\n\r\n" + ex.Message);
                 }
             }
         }
@@ -684,17 +684,21 @@ namespace JniorSupportTool
         private void setSimultaneousUpdateCountToolStripMenuItem_Click(object sender, EventArgs e)
         {
             string jniorCount = LoaderUI.ASYNC_JNIOR_COUNT.ToString();
-            Utils.InputBox("Parallel JNIOR Updates", "Enter the number of JNIOR Updates that can run in parallel", ref jniorCount);
+            if (DialogResult.OK != Utils.InputBox("Parallel JNIOR Updates", "Enter the number of JNIOR Updates that can run in parallel", ref jniorCount))
+                return;
             int.TryParse(jniorCount, out LoaderUI.ASYNC_JNIOR_COUNT);
             if (LoaderUI.ASYNC_JNIOR_COUNT > 25)
                 LoaderUI.ASYNC_JNIOR_COUNT = 25;
+            if (1 > LoaderUI.ASYNC_JNIOR_COUNT)
+                LoaderUI.ASYNC_JNIOR_COUNT = 1;
             loaderUI1.lblCurrentJnior.Visible = (LoaderUI.ASYNC_JNIOR_COUNT == 1);
         }
 
         private void setTimeOffsetAllowanceToolStripMenuItem_Click(object sender, EventArgs e)
         {
             string timeOffsetAllowance = BeaconUI.BeaconUI.TimeOffsetAllowance.ToString();
-            Utils.InputBox("Time Offset Allowance", "Enter the number of seconds that a JNIOR clock can be off before reporting in the Message Column", ref timeOffsetAllowance);
+            if (DialogResult.OK != Utils.InputBox("Time Offset Allowance", "Enter the number of seconds that a JNIOR clock can be off before reporting in the Message Column", ref timeOffsetAllowance))
+                return;
             int.TryParse(timeOffsetAllowance, out BeaconUI.BeaconUI.TimeOffsetAllowance);
             if (1 > BeaconUI.BeaconUI.TimeOffsetAllowance)
                 BeaconUI.BeaconUI.TimeOffsetAllowance = 1;
@@ -731,7 +735,7 @@ namespace JniorSupportTool
             }
             catch (Exception ex)
             {
-                MessageBox.Show(this, "Error executing Hex String Sender", ex.ToString());
+                MessageBox.Show(this, "Error executing Hex String Sender\r\n\r\n" + ex.Message);
             }
         }
 
@@ -778,8 +782,9 @@ namespace JniorSupportTool
                                 rememberMe = true;
                             }
 
-                            if (!rememberMe && remoteVersion > localVersion)
+                            if ((!rememberMe || _manualQuery) && remoteVersion > localVersion)
                             {
+                                _supportToolUpdate = (JObject)productInfo;
                                 updateAvailableToolStripMenuItem.Visible = true;
 
                                 Invoke(new MethodInvoker(() =>
@@ -939,7 +944,7 @@ namespace JniorSupportTool
             {
                 try
                 {
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://home.vendor.example/releases/public/" + fileName);
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ReleasedFiles.GetReleasesUrl("http://home.vendor.example/releases/public/") + fileName);
                     using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                     {
                         using (Stream stream = response.GetResponseStream())
