@@ -15,6 +15,7 @@ namespace JniorTools.Tests
 {
     // The terminal window's recent-host rules, run through Form1's own handlers. Connections go to loopback
     // ports that refuse them; config.json is written in the working directory and removed afterwards.
+    [Collection("Windows")]
     public class ConsoleHostListTests
     {
         Form1 form;
