@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace BrowserAsConsole
@@ -13,7 +14,16 @@ namespace BrowserAsConsole
         static void Main()
         {
             AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
+            Run();
+        }
 
+        /// <summary>
+        /// Kept apart from Main: Mono loads the types a method uses when it compiles it, so Form1 and the libraries
+        /// its fields need are reached only once the resolver is in place.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void Run()
+        {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
@@ -36,6 +46,11 @@ namespace BrowserAsConsole
         {
             try
             {
+                // A library asked for again, under any version, is the copy already loaded, not a second one.
+                var loaded = Array.Find(AppDomain.CurrentDomain.GetAssemblies(), element => element.GetName().Name == new AssemblyName(args.Name).Name);
+                if (loaded != null)
+                    return loaded;
+
                 var assembly = Assembly.GetExecutingAssembly();
 
                 var resourceName = new AssemblyName(args.Name).Name + ".dll";
