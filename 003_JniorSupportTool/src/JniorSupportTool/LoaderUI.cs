@@ -454,6 +454,7 @@ namespace JniorSupportTool
             {
                this._tempDirectory.Delete(true);
             }
+            this._tempDirectory.Refresh();
             AppLog.Info("Opening Update project: " + ofd.FileName);
             this.CloseProject();
             string extractFileName = ofd.FileName;
@@ -467,8 +468,6 @@ namespace JniorSupportTool
                   DialogResult dr = MessageBox.Show(this, msg, "Convert project?", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                   if (dr == DialogResult.Yes)
                   {
-                     // get rid of temp directories/files
-                     this._tempDirectory.Delete(true);
                      // create zip
                      string zipFile = Path.Combine(file.Directory.FullName, projTitle + ".zip");
                      if (File.Exists(zipFile))
@@ -773,6 +772,8 @@ namespace JniorSupportTool
             {
                OpenProject(lbm.FileName);
             }
+            else
+               LoadActions(this.m_loadedProjectFileName);
          }
       }
       void JniorUpdate_Information(object sender, JniorUpdateLibrary.InformationEventArgs args)
@@ -878,7 +879,7 @@ namespace JniorSupportTool
 
                                        DialogResult dr = MessageBox.Show(this, "WARNING: You are going to change the JNIOR OS to an older version.  This may affect the operation of your JNIOR.  Please make sure you want to do this.\r\n\r\nPress No to skip the Operating System Step\r\nPress Cancel to abort the entire Update", "Are you sure you wish to downgrade the operating system?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
                                        if (dr == DialogResult.No)
-                                          prop.SkipStep = true;
+                                          continue;
                                        else if (dr == DialogResult.Cancel)
                                           return;
                                     }
@@ -1054,9 +1055,7 @@ namespace JniorSupportTool
             // Async upload to multiple jniors. ASYNC_JNIOR_COUNT controls how many run at once.
             while ((!this.quit) && this._jniorsInProgress.Count >= ASYNC_JNIOR_COUNT)
             {
-               // Need to allow the system to catch up. This should be in jniorupdate. 
                System.Threading.Thread.Sleep(100);
-               System.Windows.Forms.Application.DoEvents();
             }
             if (this._ipAddressesInProgress.Count == 0)
             {
@@ -1104,13 +1103,13 @@ namespace JniorSupportTool
                   MessageBox.Show(this, ExceptionDetail.GetInfo(e), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                }));
                this._jniorsInProgress.Clear();
-               return;
+               this._ipAddressesInProgress.Clear();
+               break;
             }
          }
          while (this._jniorsInProgress.Count > 0)
          {
             System.Threading.Thread.Sleep(10);
-            System.Windows.Forms.Application.DoEvents();
          }
          this.timer1.Stop();
 
@@ -1210,7 +1209,7 @@ namespace JniorSupportTool
                JniorUpdate ju = (JniorUpdate)sender;
                StepNode n = GetStepNode(ju.IPAddress.ToString());
                AppLog.Debug("ProgressChanged StepNode for " + ju.IPAddress.ToString() + " is " + n);
-               if (n != null)
+               if (n != null && this._jniorsInProgress.Contains(n))
                   n.Status = e.ProgressPercentage.ToString();
             }
          }
