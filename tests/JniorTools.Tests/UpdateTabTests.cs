@@ -42,7 +42,7 @@ namespace JniorTools.Tests
 
         // Runs start, then answers the modal windows it opens in turn, each with the next answer that takes it;
         // past the time, it cancels whatever window is open.
-        static void Answering(Action start, int seconds, params Func<Form, bool>[] answers)
+        internal static void Answering(Action start, int seconds, params Func<Form, bool>[] answers)
         {
             int next = 0;
             bool busy = false;

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace Common
 {
     /// <summary>
-    /// Orders list view rows by the column SortColumn, as AlphaNumericListViewComparer compares them.
+    /// Orders list view rows by the text of the column SortColumn, ignoring case.
     /// </summary>
     public class ListViewColumnSorter : IComparer
     {
@@ -15,7 +15,8 @@ namespace Common
         {
             if (Order == SortOrder.None)
                 return 0;
-            return new AlphaNumericListViewComparer(SortColumn, Order).Compare(x, y);
+            int result = CaseInsensitiveComparer.Default.Compare(((ListViewItem)x).SubItems[SortColumn].Text, ((ListViewItem)y).SubItems[SortColumn].Text);
+            return Order == SortOrder.Ascending ? result : -result;
         }
     }
 }

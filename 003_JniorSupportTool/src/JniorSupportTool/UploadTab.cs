@@ -333,12 +333,23 @@ namespace JniorSupportTool
 			}
 		}
 
+		/// <summary>
+		/// The host a double-click uploads to: the registry value UploadHost under the tool's key when it is set
+		/// (this machine, say), else defaultHost.
+		/// </summary>
+		static String GetUploadHost(String defaultHost)
+		{
+			Microsoft.Win32.RegistryKey		regKey		= Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Constants.JniorSupportToolKey);
+			object							host		= regKey != null ? regKey.GetValue("UploadHost") : null;
+			return							host != null ? host.ToString() : defaultHost;
+		}
+
 		private void lvwLocalObjects_DoubleClick(object sender, EventArgs e)
 		{
 			ListViewItem						lvi					= lvwLocalObjects.SelectedItems[0];
 			String								localFile			= lvi.SubItems[columnHeader1.DisplayIndex].Text;
 			String								remoteFolder		= "/flash/www/blockly";
-			String								remoteHost			= "10.0.0.63";
+			String								remoteHost			= GetUploadHost("10.0.0.63");
 			LoginDialog							dlg					= new LoginDialog(remoteHost);
 			if (dlg.ShowDialog(this) == DialogResult.OK)
 			{
@@ -378,7 +389,7 @@ namespace JniorSupportTool
 					bool						success				= true;
 					foreach (var fi in files)
 					{
-						String						remoteName			= fi.FullName.Substring(localFile.Length);
+						String						remoteName			= fi.FullName.Substring(attributes == FileAttributes.Normal ? fi.DirectoryName.Length : localFile.Length);
 						remoteName										= remoteName.Replace("\\", "/");
 						String						remoteFile			= remoteFolder + remoteName;
 						if (!FtpFile(fi.FullName, remoteHost, remoteFile, new NetworkCredential(username, password)))
@@ -395,7 +406,7 @@ namespace JniorSupportTool
 						{
 							if (File.GetAttributes(localFile) == FileAttributes.Normal)
 							{
-								_model.AddHistoryObject(DateTime.Now.ToString(), localFile, fi.Length, GetFileVersion(localFile), remoteHost, remoteFolder);
+								_model.AddHistoryObject(DateTime.Now.ToString(), localFile, fi.Length, GetFileVersion(localFile), remoteHost, remoteFolder + "/" + fi.Name);
 							}
 							else
 							{
