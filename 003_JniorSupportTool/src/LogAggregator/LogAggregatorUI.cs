@@ -262,6 +262,7 @@ namespace LogAggregator
                 FileInfo[] txtFiles = (new DirectoryInfo(logDirectory)).GetFiles();
                 foreach (FileInfo file in txtFiles)
                 {
+                    if (file.Extension.Equals(".zip")) continue;
                     try
                     {
                         result = LoadResult(file.FullName, last);
@@ -326,7 +327,7 @@ namespace LogAggregator
                          (entry.time.ToString().ToLower().IndexOf(txtSearch.Text.ToLower()) >= 0)))
                     {
                         // date
-                        item = new ListViewItem(entry.time.ToString("MM/dd/yyyy HH:mm:ss.fff ZZZ"));
+                        item = new ListViewItem(entry.time.ToString("MM/dd/yyyy HH:mm:ss.fff"));
                         if (entry.error == LOG_ENTRY.ERROR_CODES.TIME_OUT_OF_ORDER)
                         {
                             item.BackColor = Color.Red;
@@ -526,7 +527,10 @@ namespace LogAggregator
         {
             linesPrinted = 0;
             printPreviewDialog.Document = printDocument;
+            // Mono's preview leaves its own controller on the document, and Print would then only draw a preview.
+            PrintController printController = printDocument.PrintController;
             printPreviewDialog.ShowDialog(this);
+            printDocument.PrintController = printController;
         }
 
         private void linkPrint_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

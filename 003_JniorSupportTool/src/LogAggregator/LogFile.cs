@@ -23,7 +23,11 @@ namespace LogAggregator
             try
             {
                 line = sr.ReadLine();
-                if (line == null) return null;
+                if (line == null)
+                {
+                    sr.Close();
+                    return null;
+                }
                 line = line.Replace('\0', ' ');
                 var index = line.IndexOf(",");
                 if (index != -1)
