@@ -362,7 +362,7 @@ namespace JniorSupportTool.SnapShot
                                 Log(s, Color.Gray);
 
                                 s = s.Substring(s.IndexOf("\n") + 1);
-                                s = s.Substring(0, s.LastIndexOf("\n"));
+                                s = s.Substring(0, s.LastIndexOf("\r\n"));
 
                                 TelnetFileInfo[] files = TelnetFileInfo.GetFileInfo(s);
                                 if (files != null)
@@ -429,8 +429,7 @@ namespace JniorSupportTool.SnapShot
                             try
                             {
                                 Log("Download " + (i + 1) + " of " + tfiToDownload.Count + ": " + tfi.FullName + " (" + (tfi.Size / 1024.0).ToString("0.0") + " KB)");
-                                string parentDir = tempSnapshotFolder + tfi.Parent;
-                                parentDir = parentDir.Replace("/", "\\");
+                                string parentDir = tempSnapshotFolder + tfi.Parent.Replace('/', Path.DirectorySeparatorChar);
                                 string fileName = Path.Combine(parentDir, tfi.Name);
                                 if (!IsInsideFolder(tempSnapshotFolder, parentDir) || !IsInsideFolder(tempSnapshotFolder, fileName))
                                 {
@@ -732,9 +731,9 @@ namespace JniorSupportTool.SnapShot
                     //so we can use it.
                     string fullPath = file.FullName.Substring(path.Length);
                     string dirName = "";
-                    if (!(fullPath.LastIndexOf('\\') == -1))
+                    if (!(fullPath.LastIndexOf(Path.DirectorySeparatorChar) == -1))
                     {
-                        dirName = fullPath.Substring(0, fullPath.LastIndexOf('\\'));
+                        dirName = fullPath.Substring(0, fullPath.LastIndexOf(Path.DirectorySeparatorChar));
                     }
 
                     LoadFtpProperty prop;
@@ -767,15 +766,15 @@ namespace JniorSupportTool.SnapShot
                         prop = new LoadFtpProperty(GetNextValidName("Transfer " + file.Name));
                     }
 
-                    string localFile = file.FullName.Substring(projectDir.Length).Trim(@"\".ToCharArray());
-                    localFile = localFile.Replace(@"\", "__");
+                    string localFile = file.FullName.Substring(projectDir.Length).Trim(Path.DirectorySeparatorChar);
+                    localFile = localFile.Replace(Path.DirectorySeparatorChar.ToString(), "__");
                     string newLocation = Path.Combine(projectDir, localFile);
                     prop.LocalFile = localFile;
                     if (prop.LocalFile.Contains("__"))
                     {
                         prop.RemoteFile = prop.LocalFile.Substring(prop.LocalFile.LastIndexOf("__") + 2);
                     }
-                    prop.RemoteFolder = dirName.Replace('\\', '/');
+                    prop.RemoteFolder = dirName.Replace(Path.DirectorySeparatorChar, '/');
                     prop.RemoteFolder = prop.RemoteFolder.TrimStart("/".ToCharArray()); // for some reason it doesn't want the leading /;
                     prop.RemoteFolder = prop.RemoteFolder.Substring(projectName.Length);
                     prop.RemoveFirst = true;
