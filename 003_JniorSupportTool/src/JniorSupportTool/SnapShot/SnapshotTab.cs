@@ -89,6 +89,7 @@ namespace JniorSupportTool.SnapShot
                             }
                             di.Delete(true);
                         }
+                        this.Invoke(new MethodInvoker(displaySnapshots));
                     }
                     catch (Exception ex)
                     {
@@ -989,9 +990,8 @@ namespace JniorSupportTool.SnapShot
                     if (fi.Exists)
                     {
                         _dragObject = new DataObject();
-                        StringCollection sc = new StringCollection();
-                        sc.Add(fi.FullName);
-                        _dragObject.SetFileDropList(sc);
+                        // A string[] (not SetFileDropList's collection), which Mono also hands to other programs.
+                        _dragObject.SetData(DataFormats.FileDrop, new string[] { fi.FullName });
 
                         Size dragSize = SystemInformation.DragSize;
                         _dragBoxFromMouseDown = new Rectangle(new Point(
