@@ -61,7 +61,7 @@ namespace JniorSupportTool
             ncbStopBits.EditorShowing += new CancelEventHandler(serial_EditorShowing);
             ntbTerminationString.EditorShowing += new CancelEventHandler(ntbTerminationString_EditorShowing);
 
-            ntbTerminationString.ValueNeeded += new EventHandler<NodeControlValueEventArgs>(ntbTerminationString_ValueNeeded);
+            ncbTerminationString.ValueNeeded += new EventHandler<NodeControlValueEventArgs>(ncbTerminationString_ValueNeeded);
 
             ncbTerminationString.ValuePushed += new EventHandler<NodeControlValueEventArgs>(NcbTerminationString_ValuePushed);
             LoadTemplateFile();
@@ -699,9 +699,8 @@ namespace JniorSupportTool
         }
         private bool SaveFile(string filename)
         {
-            if((filename == null ) || (filename.StartsWith("template_"))
-                || (!filename.Equals("ipprofile.csv") && !filename.Equals("ipprofile_.csv")
-                && !filename.Equals("devices.csv") && !filename.Equals("devices_.csv")))
+            if((filename == null ) || (Path.GetFileName(filename).StartsWith("template_"))
+                || !ShouldShowFile(Path.GetFileName(filename)))
             {
                 filename = GetSaveFileName();
                 if (filename == null)
@@ -1010,8 +1009,9 @@ namespace JniorSupportTool
             {
                 LoadTemplateFile();
                 FileChanged = false;
+                m_openFileName = null;
+                FormUtils.SetControlText(this, lblWorkingFile, "Working File : < New File >");
             }
-            m_openFileName = null;
         }
         #endregion
         #region SaveAs Link

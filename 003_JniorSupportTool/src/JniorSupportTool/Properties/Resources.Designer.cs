@@ -70,7 +70,7 @@ namespace JniorSupportTool.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;span style=&apos;color: green&apos;&gt;✔&lt;/span&gt;.
+        ///   Looks up a localized string similar to ✔ The FILE_TYPE file has been loaded by the Cinema application..
         /// </summary>
         internal static string FILE_INGESTED {
             get {
@@ -79,7 +79,7 @@ namespace JniorSupportTool.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;span style=&apos;color: red&apos;&gt;✘&lt;/span&gt;.
+        ///   Looks up a localized string similar to ✘ The FILE_TYPE file has been sent to the JNIOR.  The Cinema application is not running, so the file will be loaded when it starts..
         /// </summary>
         internal static string FILE_NOT_INGESTED {
             get {
@@ -167,10 +167,7 @@ namespace JniorSupportTool.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to [DEVICES]
-        ///Class Type: Amx Relay
-        ///IP: &lt;device IP address&gt;
-        ///[/DEVICES].
+        ///   Looks up a localized string similar to Device Name,Device Type,IP Address,Port,Baud,Data Bits,Parity,Stop Bits,Termination String.
         /// </summary>
         internal static string template_devices {
             get {
