@@ -327,6 +327,26 @@ class Shell(socketserver.BaseRequestHandler):
             self.dev.procs[pid] = cmdline
         return 'process %d started' % pid
 
+    def do_macro(self, args, rest):
+        """Runs a macro of the macro file at the root as the Cinema application would, which the stand-in cannot: it
+        records the macro's steps in time order in /macro.log. The file's rows "Macro Name", "Action" and "Data" give
+        each column's device, action and data; a macro's row gives the time (mm:ss) of each column it runs."""
+        found = self.expand('/macro*.csv')
+        if not found:
+            return 'no macro file'
+        with open(found[0][1], encoding='latin-1') as f:
+            rows = [line.rstrip('\r\n').split(',') for line in f]
+        cell = lambda row, c: row[c] if c < len(row) else ''
+        head, keys = {row[0]: row for row in rows[:3]}, ('Macro Name', 'Action', 'Data')
+        macro = next((row for row in rows[3:] if row[0] == rest.strip()), None)
+        if macro is None or not all(k in head for k in keys):
+            return '%s not found in %s' % (rest.strip(), found[0][0])
+        steps = sorted((tuple(int(n) for n in cell(macro, c).split(':') if n.isdigit()), ' '.join(
+            [cell(macro, c)] + [cell(head[k], c) for k in keys if cell(head[k], c)]))
+            for c in range(1, len(macro)) if cell(macro, c))
+        self.dev.syslog('Macro %s: %s' % (macro[0], '; '.join(s for _, s in steps)), 'macro.log')
+        return 'macro %s run, %d actions' % (macro[0], len(steps))
+
     def do_date(self, args, rest):
         return stamp()
 

@@ -1471,6 +1471,20 @@ namespace JniorSupportTool
                 linkPublishToJnior.Enabled = _fileChanged;
             }
         }
+
+        /// <summary>
+        /// The typed devices of the open file as "Name (TYPE)", spaces in the type as underscores, for the Macro tab.
+        /// </summary>
+        public string[] GetDeviceList()
+        {
+            List<string> devices = new List<string>();
+            foreach (DeviceNode node in deviceModel.Nodes)
+            {
+                if (!String.IsNullOrEmpty(node.Type))
+                    devices.Add(node.Text + " (" + node.Type.Replace(' ', '_') + ")");
+            }
+            return devices.ToArray();
+        }
         #endregion
 
         #region private members

@@ -176,26 +176,9 @@ namespace JniorSupportTool.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;?xml version=&quot;1.0&quot; encoding=&quot;UTF-16&quot;?&gt;
-        ///&lt;Macro xmlns:xsd=&quot;http://www.w3.org/2001/XMLSchema&quot; xmlns:xsi=&quot;http://www.w3.org/2001/XMLSchema-instance&quot;&gt;
-        ///  &lt;MacroName&gt;XXXX&lt;/MacroName&gt;
-        ///  &lt;MacroDescription&gt;XXXX&lt;/MacroDescription&gt;
-        ///  &lt;MacroGroup&gt;XXXX&lt;/MacroGroup&gt;
-        ///  &lt;EntryPoint&gt;Macro&lt;/EntryPoint&gt;
-        ///  &lt;EditorVersion&gt;5.4.1010&lt;/EditorVersion&gt;
-        ///  &lt;Revision&gt;3799&lt;/Revision&gt;
-        ///  &lt;MacroIdentity&gt;XXXX&lt;/MacroIdentity&gt;
-        ///  &lt;MacroDescriptionManual /&gt;
-        ///  &lt;BuildDate&gt;2017-09-15T16:50:13.0399069Z&lt;/BuildDate&gt;
-        ///  &lt;Settings /&gt;
-        ///  &lt;StartStates /&gt;
-        ///  &lt;PhysicalDevices /&gt;
-        ///  &lt;Extras /&gt;
-        ///  &lt;ProtocolImplementations /&gt;
-        ///  &lt;DynamicPages /&gt;
-        ///  &lt;Tables /&gt;
-        ///  &lt;Items /&gt;
-        ///  &lt;Clas [rest of string was truncated]&quot;;.
+        ///   Looks up a localized string similar to Macro Name
+        ///Action
+        ///Data.
         /// </summary>
         internal static string template_macro {
             get {
