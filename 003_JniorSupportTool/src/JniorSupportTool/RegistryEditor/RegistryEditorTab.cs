@@ -39,7 +39,6 @@ namespace JniorSupportTool.RegistryEditor
             }));
 
             JniorConnection j = (JniorConnection)sender;
-            j.LoginReceived += new JniorConnection.PacketHandler(jniorConnection_LoginReceived);
             j.Login(_jniorInfo.UserName, _jniorInfo.Password);
             if (_registryModel != null) _registryModel.Reset();
         }
@@ -223,6 +222,7 @@ namespace JniorSupportTool.RegistryEditor
             _jniorConnection.ConnectionSuccess += jniorConnection_ConnectionSuccess;
             _jniorConnection.ConnectionFailed += jniorConnection_ConnectionFailed;
             _jniorConnection.ConnectionLost += jniorConnection_ConnectionLost;
+            _jniorConnection.LoginReceived += new JniorConnection.PacketHandler(jniorConnection_LoginReceived);
             _jniorConnection.BeginConnect();
             RegistryJniorNode jniorNode = new RegistryJniorNode(_jniorConnection.Host);
             jniorNode.RegistryKey = _jniorConnection.Registry.GetRegistryKeyByName("/");
@@ -308,9 +308,12 @@ namespace JniorSupportTool.RegistryEditor
             if (regKeyNode.RegistryKeyName.EndsWith("/"))
                 return;
 
+            string value = regKeyNode.RegistryKey.Value;
             DialogResult dr = Utils.InputBox("Edit Registry Key", "Enter the value for " + regKeyNode.RegistryKey.Key, ref regKeyNode.RegistryKey.Value);
             if (dr == DialogResult.OK)
                 _registryModel.UpdateRegistryKey(regKeyNode.RegistryKey);
+            else
+                regKeyNode.RegistryKey.Value = value; // InputBox writes back even on Cancel
         }
 
         private void removeRegistryKeyToolStripMenuItem_Click(object sender, EventArgs e)
@@ -485,7 +488,11 @@ namespace JniorSupportTool.RegistryEditor
             if (_jniorConnection == null)
                 AddJnior();
             else
+            {
+                _jniorConnection.ConnectionLost -= jniorConnection_ConnectionLost;
+                _jniorConnection.ConnectionLost += jniorConnection_ConnectionLost;
                 _jniorConnection.Connect();
+            }
         }
 
         private void disconnectToolStripMenuItem_Click(object sender, EventArgs e)
@@ -502,10 +509,16 @@ namespace JniorSupportTool.RegistryEditor
         {
             if (_jniorConnection == null)
                 return;
+            // a chosen disconnect keeps the page, so that Connect can follow
+            _jniorConnection.ConnectionLost -= jniorConnection_ConnectionLost;
             _jniorConnection.Disconnect();
             Aga.Controls.Tree.TreeNodeAdv node = tvaRegistry.FindNodeByTag(_treeModel.Nodes[0]);
             node.Collapse();
             tvaRegistry.Enabled = false;
+            tsbConnect.Visible = true;
+            connectToolStripMenuItem.Enabled = true;
+            tsbDisconnect.Visible = false;
+            disconnectToolStripMenuItem.Enabled = false;
         }
 
         private void tsbRemoveTab_Click(object sender, EventArgs e)

@@ -5,11 +5,13 @@ using Evraria.Jnior;
 namespace JniorSupportTool.RegistryEditor
 {
     /// <summary>
-    /// A registry key or folder in the Registry Editor's tree.
+    /// A registry key or folder in the Registry Editor's tree, made from its full name and shown by its last part.
     /// </summary>
     public class RegistryKeyNode : Node
     {
-        public RegistryKeyNode(string text) : base(text)
+        private static readonly Image FolderIcon = MakeIcon(true), KeyIcon = MakeIcon(false);
+
+        public RegistryKeyNode(string text) : base(text.TrimEnd('/').Substring(text.TrimEnd('/').LastIndexOf('/') + 1))
         {
             TextColor = Color.Black;
         }
@@ -17,7 +19,7 @@ namespace JniorSupportTool.RegistryEditor
         public JniorRegistryKey RegistryKey { get; set; }
 
         /// <summary>
-        /// The key's full name; a folder's ends with "/".
+        /// The key's full name; a folder's ends with "/" and the device's is "/".
         /// </summary>
         public string RegistryKeyName
         {
@@ -31,10 +33,29 @@ namespace JniorSupportTool.RegistryEditor
 
         public Image Icon
         {
-            get { return null; }
+            get { return RegistryKeyName.EndsWith("/") ? FolderIcon : KeyIcon; }
         }
 
         public Color TextColor { get; set; }
+
+        private static Image MakeIcon(bool folder)
+        {
+            Bitmap bitmap = new Bitmap(16, 16);
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                if (folder)
+                {
+                    g.FillRectangle(Brushes.Goldenrod, 1, 3, 6, 3);
+                    g.FillRectangle(Brushes.Gold, 1, 5, 14, 9);
+                }
+                else
+                {
+                    g.FillRectangle(Brushes.SteelBlue, 2, 6, 6, 5);
+                    g.FillRectangle(Brushes.SteelBlue, 8, 8, 7, 2);
+                }
+            }
+            return bitmap;
+        }
     }
 
     /// <summary>

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Aga.Controls.Tree;
+using Evraria;
+using JniorSupportTool;
+using JniorSupportTool.RegistryEditor;
+using Xunit;
+
+namespace JniorTools.Tests
+{
+    // The Registry Editor tab, on a page of the main window's Registry Editor tab, against a stand-in device.
+    [Collection("Windows")]
+    public class RegistryEditorTabTests
+    {
+        static object Field(object control, string name)
+        {
+            return control.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
+        }
+
+        static void Call(object control, string name, params object[] args)
+        {
+            control.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null,
+                args.Select(a => a.GetType()).ToArray(), null).Invoke(control, args);
+        }
+
+        static void WaitFor(Func<bool> done, string what)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(10); !done(); Thread.Sleep(10))
+            {
+                Assert.True(DateTime.Now < end, what);
+                Application.DoEvents();
+            }
+        }
+
+        [Fact]
+        public void TabListsTheRegistryAndKeepsItsPageOverDisconnectAndConnect()
+        {
+            FieldInfo mainField = typeof(JniorSupportMain).Assembly.GetType("JniorSupportTool.Program").GetField("JNIOR_SUPPORT_MAIN");
+            using (StandInDevice device = new StandInDevice("127.0.0.43"))
+            using (JniorSupportMain main = new JniorSupportMain())
+            using (Form form = new Form())
+            {
+                string ini = Path.Combine(device.Root, "flash", "jnior.ini");
+                File.WriteAllText(ini, "[IpConfig]\r\nDHCP = false\r\n");
+                mainField.SetValue(null, main);
+                RegistryEditorParentTab parent = main.GetRegistryEditorParentTab();
+                form.Controls.Add(parent);
+                form.Show();
+                TabControl tabControl = (TabControl)Field(parent, "tabControl");
+                Call(parent, "AddJnior", new JniorInfo { IPAddress = device.Address });
+                try
+                {
+                    TabPage page = tabControl.TabPages.Cast<TabPage>().Single();
+                    RegistryEditorTab tab = (RegistryEditorTab)page.Controls[0];
+                    Node jniorNode = ((TreeModel)Field(tab, "_treeModel")).Nodes[0];
+                    Func<string> listed = () => string.Join(",", jniorNode.Nodes.Select(n => n.Text));
+                    Assert.Equal("Registry - " + device.Address, page.Text);
+                    WaitFor(() => listed() == "IpConfig", "root not listed: " + listed());
+
+                    Call(tab, "Disconnect");
+                    File.WriteAllText(ini, "[Device]\r\nDesc = unit\r\n\r\n[IpConfig]\r\nDHCP = false\r\n");
+                    DateTime wait = DateTime.Now.AddSeconds(1);
+                    WaitFor(() => DateTime.Now > wait, "");
+                    Assert.Same(page, tabControl.TabPages.Cast<TabPage>().Single());
+
+                    Call(tab, "Connect");
+                    WaitFor(() => listed() == "Device,IpConfig", "root not listed again: " + listed());
+                }
+                finally
+                {
+                    mainField.SetValue(null, null);
+                    foreach (TabPage page in tabControl.TabPages.Cast<TabPage>().ToArray())
+                        ((RegistryEditorTab)page.Controls[0]).RemoveTab();
+                }
+            }
+        }
+    }
+}
