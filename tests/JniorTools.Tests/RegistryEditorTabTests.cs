@@ -36,6 +36,12 @@ namespace JniorTools.Tests
             }
         }
 
+        static void Pump(int seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            WaitFor(() => DateTime.Now > end, "");
+        }
+
         [Fact]
         public void TabListsTheRegistryAndKeepsItsPageOverDisconnectAndConnect()
         {
@@ -61,11 +67,17 @@ namespace JniorTools.Tests
                     Assert.Equal("Registry - " + device.Address, page.Text);
                     WaitFor(() => listed() == "IpConfig", "root not listed: " + listed());
 
+                    // Delete Registry Folder leaves the device's own node alone
+                    ((TreeViewAdv)Field(tab, "tvaRegistry")).FindNodeByTag(jniorNode).IsSelected = true;
+                    Call(tab, "DeleteRegistryFolder");
+                    Pump(1);
+                    Assert.Contains("DHCP", File.ReadAllText(ini));
+
                     Call(tab, "Disconnect");
-                    File.WriteAllText(ini, "[Device]\r\nDesc = unit\r\n\r\n[IpConfig]\r\nDHCP = false\r\n");
-                    DateTime wait = DateTime.Now.AddSeconds(1);
-                    WaitFor(() => DateTime.Now > wait, "");
+                    Pump(1);
                     Assert.Same(page, tabControl.TabPages.Cast<TabPage>().Single());
+
+                    File.WriteAllText(ini, "[Device]\r\nDesc = unit\r\n\r\n[IpConfig]\r\nDHCP = false\r\n");
 
                     Call(tab, "Connect");
                     WaitFor(() => listed() == "Device,IpConfig", "root not listed again: " + listed());

@@ -448,7 +448,7 @@ namespace JniorSupportTool.RegistryEditor
                 RegistryKeyNode regKeyNode = (RegistryKeyNode)tvaRegistry.SelectedNode.Tag;
                 if (regKeyNode.RegistryKeyName.EndsWith("/"))
                 {
-                    tsbDeleteRegistryFolder.Enabled = true;
+                    tsbDeleteRegistryFolder.Enabled = !(regKeyNode is RegistryJniorNode);
                     tsbEditRegistryKey.Enabled = false;
                     tsbDeleteRegistryKey.Enabled = false;
                 }
@@ -596,6 +596,8 @@ namespace JniorSupportTool.RegistryEditor
         private void DeleteRegistryFolder()
         {
             RegistryKeyNode regKeyNode = (RegistryKeyNode)tvaRegistry.SelectedNode.Tag;
+            if (regKeyNode is RegistryJniorNode)
+                return; // the device itself, whose whole registry would go
             string key = regKeyNode.RegistryKey.Key;
             _registryModel.RemoveFolder(key);
         }

@@ -8,10 +8,11 @@ namespace JniorSupportTool.RegistryEditor
 {
     /// <summary>
     /// The registry of one device as the Registry Editor shows it: the keys and sub-folders of each folder listed so
-    /// far. Folder names end with "/" and the root is "/". A listing runs on a worker thread and raises ModelUpdated
-    /// with its folder; a key is written at once, and its folder is listed again. Listings (and the reads of the
-    /// ModelUpdated handlers) run one at a time: a list reply does not name its folder, and a listing clears the
-    /// values of the keys it lists so that they are read again.
+    /// far. Folder names end with "/" and the root is "/". A listing runs on a thread of its own (it waits for a reply
+    /// that the connection hands over on the thread pool) and raises ModelUpdated with its folder; a key is written
+    /// at once, and its folder is listed again. Listings (and the reads of the ModelUpdated handlers) run one at a
+    /// time: a list reply does not name its folder, and a listing clears the values of the keys it lists so that
+    /// they are read again.
     /// </summary>
     public class RegistryModel
     {
@@ -48,7 +49,7 @@ namespace JniorSupportTool.RegistryEditor
 
         public void ListFolder(string folder)
         {
-            ThreadPool.QueueUserWorkItem(delegate
+            new Thread(delegate()
             {
                 lock (_listReceived)
                 {
@@ -57,7 +58,7 @@ namespace JniorSupportTool.RegistryEditor
                     if (handler != null)
                         handler(this, folder);
                 }
-            });
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>
@@ -116,12 +117,12 @@ namespace JniorSupportTool.RegistryEditor
         /// </summary>
         public void RemoveFolder(string folder)
         {
-            ThreadPool.QueueUserWorkItem(delegate
+            new Thread(delegate()
             {
                 lock (_listReceived)
                     RemoveKeys(folder);
                 ListFolder(GetFolder(folder));
-            });
+            }) { IsBackground = true }.Start();
         }
 
         private void RemoveKeys(string folder)
