@@ -132,11 +132,8 @@ public class SampleListView : OwnerDrawnListView
 
     private Rectangle Locate(int itm, int col)
     {
-        LVFindItem find = new LVFindItem();
-        Rectangle r = new Rectangle();
-        ListView listView = this;
-        r = find.GetSubItemRect(ref listView, itm, col, 0x2);
-        return r;
+        // The cell's own bounds: LVFindItem.GetSubItemRect sends a user32 message that Mono does not have.
+        return Items[itm].SubItems[col].Bounds;
     }
 
     //owner draw a subitem

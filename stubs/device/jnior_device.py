@@ -1,6 +1,6 @@
 #!/usr/bin/python3
 # Stand-in for the network device these tools manage: a telnet shell (plain and TLS), FTP, the HTTP access query and
-# the binary protocol port (login, registry list/read/write, monitor), all doing their work on a local folder that plays
+# the binary protocol port (login, registry list/read/write, monitor) and the UDP beacon, all doing their work on a local folder that plays
 # the device's file system. The registry lives in flash/jnior.ini; telnet and the protocol port share it.
 # Start: /usr/bin/python3 stubs/device/jnior_device.py ROOT [--address 127.0.0.1] [--telnet-port 23] ...  (see --help)
 import argparse, binascii, fnmatch, io, logging, os, posixpath, re, shutil, socket, socketserver, ssl, stat, struct
@@ -591,6 +591,72 @@ class Ftp(FTPHandler):
             self.dev.syslog('/%s updated externally - reloaded Registry' % REGISTRY)
 
 
+ATTENTION = ('assertion', 'errors', 'memtest', 'sram', 'flash', 'dump', 'appstart', 'other')  # flag bits, from bit 0
+
+
+def beacon_string(s):
+    """A string as beacon messages carry it: its length (u16, big-endian), then ASCII."""
+    b = s.encode('ascii', 'replace')
+    return struct.pack('>H', len(b)) + b
+
+
+class Beacon(socketserver.BaseRequestHandler):
+    """One beacon datagram. QUERY (then the serial numbers that stay quiet) is answered with ANNOUNCE to the sender;
+    BEACON (a flag byte) turns those answers off or on and ATTENTION clears the attention flags, each followed by an
+    administrator's login on units from series 4 on (serial numbers from 600000000), and each answered with ANNOUNCE.
+    A *.err or *.dmp file in the folder newer than the last reset raises the errors or dump flag; --attention NAME
+    raises the others until a reset."""
+
+    def string(self, data):
+        return data.read(struct.unpack('>H', data.read(2))[0]).decode('ascii', 'replace')
+
+    def handle(self):
+        data, srv, serial = io.BytesIO(self.request[0]), self.server, int(self.server.dev.a.serial)
+        try:
+            command = self.string(data)
+            if command == 'QUERY':
+                n = struct.unpack('>h', data.read(2))[0]
+                if serial in struct.unpack('>%di' % n, data.read(4 * n)):
+                    return
+            elif command in ('BEACON', 'ATTENTION'):
+                enable = data.read(1)[0] if command == 'BEACON' else None
+                if serial >= 600000000:
+                    user = srv.dev.users.get(self.string(data).lower(), ('', None, ''))
+                    if user[1] != self.string(data) or user[2] != 'a':
+                        return log.info('beacon: %s refused', command)
+                if command == 'BEACON':
+                    srv.enabled = bool(enable)
+                else:
+                    srv.reset, srv.flags = time.time(), set()
+            else:
+                return
+        except (struct.error, IndexError):
+            return
+        if srv.enabled:
+            self.request[1].sendto(self.announce(), self.client_address)
+
+    def announce(self):
+        srv, dev, a = self.server, self.server.dev, self.server.dev.a
+        flags, files, page = set(srv.flags), os.listdir(dev.root), os.sysconf('SC_PAGE_SIZE')
+        for name, pattern in (('errors', '*.err'), ('dump', '*.dmp')):
+            if any(os.path.getmtime(os.path.join(dev.root, f)) > srv.reset for f in fnmatch.filter(files, pattern)):
+                flags.add(name)
+        mac = '02:00:' + ':'.join('%02X' % b for b in struct.pack('>I', int(a.serial) & 0xffffffff))
+        return (beacon_string('ANNOUNCE') + struct.pack('>iiH', int(a.serial), int(a.model), a.protocol_port) +
+                b''.join(map(beacon_string, (a.host, '255.0.0.0', mac, dev.system['$Version']))) +
+                struct.pack('>qqBBqq', int(dev.boot_time * 1000), int((time.time() + a.clock_offset) * 1000),
+                            sum(1 << i for i, name in enumerate(ATTENTION) if name in flags), 0,
+                            os.sysconf('SC_PHYS_PAGES') * page, os.sysconf('SC_AVPHYS_PAGES') * page))
+
+
+class BeaconServer(socketserver.ThreadingUDPServer):
+    allow_reuse_address = daemon_threads = True
+
+    def __init__(self, dev, address, attention):
+        self.dev, self.enabled, self.reset, self.flags = dev, True, 0, set(attention)
+        super().__init__(address, Beacon)
+
+
 def tls_context(host):
     """A TLS context with a self-signed certificate made for this run (the key files are deleted once loaded)."""
     with tempfile.TemporaryDirectory() as d:
@@ -616,10 +682,16 @@ def main():
     p.add_argument('--host', default='jnior', help='host name, shown in the prompt')
     p.add_argument('--os-version', default='1.9.0')
     p.add_argument('--user', action='append', help='NAME:PASSWORD, repeatable (default jnior:jnior)')
+    p.add_argument('--beacon-port', type=int, default=9300, help='UDP beacon: answers queries, takes BEACON, ATTENTION')
+    p.add_argument('--attention', action='append', default=[], choices=ATTENTION, help='raise a flag, repeatable')
+    p.add_argument('--clock-offset', type=float, default=0, help='seconds the clock the beacon announces is off')
     a = p.parse_args()
     a.user = a.user or ['jnior:jnior']
     logging.basicConfig(level=logging.INFO, format='%(asctime)s %(name)s %(message)s')
     dev = Device(a)
+    if a.beacon_port:  # UDP, so not among the TCP listeners that netstat shows
+        beacon = BeaconServer(dev, (a.address, a.beacon_port), a.attention)
+        threading.Thread(target=beacon.serve_forever, daemon=True).start()
 
     Ftp.dev, Ftp.authorizer, Ftp.banner = dev, dev.auth, 'Model %s FTP ready' % a.model
     servers = []  # (port, server); a port of 0 leaves that service off

@@ -1,6 +1,6 @@
 /*
  * Builds a beacon message that switches a controller's beacon on or off: the command name, then
- * one flag byte, then security data for higher model values.
+ * one flag byte, then security data for units from series 4 on (serial numbers from 600000000).
  */
 namespace Evraria.Beacon.Messages
 {
@@ -13,8 +13,8 @@ namespace Evraria.Beacon.Messages
 
             bw.Write((byte)(enabled ? 1 : 0));
 
-            // Lower model values get the message without security data.
-            if ((int)jnrInfo.Model >= 600000000)
+            // Earlier units get the message without security data.
+            if (jnrInfo.SerialNumber >= 600000000)
             {
                 SendSecurity(bw, jnrInfo);
             }
