@@ -1,7 +1,7 @@
 /*
  * Orders list-view rows by the text in one column, ascending or descending. Strings starting with
  * "v" go through JanosVersion, plain dotted numbers through System.Version, and mixed pairs
- * through string comparison.
+ * and text that is not a version through string comparison.
  */
 using System;
 using System.Collections;
@@ -59,12 +59,10 @@ public class AlphaNumericListViewComparer : IComparer
             }
             
         }
-        catch (Exception err)
+        catch (Exception)
         {
-            // Any parse failure is logged and the pair is treated as equal, so unparsable rows get
-            // no defined order.
-            AppLog.Error(err);
+            // Text that is not a version, such as a host name, is ordered as text.
+            return m_SortOrder == SortOrder.Ascending ? str1.CompareTo(str2) : str2.CompareTo(str1);
         }
-        return 0;
     }
 }

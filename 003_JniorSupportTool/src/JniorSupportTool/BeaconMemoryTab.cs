@@ -25,8 +25,7 @@ namespace JniorSupportTool
         private readonly IPAddress _ipAddress;
         private readonly int _serialNumber;
         private readonly List<KeyValuePair<DateTime, long>> _freeMemory = new List<KeyValuePair<DateTime, long>>();
-        private long _totalMemory;
-        private Label lblMemory;
+        private string _status;
         private ContextMenuStrip contextMenuStrip;
         private Timer _queryTimer = new Timer();
 
@@ -38,10 +37,7 @@ namespace JniorSupportTool
             BackColor = Color.White;
             DoubleBuffered = true;
             ResizeRedraw = true;
-            lblMemory = new Label();
-            lblMemory.Dock = DockStyle.Top;
-            lblMemory.Text = "Waiting for " + ipAddress + " to announce its memory";
-            Controls.Add(lblMemory);
+            _status = "Waiting for " + ipAddress + " to announce its memory";
             contextMenuStrip = new ContextMenuStrip();
             contextMenuStrip.Items.Add("Close", null, (sender, e) => RemoveTab());
             ContextMenuStrip = contextMenuStrip;
@@ -68,7 +64,6 @@ namespace JniorSupportTool
                 _freeMemory.Add(new KeyValuePair<DateTime, long>(now, e.FreeMemory));
                 if (_freeMemory.Count > MAX_READINGS)
                     _freeMemory.RemoveAt(0);
-                _totalMemory = e.TotalMemory;
             }
             try
             {
@@ -80,21 +75,23 @@ namespace JniorSupportTool
                 AppLog.Error("Memory log of " + _serialNumber + " not written", ex);
             }
 
-            string text = string.Format("Free memory {0:N0} KB of {1:N0} KB at {2}", e.FreeMemory / 1024, e.TotalMemory / 1024, now.ToLongTimeString());
+            _status = string.Format("Free memory {0:N0} KB of {1:N0} KB at {2}", e.FreeMemory / 1024, e.TotalMemory / 1024, now.ToLongTimeString());
             if (IsHandleCreated)
-                BeginInvoke(new MethodInvoker(() => { lblMemory.Text = text; Invalidate(); }));
+                BeginInvoke(new MethodInvoker(Invalidate));
         }
 
         /// <summary>
-        /// The free memory readings as a line, scaled between the lowest and highest reading.
+        /// The latest reading, and the free memory readings as a line scaled between the lowest and highest.
         /// </summary>
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
+            Graphics g = e.Graphics;
+            g.DrawString(_status, Font, Brushes.Black, 4, 4);
             KeyValuePair<DateTime, long>[] readings;
             lock (_freeMemory)
                 readings = _freeMemory.ToArray();
-            Rectangle area = new Rectangle(90, lblMemory.Bottom + 10, Width - 110, Height - lblMemory.Bottom - 40);
+            Rectangle area = new Rectangle(90, 30, Width - 110, Height - 60);
             if (readings.Length < 2 || area.Width <= 0 || area.Height <= 0)
                 return;
 
@@ -113,7 +110,6 @@ namespace JniorSupportTool
                     (float)(area.Bottom - area.Height * (double)(readings[i].Value - low) / (high - low)));
             }
 
-            Graphics g = e.Graphics;
             g.DrawRectangle(Pens.Gray, area);
             g.DrawString((high / 1024).ToString("N0") + " KB", Font, Brushes.Black, 2, area.Top);
             g.DrawString((low / 1024).ToString("N0") + " KB", Font, Brushes.Black, 2, area.Bottom - Font.Height);

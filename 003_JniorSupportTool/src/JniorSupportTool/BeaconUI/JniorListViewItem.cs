@@ -21,14 +21,14 @@ namespace JniorSupportTool.BeaconUI
             _jniorInfo.LastAnnounced = DateTime.Now;
             String s = _jniorInfo.SerialNumber != 0 ? _jniorInfo.SerialNumber.ToString() : "";
 
-            SubItems[ListView.Columns["SerialNumber"].DisplayIndex].Text = s;
-            SubItems[ListView.Columns["Hostname"].DisplayIndex].Text = _jniorInfo.HostName;
-            SubItems[ListView.Columns["IPAddress"].DisplayIndex].Text = _jniorInfo.IPAddress;
-            SubItems[ListView.Columns["SubnetMask"].DisplayIndex].Text = _jniorInfo.SubnetMask;
-            SubItems[ListView.Columns["MACAddress"].DisplayIndex].Text = _jniorInfo.MACAddress;
-            SubItems[ListView.Columns["OSVersion"].DisplayIndex].Text = _jniorInfo.OSVersion;
-            SubItems[ListView.Columns["BootTime"].DisplayIndex].Text = _jniorInfo.BootTime.ToString();
-            SubItems[ListView.Columns["LastAnnounced"].DisplayIndex].Text = _jniorInfo.LastAnnounced.ToString();
+            SubItems[ListView.Columns["SerialNumber"].Index].Text = s;
+            SubItems[ListView.Columns["Hostname"].Index].Text = _jniorInfo.HostName;
+            SubItems[ListView.Columns["IPAddress"].Index].Text = _jniorInfo.IPAddress;
+            SubItems[ListView.Columns["SubnetMask"].Index].Text = _jniorInfo.SubnetMask;
+            SubItems[ListView.Columns["MACAddress"].Index].Text = _jniorInfo.MACAddress;
+            SubItems[ListView.Columns["OSVersion"].Index].Text = _jniorInfo.OSVersion;
+            SubItems[ListView.Columns["BootTime"].Index].Text = _jniorInfo.BootTime.ToString();
+            SubItems[ListView.Columns["LastAnnounced"].Index].Text = _jniorInfo.LastAnnounced.ToString();
 
             String status = "";
             if (_jniorInfo.AttentionInfo.Assertion)
@@ -90,7 +90,7 @@ namespace JniorSupportTool.BeaconUI
                 status += "Clock off by " + ts.TotalSeconds.ToString("0") + " seconds";
             }
 
-            SubItems[ListView.Columns["Status"].DisplayIndex].Text = status;
+            SubItems[ListView.Columns["Status"].Index].Text = status;
         }
     }
 
