@@ -217,7 +217,7 @@ namespace JniorSupportTool.SnapShot
                 {
                     snapshotFileName += "_backup";
                 }
-                else if (!txtFilter.Text.Equals("*") && !string.IsNullOrEmpty(txtFilter.Text))
+                else if (!txtFilter.Text.Equals("*") && !txtFilter.Text.Equals(allToolStripMenuItem.Text) && !string.IsNullOrEmpty(txtFilter.Text))
                 {
                     snapshotFileName += "_filtered";
                 }
