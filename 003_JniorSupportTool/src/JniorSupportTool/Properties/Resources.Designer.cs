@@ -70,7 +70,7 @@ namespace JniorSupportTool.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;span style=&apos;color: green&apos;&gt;✔&lt;/span&gt;.
+        ///   Looks up a localized string similar to ✔ The FILE_TYPE file has been loaded by the Cinema application..
         /// </summary>
         internal static string FILE_INGESTED {
             get {
@@ -79,7 +79,7 @@ namespace JniorSupportTool.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;span style=&apos;color: red&apos;&gt;✘&lt;/span&gt;.
+        ///   Looks up a localized string similar to ✘ The FILE_TYPE file has been sent to the JNIOR.  The Cinema application is not running, so the file will be loaded when it starts..
         /// </summary>
         internal static string FILE_NOT_INGESTED {
             get {
@@ -167,10 +167,7 @@ namespace JniorSupportTool.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to [DEVICES]
-        ///Class Type: Amx Relay
-        ///IP: &lt;device IP address&gt;
-        ///[/DEVICES].
+        ///   Looks up a localized string similar to Device Name,Device Type,IP Address,Port,Baud,Data Bits,Parity,Stop Bits,Termination String.
         /// </summary>
         internal static string template_devices {
             get {
@@ -179,26 +176,9 @@ namespace JniorSupportTool.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;?xml version=&quot;1.0&quot; encoding=&quot;UTF-16&quot;?&gt;
-        ///&lt;Macro xmlns:xsd=&quot;http://www.w3.org/2001/XMLSchema&quot; xmlns:xsi=&quot;http://www.w3.org/2001/XMLSchema-instance&quot;&gt;
-        ///  &lt;MacroName&gt;XXXX&lt;/MacroName&gt;
-        ///  &lt;MacroDescription&gt;XXXX&lt;/MacroDescription&gt;
-        ///  &lt;MacroGroup&gt;XXXX&lt;/MacroGroup&gt;
-        ///  &lt;EntryPoint&gt;Macro&lt;/EntryPoint&gt;
-        ///  &lt;EditorVersion&gt;5.4.1010&lt;/EditorVersion&gt;
-        ///  &lt;Revision&gt;3799&lt;/Revision&gt;
-        ///  &lt;MacroIdentity&gt;XXXX&lt;/MacroIdentity&gt;
-        ///  &lt;MacroDescriptionManual /&gt;
-        ///  &lt;BuildDate&gt;2017-09-15T16:50:13.0399069Z&lt;/BuildDate&gt;
-        ///  &lt;Settings /&gt;
-        ///  &lt;StartStates /&gt;
-        ///  &lt;PhysicalDevices /&gt;
-        ///  &lt;Extras /&gt;
-        ///  &lt;ProtocolImplementations /&gt;
-        ///  &lt;DynamicPages /&gt;
-        ///  &lt;Tables /&gt;
-        ///  &lt;Items /&gt;
-        ///  &lt;Clas [rest of string was truncated]&quot;;.
+        ///   Looks up a localized string similar to Macro Name
+        ///Action
+        ///Data.
         /// </summary>
         internal static string template_macro {
             get {

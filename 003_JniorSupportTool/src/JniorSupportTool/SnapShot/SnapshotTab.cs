@@ -89,6 +89,7 @@ namespace JniorSupportTool.SnapShot
                             }
                             di.Delete(true);
                         }
+                        this.Invoke(new MethodInvoker(displaySnapshots));
                     }
                     catch (Exception ex)
                     {
@@ -216,7 +217,7 @@ namespace JniorSupportTool.SnapShot
                 {
                     snapshotFileName += "_backup";
                 }
-                else if (!txtFilter.Text.Equals("*") && !string.IsNullOrEmpty(txtFilter.Text))
+                else if (!txtFilter.Text.Equals("*") && !txtFilter.Text.Equals(allToolStripMenuItem.Text) && !string.IsNullOrEmpty(txtFilter.Text))
                 {
                     snapshotFileName += "_filtered";
                 }
@@ -362,7 +363,7 @@ namespace JniorSupportTool.SnapShot
                                 Log(s, Color.Gray);
 
                                 s = s.Substring(s.IndexOf("\n") + 1);
-                                s = s.Substring(0, s.LastIndexOf("\n"));
+                                s = s.Substring(0, s.LastIndexOf("\r\n"));
 
                                 TelnetFileInfo[] files = TelnetFileInfo.GetFileInfo(s);
                                 if (files != null)
@@ -429,8 +430,7 @@ namespace JniorSupportTool.SnapShot
                             try
                             {
                                 Log("Download " + (i + 1) + " of " + tfiToDownload.Count + ": " + tfi.FullName + " (" + (tfi.Size / 1024.0).ToString("0.0") + " KB)");
-                                string parentDir = tempSnapshotFolder + tfi.Parent;
-                                parentDir = parentDir.Replace("/", "\\");
+                                string parentDir = tempSnapshotFolder + tfi.Parent.Replace('/', Path.DirectorySeparatorChar);
                                 string fileName = Path.Combine(parentDir, tfi.Name);
                                 if (!IsInsideFolder(tempSnapshotFolder, parentDir) || !IsInsideFolder(tempSnapshotFolder, fileName))
                                 {
@@ -732,9 +732,9 @@ namespace JniorSupportTool.SnapShot
                     //so we can use it.
                     string fullPath = file.FullName.Substring(path.Length);
                     string dirName = "";
-                    if (!(fullPath.LastIndexOf('\\') == -1))
+                    if (!(fullPath.LastIndexOf(Path.DirectorySeparatorChar) == -1))
                     {
-                        dirName = fullPath.Substring(0, fullPath.LastIndexOf('\\'));
+                        dirName = fullPath.Substring(0, fullPath.LastIndexOf(Path.DirectorySeparatorChar));
                     }
 
                     LoadFtpProperty prop;
@@ -767,15 +767,15 @@ namespace JniorSupportTool.SnapShot
                         prop = new LoadFtpProperty(GetNextValidName("Transfer " + file.Name));
                     }
 
-                    string localFile = file.FullName.Substring(projectDir.Length).Trim(@"\".ToCharArray());
-                    localFile = localFile.Replace(@"\", "__");
+                    string localFile = file.FullName.Substring(projectDir.Length).Trim(Path.DirectorySeparatorChar);
+                    localFile = localFile.Replace(Path.DirectorySeparatorChar.ToString(), "__");
                     string newLocation = Path.Combine(projectDir, localFile);
                     prop.LocalFile = localFile;
                     if (prop.LocalFile.Contains("__"))
                     {
                         prop.RemoteFile = prop.LocalFile.Substring(prop.LocalFile.LastIndexOf("__") + 2);
                     }
-                    prop.RemoteFolder = dirName.Replace('\\', '/');
+                    prop.RemoteFolder = dirName.Replace(Path.DirectorySeparatorChar, '/');
                     prop.RemoteFolder = prop.RemoteFolder.TrimStart("/".ToCharArray()); // for some reason it doesn't want the leading /;
                     prop.RemoteFolder = prop.RemoteFolder.Substring(projectName.Length);
                     prop.RemoveFirst = true;
@@ -990,9 +990,8 @@ namespace JniorSupportTool.SnapShot
                     if (fi.Exists)
                     {
                         _dragObject = new DataObject();
-                        StringCollection sc = new StringCollection();
-                        sc.Add(fi.FullName);
-                        _dragObject.SetFileDropList(sc);
+                        // A string[] (not SetFileDropList's collection), which Mono also hands to other programs.
+                        _dragObject.SetData(DataFormats.FileDrop, new string[] { fi.FullName });
 
                         Size dragSize = SystemInformation.DragSize;
                         _dragBoxFromMouseDown = new Rectangle(new Point(
