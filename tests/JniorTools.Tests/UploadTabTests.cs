@@ -62,57 +62,63 @@ namespace JniorTools.Tests
         {
             RegistryKey regKey = Registry.CurrentUser.CreateSubKey(Constants.JniorSupportToolKey);
             object savedHost = regKey.GetValue("UploadHost");
-            using (StandInDevice device = new StandInDevice("127.0.0.25"))
-            using (UploadFrm form = new UploadFrm())
+            try
             {
-                UploadTab tab = (UploadTab)form.Controls[0];
-                regKey.SetValue("UploadHost", device.Address);
-                string blockly = Path.Combine(device.Root, "flash", "www", "blockly");
-                Directory.CreateDirectory(Path.Combine(blockly, "js"));
-                string site = Path.Combine(dir, "site");
-                Directory.CreateDirectory(Path.Combine(site, "js"));
-                File.WriteAllText(Path.Combine(site, "index.html"), "<html>blockly</html>");
-                File.WriteAllText(Path.Combine(site, "js", "app.js"), "var a;");
-                string file = Path.Combine(dir, "core.upd");
-                File.WriteAllText(file, "OSUPD 0x010a0100\n image");
-
-                form.Show();
-                UploadTabModel model = (UploadTabModel)typeof(UploadTab).GetField("_model", Private).GetValue(tab);
-                model.AddLocalObject(file);
-                model.AddLocalObject(site);
-                ListView local = (ListView)typeof(UploadTab).GetField("lvwLocalObjects", Private).GetValue(tab);
-                ListView history = (ListView)typeof(UploadTab).GetField("lvwHistory", Private).GetValue(tab);
-                Action<ListView, string> doubleClick = (list, handler) =>
+                using (StandInDevice device = new StandInDevice("127.0.0.25"))
+                using (UploadFrm form = new UploadFrm())
                 {
-                    int count = model.HistoryObjects.Count;
-                    UpdateTabTests.Answering(() =>
+                    UploadTab tab = (UploadTab)form.Controls[0];
+                    regKey.SetValue("UploadHost", device.Address);
+                    string blockly = Path.Combine(device.Root, "flash", "www", "blockly");
+                    Directory.CreateDirectory(Path.Combine(blockly, "js"));
+                    string site = Path.Combine(dir, "site");
+                    Directory.CreateDirectory(Path.Combine(site, "js"));
+                    File.WriteAllText(Path.Combine(site, "index.html"), "<html>blockly</html>");
+                    File.WriteAllText(Path.Combine(site, "js", "app.js"), "var a;");
+                    string file = Path.Combine(dir, "core.upd");
+                    File.WriteAllText(file, "OSUPD 0x010a0100\n image");
+
+                    form.Show();
+                    UploadTabModel model = (UploadTabModel)typeof(UploadTab).GetField("_model", Private).GetValue(tab);
+                    model.AddLocalObject(file);
+                    model.AddLocalObject(site);
+                    ListView local = (ListView)typeof(UploadTab).GetField("lvwLocalObjects", Private).GetValue(tab);
+                    ListView history = (ListView)typeof(UploadTab).GetField("lvwHistory", Private).GetValue(tab);
+                    Action<ListView, string> doubleClick = (list, handler) =>
                     {
-                        typeof(UploadTab).GetMethod(handler, Private).Invoke(tab, new object[] { list, EventArgs.Empty });
-                        for (DateTime end = DateTime.Now.AddSeconds(20); model.HistoryObjects.Count == count && DateTime.Now < end; Thread.Sleep(10))
-                            Application.DoEvents();
-                    }, 20, f => f is LoginDialog && (f.DialogResult = DialogResult.OK) == DialogResult.OK);
-                    Assert.Equal(count + 1, model.HistoryObjects.Count);
-                };
-                for (int i = 0; i < 2; i++)
-                {
-                    local.Items[i].Selected = true;
-                    doubleClick(local, "lvwLocalObjects_DoubleClick");
-                }
-                Assert.Equal("<html>blockly</html>", File.ReadAllText(Path.Combine(blockly, "index.html")));
-                Assert.Equal("var a;", File.ReadAllText(Path.Combine(blockly, "js", "app.js")));
-                Assert.Equal("1.10.1", model.HistoryObjects[0].Version);
-                Assert.Equal("/flash/www/blockly/core.upd", model.HistoryObjects[0].RemoteFolder);
+                        int count = model.HistoryObjects.Count;
+                        UpdateTabTests.Answering(() =>
+                        {
+                            typeof(UploadTab).GetMethod(handler, Private).Invoke(tab, new object[] { list, EventArgs.Empty });
+                            for (DateTime end = DateTime.Now.AddSeconds(20); model.HistoryObjects.Count == count && DateTime.Now < end; Thread.Sleep(10))
+                                Application.DoEvents();
+                        }, 20, f => f is LoginDialog && (f.DialogResult = DialogResult.OK) == DialogResult.OK);
+                        Assert.Equal(count + 1, model.HistoryObjects.Count);
+                    };
+                    for (int i = 0; i < 2; i++)
+                    {
+                        local.Items[i].Selected = true;
+                        doubleClick(local, "lvwLocalObjects_DoubleClick");
+                    }
+                    Assert.Equal("<html>blockly</html>", File.ReadAllText(Path.Combine(blockly, "index.html")));
+                    Assert.Equal("var a;", File.ReadAllText(Path.Combine(blockly, "js", "app.js")));
+                    Assert.Equal("1.10.1", model.HistoryObjects[0].Version);
+                    Assert.Equal("/flash/www/blockly/core.upd", model.HistoryObjects[0].RemoteFolder);
 
-                File.Delete(Path.Combine(blockly, "core.upd"));
-                history.Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == file && i.Index == 1).Selected = true;
-                doubleClick(history, "lvwHistory_DoubleClick");
-                Assert.Equal("OSUPD 0x010a0100\n image", File.ReadAllText(Path.Combine(blockly, "core.upd")));
-                Assert.Equal(device.Address, model.HistoryObjects.Last().RemoteHost);
+                    File.Delete(Path.Combine(blockly, "core.upd"));
+                    history.Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == file && i.Index == 1).Selected = true;
+                    doubleClick(history, "lvwHistory_DoubleClick");
+                    Assert.Equal("OSUPD 0x010a0100\n image", File.ReadAllText(Path.Combine(blockly, "core.upd")));
+                    Assert.Equal(device.Address, model.HistoryObjects.Last().RemoteHost);
+                }
             }
-            if (savedHost == null)
-                regKey.DeleteValue("UploadHost");
-            else
-                regKey.SetValue("UploadHost", savedHost);
+            finally
+            {
+                if (savedHost == null)
+                    regKey.DeleteValue("UploadHost", false);
+                else
+                    regKey.SetValue("UploadHost", savedHost);
+            }
         });
     }
 }
