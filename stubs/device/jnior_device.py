@@ -1,7 +1,8 @@
 #!/usr/bin/python3
 # Stand-in for the network device these tools manage: a telnet shell (plain and TLS), FTP, the HTTP access query and
 # the binary protocol port (login, registry list/read/write, monitor) and the UDP beacon, all doing their work on a local folder that plays
-# the device's file system. The registry lives in flash/jnior.ini; telnet and the protocol port share it.
+# the device's file system. The registry (shared by telnet and the protocol port) lives in flash/jnior.ini on a
+# series 3 model; later models keep it in flash/registry/registry.ini and write flash/jnior.ini as its copy.
 # Start: /usr/bin/python3 stubs/device/jnior_device.py ROOT [--address 127.0.0.1] [--telnet-port 23] ...  (see --help)
 import argparse, binascii, fnmatch, io, logging, os, posixpath, re, shutil, socket, socketserver, ssl, stat, struct
 import subprocess, tempfile, threading, time, zipfile
@@ -11,7 +12,7 @@ from pyftpdlib.handlers import FTPHandler
 from pyftpdlib.servers import FTPServer
 
 log = logging.getLogger('device')
-REGISTRY = 'flash/jnior.ini'
+INI = 'flash/jnior.ini'
 REBOOT_PAUSE = 2
 IAC, SB, SE, WILL, DONT = 255, 250, 240, 251, 254
 
@@ -31,6 +32,7 @@ class Device:
 
     def __init__(self, a):
         self.a, self.root = a, os.path.abspath(a.root)
+        self.registry = INI if a.model.startswith('3') else 'flash/registry/registry.ini'
         version = tuple(int(n) for n in (a.os_version.split('.') + ['0', '0'])[:3])
         self.system = {'$Model': a.model, '$SerialNumber': a.serial, '$HostName': a.host, '$Version': a.os_version,
                        '$BuildTag': '0x%02x%02x%02x00' % version}  # read-only keys
@@ -71,6 +73,8 @@ class Device:
                 self.system['$Version'] = '%d.%d.%d' % (tag >> 24, tag >> 16 & 255, tag >> 8 & 255)
             for d in ('flash', 'temp'):
                 os.makedirs(os.path.join(self.root, d), exist_ok=True)
+            if not os.path.exists(os.path.join(self.root, self.registry)):
+                self.reg_save(self.reg_load(os.path.join(self.root, INI)))  # a first boot takes it from jnior.ini
             boot_log = os.path.join(self.root, 'jniorboot.log')
             if again or not os.path.exists(boot_log):
                 open(boot_log, 'w').close()
@@ -100,7 +104,7 @@ class Device:
         """Registry keys from an ini file: [a/b] sections hold the keys a/b/<name> = value."""
         keys, section = {}, ''
         try:
-            with open(local or os.path.join(self.root, REGISTRY), encoding='latin-1') as f:
+            with open(local or os.path.join(self.root, self.registry), encoding='latin-1') as f:
                 lines = f.read().splitlines()
         except FileNotFoundError:
             return keys
@@ -117,9 +121,12 @@ class Device:
         for k, v in keys.items():
             s, _, n = k.rpartition('/')
             sections.setdefault(s, []).append('%s = %s' % (n, v))
-        with open(os.path.join(self.root, REGISTRY), 'w', encoding='latin-1', newline='') as f:
-            for s in sorted(sections):
-                f.write(('[%s]\r\n' % s if s else '') + ''.join(l + '\r\n' for l in sorted(sections[s])) + '\r\n')
+        text = ''.join(('[%s]\r\n' % s if s else '') + ''.join(l + '\r\n' for l in sorted(sections[s])) + '\r\n'
+                       for s in sorted(sections))
+        for name in {self.registry, INI}:
+            os.makedirs(os.path.dirname(os.path.join(self.root, name)), exist_ok=True)
+            with open(os.path.join(self.root, name), 'w', encoding='latin-1', newline='') as f:
+                f.write(text)
 
 
 class Shell(socketserver.BaseRequestHandler):
@@ -402,8 +409,8 @@ class Shell(socketserver.BaseRequestHandler):
                 return '%d keys imported from %s' % (len(imported), v)
             if t == '-s':
                 dev.reg_save(keys)
-                shutil.copy(os.path.join(dev.root, REGISTRY), os.path.join(dev.root, REGISTRY + '.bak'))
-                return 'registry saved to /%s.bak' % REGISTRY
+                shutil.copy(os.path.join(dev.root, dev.registry), os.path.join(dev.root, dev.registry + '.bak'))
+                return 'registry saved to /%s.bak' % dev.registry
             if '=' in t:
                 k, v = (s.strip() for s in t.split('=', 1))
                 v = unquote(v if dev.a.model.startswith('3') else re.sub(r'\\(.)', r'\1', v))
@@ -607,8 +614,8 @@ class Http(BaseHTTPRequestHandler):
 
 class Ftp(FTPHandler):
     def on_file_received(self, file):
-        if os.path.realpath(file) == os.path.realpath(os.path.join(self.dev.root, REGISTRY)):
-            self.dev.syslog('/%s updated externally - reloaded Registry' % REGISTRY)
+        if os.path.realpath(file) == os.path.realpath(os.path.join(self.dev.root, self.dev.registry)):
+            self.dev.syslog('/%s updated externally - reloaded Registry' % self.dev.registry)
 
 
 ATTENTION = ('assertion', 'errors', 'memtest', 'sram', 'flash', 'dump', 'appstart', 'other')  # flag bits, from bit 0

@@ -50,7 +50,7 @@ namespace JniorTools.Tests
             using (JniorSupportMain main = new JniorSupportMain())
             using (Form form = new Form())
             {
-                string ini = Path.Combine(device.Root, "flash", "jnior.ini");
+                string ini = Path.Combine(device.Root, "flash", "registry", "registry.ini");
                 File.WriteAllText(ini, "[IpConfig]\r\nDHCP = false\r\n");
                 mainField.SetValue(null, main);
                 RegistryEditorParentTab parent = main.GetRegistryEditorParentTab();

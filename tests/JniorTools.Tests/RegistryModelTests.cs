@@ -17,7 +17,7 @@ namespace JniorTools.Tests
 
         static JniorConnection Connect(StandInDevice device)
         {
-            File.WriteAllText(Path.Combine(device.Root, "flash", "jnior.ini"), Ini);
+            File.WriteAllText(Path.Combine(device.Root, "flash", "registry", "registry.ini"), Ini);
             JniorConnection connection = new JniorConnection(device.Address, 9200);
             Assert.True(connection.Connect());
             Assert.True(connection.Login("jnior", "jnior"));

@@ -91,7 +91,7 @@ namespace JniorTools.Tests
         }
 
         [Theory]
-        [InlineData("allToolStripMenuItem", "flash/app.log.bak flash/jnior.ini flash/www/index.html jniorboot.log jniorsys.log temp/auxio.log temp/jniorio.log temp/network.pcap")]
+        [InlineData("allToolStripMenuItem", "flash/app.log.bak flash/jnior.ini flash/registry/registry.ini flash/www/index.html jniorboot.log jniorsys.log temp/auxio.log temp/jniorio.log temp/network.pcap")]
         [InlineData("logsloglogbakToolStripMenuItem", "flash/app.log.bak jniorboot.log jniorsys.log temp/auxio.log temp/jniorio.log")]
         [InlineData("jniorINIflashjnioriniToolStripMenuItem", "flash/jnior.ini")]
         public void SnapshotZipsTheFilesThroughTheFilterAndItsLog(string filterItem, string files) => Snapshot(filterItem, null, (tab, zip, shown) =>
