@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Evraria;
@@ -11,6 +10,7 @@ using Evraria.Beacon.Messages;
 using JniorSupportTool.BeaconService;
 using Microsoft.Win32;
 using Xunit;
+using static JniorTools.Tests.Members;
 using BeaconTab = JniorSupportTool.BeaconUI.BeaconUI;
 
 namespace JniorTools.Tests
@@ -19,14 +19,9 @@ namespace JniorTools.Tests
     [Collection("Windows")]
     public class BeaconTests
     {
-        static object Call(object target, string name, params object[] args)
-        {
-            return target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
-        }
-
         static ListView Rows(BeaconTab tab)
         {
-            return (ListView)typeof(BeaconTab).GetField("lvwJniors", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tab);
+            return (ListView)Field(tab, "lvwJniors");
         }
 
         static string[] Column(BeaconTab tab, string name)

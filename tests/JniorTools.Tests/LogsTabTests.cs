@@ -9,6 +9,7 @@ using Evraria;
 using ICSharpCode.SharpZipLib.Zip;
 using LogAggregator;
 using Xunit;
+using static JniorTools.Tests.Members;
 
 namespace JniorTools.Tests
 {
@@ -16,19 +17,9 @@ namespace JniorTools.Tests
     [Collection("Windows")]
     public class LogsTabTests
     {
-        static object Call(LogAggregatorUI ui, string name, params object[] args)
-        {
-            return typeof(LogAggregatorUI).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ui, args);
-        }
-
-        static T Field<T>(LogAggregatorUI ui, string name)
-        {
-            return (T)typeof(LogAggregatorUI).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui);
-        }
-
         static void SetField(LogAggregatorUI ui, string name, object value)
         {
-            typeof(LogAggregatorUI).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ui, value);
+            typeof(LogAggregatorUI).GetField(name, Private).SetValue(ui, value);
         }
 
         static void WriteLog(string path, params string[] lines)
@@ -39,7 +30,7 @@ namespace JniorTools.Tests
         // The texts after the time of the shown lines.
         static string[] Shown(LogAggregatorUI ui)
         {
-            return Field<RichTextBox>(ui, "txtResult").Lines.Where(l => l != "").Select(l => l.Substring(l.IndexOf(",") + 1).Trim()).ToArray();
+            return ((RichTextBox)Field(ui, "txtResult")).Lines.Where(l => l != "").Select(l => l.Substring(l.IndexOf(",") + 1).Trim()).ToArray();
         }
 
         // A folder of saved logs in the device's format: two files and a zip holding a third.
@@ -74,7 +65,7 @@ namespace JniorTools.Tests
             Call(ui, "ConcatenateLogs", dir);
 
             Assert.Equal(new[] { "zip Z", "sys A", "boot B", "sys C", "sys late", "boot D", "sys E", "zip F" }, Shown(ui));
-            RichTextBox txtResult = Field<RichTextBox>(ui, "txtResult");
+            RichTextBox txtResult = (RichTextBox)Field(ui, "txtResult");
             txtResult.Select(txtResult.GetFirstCharIndexFromLine(4), 5);
             Assert.Equal(System.Drawing.Color.Red.ToArgb(), txtResult.SelectionColor.ToArgb());
             txtResult.Select(txtResult.GetFirstCharIndexFromLine(3), 5);
@@ -100,14 +91,14 @@ namespace JniorTools.Tests
         public void SearchListsTheHitsAndDoubleClickSelectsTheLine() => WithSavedLogs((ui, dir) =>
         {
             Call(ui, "ConcatenateLogs", dir);
-            Field<TextBox>(ui, "txtSearch").Text = "Boot";
+            ((TextBox)Field(ui, "txtSearch")).Text = "Boot";
             Call(ui, "btnSearch_Click", null, EventArgs.Empty);
 
-            ListView lvwEvents = Field<ListView>(ui, "lvwEvents");
+            ListView lvwEvents = (ListView)Field(ui, "lvwEvents");
             Assert.Equal(new[] { "01/15/2025 10:00:30.500", "01/15/2025 10:03:00.000" }, lvwEvents.Items.Cast<ListViewItem>().Select(i => i.Text));
             lvwEvents.Items[1].Selected = true;
             Call(ui, "lvwEvents_DoubleClick", lvwEvents, EventArgs.Empty);
-            Assert.EndsWith("10:03:00.000,  boot D", Field<RichTextBox>(ui, "txtResult").SelectedText);
+            Assert.EndsWith("10:03:00.000,  boot D", ((RichTextBox)Field(ui, "txtResult")).SelectedText);
         });
 
         [Fact]
@@ -159,7 +150,7 @@ namespace JniorTools.Tests
                     Application.DoEvents();
                 answer.Stop();
 
-                DirectoryInfo destination = Field<DirectoryInfo>(ui, "m_destinationFolder");
+                DirectoryInfo destination = (DirectoryInfo)Field(ui, "m_destinationFolder");
                 try
                 {
                     Assert.Null(unexpected);

@@ -1,12 +1,11 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Aga.Controls.Tree;
 using Aga.Controls.Tree.NodeControls;
 using JniorSupportTool;
 using Xunit;
+using static JniorTools.Tests.Members;
 
 namespace JniorTools.Tests
 {
@@ -14,18 +13,6 @@ namespace JniorTools.Tests
     [Collection("Windows")]
     public class MacroTabTests
     {
-        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, Private).GetValue(o);
-        }
-
-        static object Call(object o, string name, params object[] args)
-        {
-            return o.GetType().GetMethod(name, Private, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(o, args);
-        }
-
         static Node[] Actions(MacroControl control) { return (Node[])Call(control, "GetActions"); }
 
         static Node[] Macros(MacroControl control) { return (Node[])Call(control, "GetMacros"); }
@@ -56,33 +43,8 @@ namespace JniorTools.Tests
                 .Select(n => Get((Node)n.Tag, "Timing") + " " + Get((Node)n.Tag, "Description")).ToArray();
         }
 
-        static void WithTab(Action<MacroControl, string> test)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "macrotab-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            try
-            {
-                using (Form form = new Form())
-                using (Timer unexpected = new Timer { Interval = 10000 })
-                {
-                    // A dialog the test did not expect (e.g. Save acting as Save As) is closed, so the test fails instead of waiting.
-                    unexpected.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray()) f.Close(); };
-                    unexpected.Start();
-                    MacroControl control = new MacroControl { Dock = DockStyle.Fill };
-                    form.Controls.Add(control);
-                    form.Show();
-                    Application.DoEvents();
-                    test(control, dir);
-                }
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
-        }
-
         [Fact]
-        public void MacroMadeOnTheTemplateIsSaved() => WithTab((control, dir) =>
+        public void MacroMadeOnTheTemplateIsSaved() => WithTab<MacroControl>((control, dir) =>
         {
             Assert.Empty(Actions(control));
             Assert.Empty(Macros(control));
@@ -115,7 +77,7 @@ namespace JniorTools.Tests
         });
 
         [Fact]
-        public void MacroFileIsOpenedInTimeOrderAndSavedWithoutARemovedAction() => WithTab((control, dir) =>
+        public void MacroFileIsOpenedInTimeOrderAndSavedWithoutARemovedAction() => WithTab<MacroControl>((control, dir) =>
         {
             string path = Path.Combine(dir, "macro_theatre.csv");
             File.WriteAllLines(path, new[] { "Macro Name,Sound (DOLBY_CP850),ROUT 2,Projector (CHRISTIE)",

@@ -9,6 +9,7 @@ using Evraria;
 using JniorSupportTool;
 using JniorSupportTool.RegistryEditor;
 using Xunit;
+using static JniorTools.Tests.Members;
 
 namespace JniorTools.Tests
 {
@@ -16,17 +17,6 @@ namespace JniorTools.Tests
     [Collection("Windows")]
     public class RegistryEditorTabTests
     {
-        static object Field(object control, string name)
-        {
-            return control.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
-        }
-
-        static void Call(object control, string name, params object[] args)
-        {
-            control.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null,
-                args.Select(a => a.GetType()).ToArray(), null).Invoke(control, args);
-        }
-
         static void WaitFor(Func<bool> done, string what)
         {
             for (DateTime end = DateTime.Now.AddSeconds(10); !done(); Thread.Sleep(10))

@@ -10,6 +10,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using JniorSupportTool.SnapShot;
 using JniorUpdateLibrary.LoaderTypes;
 using Xunit;
+using static JniorTools.Tests.Members;
 
 namespace JniorTools.Tests
 {
@@ -18,11 +19,6 @@ namespace JniorTools.Tests
     public class SnapshotTabTests
     {
         const string Address = "127.0.0.51";
-
-        static object Field(SnapshotTab tab, string name)
-        {
-            return typeof(SnapshotTab).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tab);
-        }
 
         static string[] Entries(string zip)
         {

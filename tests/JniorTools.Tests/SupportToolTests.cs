@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using JniorSupportTool;
 using Microsoft.Win32;
 using Xunit;
+using static JniorTools.Tests.Members;
 
 namespace JniorTools.Tests
 {
@@ -21,16 +22,6 @@ namespace JniorTools.Tests
     {
         const string Key = @"Software\EVRARIA\JniorSupportTool";
         const string ReleasedText = "released file";
-
-        static object Field(JniorSupportMain form, string name)
-        {
-            return typeof(JniorSupportMain).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        static object Call(JniorSupportMain form, string name, params object[] args)
-        {
-            return typeof(JniorSupportMain).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
-        }
 
         static string Md5(string text)
         {

@@ -14,6 +14,7 @@ using JniorSupportTool;
 using JniorUpdateLibrary;
 using JniorUpdateLibrary.LoaderTypes;
 using Xunit;
+using static JniorTools.Tests.Members;
 
 namespace JniorTools.Tests
 {
@@ -22,22 +23,11 @@ namespace JniorTools.Tests
     [Collection("Windows")]
     public class UpdateTabTests
     {
-        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
         const string Downgrade = "Are you sure you wish to downgrade the operating system?";
-
-        static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, Private).GetValue(o);
-        }
 
         static object Get(object o, string property)
         {
             return o.GetType().GetProperty(property).GetValue(o);
-        }
-
-        static object Call(object o, string name, params object[] args)
-        {
-            return o.GetType().GetMethod(name, Private).Invoke(o, args);
         }
 
         // Runs start, then answers the modal windows it opens in turn, each with the next answer that takes it;

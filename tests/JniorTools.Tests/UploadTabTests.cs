@@ -1,13 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Common;
 using JniorSupportTool;
 using Microsoft.Win32;
 using Xunit;
+using static JniorTools.Tests.Members;
 
 namespace JniorTools.Tests
 {
@@ -16,8 +16,6 @@ namespace JniorTools.Tests
     [Collection("Windows")]
     public class UploadTabTests
     {
-        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
         // Runs test with the tool's data folders in a fresh temp folder, which goes afterwards.
         static void InFilesFolder(Action<string> test)
         {
