@@ -205,31 +205,11 @@ namespace Aga.Controls.Tree.NodeControls
         }
     }
 
-    // A folder icon for nodes with children, a page icon for the others.
+    // The node's state icon, a blank placeholder.
     public class NodeStateIcon : NodeIcon
     {
-        private static readonly Image Folder = MakeIcon(true), Leaf = MakeIcon(false);
+        private static readonly Image Blank = new Bitmap(16, 16);
 
-        private static Image MakeIcon(bool folder)
-        {
-            Bitmap bitmap = new Bitmap(16, 16);
-            using (Graphics g = Graphics.FromImage(bitmap))
-            {
-                if (folder)
-                {
-                    g.FillRectangle(Brushes.Goldenrod, 1, 3, 6, 3);
-                    g.FillRectangle(Brushes.Gold, 1, 5, 14, 9);
-                    g.DrawRectangle(Pens.DarkGoldenrod, 1, 5, 13, 8);
-                }
-                else
-                {
-                    g.FillRectangle(Brushes.White, 3, 1, 10, 14);
-                    g.DrawRectangle(Pens.Gray, 3, 1, 9, 13);
-                }
-            }
-            return bitmap;
-        }
-
-        protected override Image GetIcon(TreeNodeAdv node) { return node.ChildList.Count > 0 ? Folder : Leaf; }
+        protected override Image GetIcon(TreeNodeAdv node) { return Blank; }
     }
 }

@@ -1,5 +1,9 @@
+using System;
 using System.Drawing;
+using System.Net;
 using System.Windows.Forms;
+using Evraria;
+using JniorUpdateLibrary;
 
 namespace Common
 {
@@ -55,6 +59,23 @@ namespace Common
         public string Password
         {
             get { return txtPassword.Text; }
+        }
+
+        /// <summary>
+        /// Asks on owner's thread for the login to a telnet client's unit and keeps it in the unit's record; null when cancelled.
+        /// </summary>
+        public static NetworkCredential RequestCredentials(Control owner, object telnetClient)
+        {
+            return (NetworkCredential)owner.Invoke(new Func<NetworkCredential>(() =>
+            {
+                JniorInfo jniorInfo = ((TelnetClient)telnetClient).JniorInfo;
+                LoginDialog ld = new LoginDialog(jniorInfo.IPAddress);
+                if (ld.ShowDialog(owner) == DialogResult.Cancel)
+                    return null;
+                jniorInfo.UserName = ld.UserName;
+                jniorInfo.Password = ld.Password;
+                return jniorInfo.Credentials;
+            }));
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
@@ -627,25 +626,11 @@ namespace JniorSupportTool
         {
             _overlay.AppendLog("Opening telnet connection to " + jnior.IPAddress + ":23");
             TelnetClient client = new TelnetClient(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            client.RequestCredentials += new JniorUpdateLibrary.Delegates.RequestCredentialsHandler(RequestCredentials);
+            client.RequestCredentials += sender => LoginDialog.RequestCredentials(this, sender);
             if (!client.Connect(jnior, 23))
                 throw new Exception("Unable to connect to " + jnior.IPAddress);
             _overlay.AppendLog("Connected to " + jnior.IPAddress + ":23");
             return client;
-        }
-
-        NetworkCredential RequestCredentials(object sender)
-        {
-            return (NetworkCredential)Invoke(new Func<NetworkCredential>(() =>
-            {
-                Evraria.JniorInfo jniorInfo = ((TelnetClient)sender).JniorInfo;
-                LoginDialog ld = new LoginDialog(jniorInfo.IPAddress);
-                if (ld.ShowDialog(this) == DialogResult.Cancel)
-                    return null;
-                jniorInfo.UserName = ld.UserName;
-                jniorInfo.Password = ld.Password;
-                return jniorInfo.Credentials;
-            }));
         }
 
         /// <summary>

@@ -9,7 +9,8 @@ namespace JniorSupportTool.RegistryEditor
     /// </summary>
     public class RegistryKeyNode : Node
     {
-        private static readonly Image FolderIcon = MakeIcon(true), KeyIcon = MakeIcon(false);
+        // Blank placeholders for the folder and key images.
+        private static readonly Image FolderIcon = new Bitmap(16, 16), KeyIcon = new Bitmap(16, 16);
 
         public RegistryKeyNode(string text) : base(text.TrimEnd('/').Substring(text.TrimEnd('/').LastIndexOf('/') + 1))
         {
@@ -37,25 +38,6 @@ namespace JniorSupportTool.RegistryEditor
         }
 
         public Color TextColor { get; set; }
-
-        private static Image MakeIcon(bool folder)
-        {
-            Bitmap bitmap = new Bitmap(16, 16);
-            using (Graphics g = Graphics.FromImage(bitmap))
-            {
-                if (folder)
-                {
-                    g.FillRectangle(Brushes.Goldenrod, 1, 3, 6, 3);
-                    g.FillRectangle(Brushes.Gold, 1, 5, 14, 9);
-                }
-                else
-                {
-                    g.FillRectangle(Brushes.SteelBlue, 2, 6, 6, 5);
-                    g.FillRectangle(Brushes.SteelBlue, 8, 8, 7, 2);
-                }
-            }
-            return bitmap;
-        }
     }
 
     /// <summary>
