@@ -73,6 +73,19 @@ namespace JniorTools.Tests
         });
 
         [Fact]
+        public void StartWithAHostKeepsTheSavedHosts() => WithForm(() =>
+        {
+            File.WriteAllText("config.json", new JObject { ["IPList"] = new JArray(Enumerable.Range(1, 30).Select(i => "10.0.0." + i + ":23")) }.ToString());
+            Call("SetTelnetIpAddress", "127.0.0.1");
+            Call("Form1_Load", null, EventArgs.Empty);
+
+            string[] list = JObject.Parse(File.ReadAllText("config.json"))["IPList"].Select(t => (string)t).ToArray();
+            Assert.Equal(30, list.Length);
+            Assert.Equal("10.0.0.2:23", list[0]);
+            Assert.Equal("127.0.0.1:23", list[29]);
+        });
+
+        [Fact]
         public void MenusListRecentHostsReversedInTheirOrders() => WithForm(() =>
         {
             File.WriteAllText("config.json", "{\"IPList\":[\"10.0.0.10:23\",\"9.1.1.1:23\",\"10.0.0.9:2323 *\",\"192.168.1.2:23\"]}");

@@ -4,7 +4,8 @@
  * SerialPort_Click each create one connection object, keep it in _connection and subscribe the
  * same five handlers. Those handlers and DisplayText pass their UI work to the UI thread through
  * Invoke or BeginInvoke before touching controls. Recent hosts live in JsonSettings, which is
- * written to config.json on each TCP connect and reloaded whenever a host menu opens. After a drop
+ * written to config.json on each TCP connect and reloaded whenever a host menu opens or a start
+ * connects to its host argument. After a drop
  * that was not graceful, the Disconnected and Error handlers retry every five seconds until a
  * successful connect clears the retry flag.
  */
@@ -467,6 +468,14 @@ namespace BrowserAsConsole
 
             if (!string.IsNullOrEmpty(_ipAddress))
             {
+                // Reads the saved hosts first, so Connect adds to them instead of replacing them.
+                try
+                {
+                    JsonSettings = JObject.Parse(File.ReadAllText("config.json"));
+                }
+                catch (Exception)
+                {
+                }
                 Connect(_ipAddress, 23, false);
             }
         }
