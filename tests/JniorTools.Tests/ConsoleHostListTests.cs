@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -10,6 +9,7 @@ using BrowserAsConsole;
 using FastColoredTextBoxNS;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static JniorTools.Tests.Members;
 
 namespace JniorTools.Tests
 {
@@ -19,16 +19,6 @@ namespace JniorTools.Tests
     public class ConsoleHostListTests
     {
         Form1 form;
-
-        object Field(string name)
-        {
-            return typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        void Call(string name, params object[] args)
-        {
-            typeof(Form1).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
-        }
 
         // Runs the test on a new window, handling the link events that arrive meanwhile.
         void WithForm(Action test)
@@ -42,7 +32,7 @@ namespace JniorTools.Tests
             }
             finally
             {
-                Connection link = (Connection)Field("_connection");
+                Connection link = (Connection)Field(form, "_connection");
                 if (link != null)
                     link.Disconnect();
                 for (DateTime end = DateTime.Now.AddMilliseconds(500); DateTime.Now < end; Thread.Sleep(5))
@@ -54,16 +44,16 @@ namespace JniorTools.Tests
 
         string[] Items(string menu, int skip)
         {
-            return ((ToolStripMenuItem)Field(menu)).DropDownItems.Cast<ToolStripItem>().Skip(skip).Select(i => i.Text).ToArray();
+            return ((ToolStripMenuItem)Field(form, menu)).DropDownItems.Cast<ToolStripItem>().Skip(skip).Select(i => i.Text).ToArray();
         }
 
         [Fact]
         public void ConnectKeepsTheThirtyMostRecentHostsLastWithTlsMarked() => WithForm(() =>
         {
             for (int i = 1; i <= 32; i++)
-                Call("Connect", "127.0.0." + i, 1, false);
-            Call("Connect", "127.0.0.5", 1, true);
-            Call("Connect", "127.0.0.10", 1, false);
+                Call(form, "Connect", "127.0.0." + i, 1, false);
+            Call(form, "Connect", "127.0.0.5", 1, true);
+            Call(form, "Connect", "127.0.0.10", 1, false);
 
             string[] list = JObject.Parse(File.ReadAllText("config.json"))["IPList"].Select(t => (string)t).ToArray();
             Assert.Equal(30, list.Length);
@@ -76,8 +66,8 @@ namespace JniorTools.Tests
         public void StartWithAHostKeepsTheSavedHosts() => WithForm(() =>
         {
             File.WriteAllText("config.json", new JObject { ["IPList"] = new JArray(Enumerable.Range(1, 30).Select(i => "10.0.0." + i + ":23")) }.ToString());
-            Call("SetTelnetIpAddress", "127.0.0.1");
-            Call("Form1_Load", null, EventArgs.Empty);
+            Call(form, "SetTelnetIpAddress", "127.0.0.1");
+            Call(form, "Form1_Load", null, EventArgs.Empty);
 
             string[] list = JObject.Parse(File.ReadAllText("config.json"))["IPList"].Select(t => (string)t).ToArray();
             Assert.Equal(30, list.Length);
@@ -89,11 +79,11 @@ namespace JniorTools.Tests
         public void MenusListRecentHostsReversedInTheirOrders() => WithForm(() =>
         {
             File.WriteAllText("config.json", "{\"IPList\":[\"10.0.0.10:23\",\"9.1.1.1:23\",\"10.0.0.9:2323 *\",\"192.168.1.2:23\"]}");
-            Call("tCPIPToolStripMenuItem_DropDownOpening", null, EventArgs.Empty);
-            Call("tCPIPToolStripMenuItem_DropDownOpening", null, EventArgs.Empty);
+            Call(form, "tCPIPToolStripMenuItem_DropDownOpening", null, EventArgs.Empty);
+            Call(form, "tCPIPToolStripMenuItem_DropDownOpening", null, EventArgs.Empty);
             Assert.Equal(new[] { "192.168.1.2:23", "10.0.0.10:23", "10.0.0.9:2323 *", "9.1.1.1:23" }, Items("tCPIPToolStripMenuItem", 3));
 
-            Call("contextMenuStrip1_Opening", null, new CancelEventArgs());
+            Call(form, "contextMenuStrip1_Opening", null, new CancelEventArgs());
             Assert.Equal(new[] { "9.1.1.1:23", "192.168.1.2:23", "10.0.0.9:2323 *", "10.0.0.10:23" }, Items("telnetToolStripMenuItem", 2));
         });
 
@@ -103,8 +93,8 @@ namespace JniorTools.Tests
         [InlineData("127.0.0.1", 23, false)]
         public void RecentHostClickConnectsWithItsPortAndTls(string entry, int port, bool secure) => WithForm(() =>
         {
-            Call("TelnetClient_Click", new ToolStripMenuItem(entry), EventArgs.Empty);
-            TelnetSocket link = (TelnetSocket)Field("_connection");
+            Call(form, "TelnetClient_Click", new ToolStripMenuItem(entry), EventArgs.Empty);
+            TelnetSocket link = (TelnetSocket)Field(form, "_connection");
             Assert.Equal("127.0.0.1", link.IPEndPoint.Address.ToString());
             Assert.Equal(port, link.IPEndPoint.Port);
             Assert.Equal(secure, link.IsSecure);
@@ -118,7 +108,7 @@ namespace JniorTools.Tests
         [InlineData("newSecureToolStripMenuItem_Click", "10.0.0.5:2323 *", "10.0.0.5:2323")]
         public void NewPromptsOfferTheLastHost(string handler, string last, string prefill) => WithForm(() =>
         {
-            ((JObject)Field("JsonSettings")).Add("IPList", new JArray("10.0.0.1:23", last));
+            ((JObject)Field(form, "JsonSettings")).Add("IPList", new JArray("10.0.0.1:23", last));
             string offered = null;
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += delegate
@@ -131,17 +121,17 @@ namespace JniorTools.Tests
                 prompt.DialogResult = DialogResult.Cancel;
             };
             timer.Start();
-            Call(handler, null, EventArgs.Empty);
+            Call(form, handler, null, EventArgs.Empty);
             Assert.Equal(prefill, offered);
         });
 
         [Fact]
         public void AppendLfShowsEachReceivedCarriageReturnAsANewLine() => WithForm(() =>
         {
-            FastColoredTextBox box = (FastColoredTextBox)Field("fastColoredTextBox1");
-            Call("_connection_ReceivedData", null, Encoding.ASCII.GetBytes("a\rb"), 3);
-            Call("toolStripStatusAppendLf_Click", null, EventArgs.Empty);
-            Call("_connection_ReceivedData", null, Encoding.ASCII.GetBytes("c\rd"), 3);
+            FastColoredTextBox box = (FastColoredTextBox)Field(form, "fastColoredTextBox1");
+            Call(form, "_connection_ReceivedData", null, Encoding.ASCII.GetBytes("a\rb"), 3);
+            Call(form, "toolStripStatusAppendLf_Click", null, EventArgs.Empty);
+            Call(form, "_connection_ReceivedData", null, Encoding.ASCII.GetBytes("c\rd"), 3);
             Assert.Equal("abc\nd", box.Text);
         });
     }
