@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using JniorUpdateLibrary;
+using JniorUpdateLibrary.FTP;
 using JniorUpdateLibrary.LoaderTypes;
 using Xunit;
 
@@ -76,6 +77,43 @@ namespace JniorTools.Tests
                 Assert.True(File.Exists(Path.Combine(device.Root, "temp", "keep.txt")));
                 Assert.Equal(2, Regex.Matches(File.ReadAllText(Path.Combine(device.Root, "jniorsys.log")), "System booted").Count);
                 Directory.Delete(temp, true);
+            }
+        }
+
+        // A cancelled download stops where it is, and one whose link drops partway is not taken as complete.
+        [Fact]
+        public void DownloadStopsWhenCancelledAndFailsWhenTheLinkDrops()
+        {
+            StandInDevice device = new StandInDevice("127.0.0.5");
+            try
+            {
+                const int size = 300 * 1024 * 1024;
+                using (FileStream fs = File.Create(Path.Combine(device.Root, "big.bin")))
+                    fs.SetLength(size);
+                foreach (bool cancel in new[] { true, false })
+                {
+                    FtpDownload download = new FtpDownload(device.Address, new FtpFileInfo { ParentDirectory = "/", Name = "big.bin", Size = size });
+                    download.Credentials = new NetworkCredential("jnior", "jnior");
+                    download.DownloadFiles();
+                    while (download.IsBusy && download.CurrentFilePos < 1000000)
+                        Thread.Sleep(1);
+                    if (cancel)
+                        download.CancelAsync();
+                    else
+                        device.Dispose();
+                    while (download.IsBusy)
+                        Thread.Sleep(50);
+
+                    if (cancel)
+                        Assert.True(new FileInfo(download.TempFileName).Length < size);
+                    else
+                        Assert.False(download.Complete);
+                    File.Delete(download.TempFileName);
+                }
+            }
+            finally
+            {
+                device.Dispose();
             }
         }
     }

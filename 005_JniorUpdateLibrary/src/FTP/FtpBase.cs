@@ -374,7 +374,7 @@ namespace JniorUpdateLibrary.FTP
 
                 ReportProgress(0, "Opening Connection");
 
-                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(_uri));
+                FtpWebRequest request = _request = (FtpWebRequest)WebRequest.Create(new Uri(_uri));
                 // With no credentials, this exception falls into the catch below and returns false
                 // without asking the handler, so each retry fails the same way.
                 if (Credentials == null) throw new Exception("Creadentials have not been defined");
@@ -442,6 +442,7 @@ namespace JniorUpdateLibrary.FTP
                             {
                                 Console.WriteLine(ex.ToString());
                                 Console.WriteLine(response.StatusCode + " - " + response.StatusDescription);
+                                throw;
                             }
                             
                             responseStream.Close();
