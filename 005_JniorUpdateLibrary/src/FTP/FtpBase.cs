@@ -240,7 +240,7 @@ namespace JniorUpdateLibrary.FTP
                 try
                 {
                     DateTime s = DateTime.Now;
-                    while (DateTime.Now.Subtract(s).TotalSeconds < 10)
+                    while (true)
                     {
                         try
                         {
@@ -258,7 +258,7 @@ namespace JniorUpdateLibrary.FTP
                         catch (System.IO.IOException ie)
                         {
                             FileLogger.Error("FTP " + _ipAddress.ToString(), ExceptionDetail.GetInfo(ie));
-                            if (ie.Message.Contains("because it is being used by another process"))
+                            if (ie.Message.Contains("because it is being used by another process") && DateTime.Now.Subtract(s).TotalSeconds < 10)
                             {
                                 Thread.Sleep(1000);
                             }
@@ -270,6 +270,7 @@ namespace JniorUpdateLibrary.FTP
                         catch (Exception e)
                         {
                             FileLogger.Error("FTP " + _ipAddress.ToString(), ExceptionDetail.GetInfo(e));
+                            throw e;
                         }
                     }
                 }
@@ -311,12 +312,13 @@ namespace JniorUpdateLibrary.FTP
         #region BackgroundWorker Event Handling Functions 
 
         /// <summary>
-        /// Names the worker thread, raises DoWork for any subscribers, then runs the download on
-        /// the same thread.
+        /// Names the worker thread unless it already has a name, raises DoWork for any subscribers,
+        /// then runs the download on the same thread.
         /// </summary>
         protected override void OnDoWork(DoWorkEventArgs e)
         {
-            Thread.CurrentThread.Name = this.GetType().ToString();
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name = this.GetType().ToString();
 
             base.OnDoWork(e);
             Download();
