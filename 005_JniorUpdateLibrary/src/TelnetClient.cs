@@ -218,7 +218,7 @@ namespace JniorUpdateLibrary
 				return false;
 			}
 
-			return true;
+			return bootComplete;
 		}
 		public bool Login()
 		{
@@ -264,6 +264,8 @@ namespace JniorUpdateLibrary
 								if( !GetCredentials() )
 									return false;
 							}
+							else
+								return false;
 
 							break;
 					}
@@ -557,7 +559,7 @@ namespace JniorUpdateLibrary
 		{
 			get
 			{
-				return ( Attributes[0] == 'd' );
+				return ( Attributes != null && Attributes[0] == 'd' );
 			}
 		}
 		public string Owner;

@@ -28,6 +28,12 @@ namespace JniorTools.Tests
                     Assert.Equal(5, file.Size);
                     Assert.False(file.IsDirectory);
                     Assert.True(files.Single(f => f.Name == "www").IsDirectory);
+
+                    // A plain listing gives names only, none of them taken for a folder.
+                    tc.WriteLine("ls /flash");
+                    listing = tc.ReadTo(5000, ">");
+                    files = TelnetFileInfo.GetFileInfo(listing.Substring(0, listing.LastIndexOf("\r\n")));
+                    Assert.False(files.Single(f => f.Name == "a b.txt").IsDirectory);
                 }
             }
         }

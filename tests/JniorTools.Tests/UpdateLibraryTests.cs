@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
@@ -114,6 +115,20 @@ namespace JniorTools.Tests
             finally
             {
                 device.Dispose();
+            }
+        }
+
+        // A refused login is not sent again when no one can be asked for another.
+        [Fact]
+        public void RefusedTelnetLoginIsNotRepeatedWithoutCredentialsHandler()
+        {
+            using (StandInDevice device = new StandInDevice("127.0.0.5"))
+            using (TelnetClient telnet = new TelnetClient(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                int sent = 0;
+                telnet.Information += (s, e) => { if (e.Message == "Sending password") sent++; };
+                Assert.False(telnet.Connect(device.Address, 23, new NetworkCredential("jnior", "wrong")));
+                Assert.Equal(1, sent);
             }
         }
     }
