@@ -203,7 +203,7 @@ namespace JniorUpdateLibrary.LoaderTypes
                 
                 if (tempFile.Exists)
                 {
-                    Version = readUpdateVersion(value);
+                    Version = readUpdateVersion(tempFile.FullName);
                 }
             }
         }
@@ -394,7 +394,7 @@ namespace JniorUpdateLibrary.LoaderTypes
                                 //if we can't find the file information, we just download it
                                 System.Console.Write("ahh");
 
-                            TelnetFileInfo tfi = tfis[0];
+                            TelnetFileInfo tfi = tfis != null ? tfis[0] : null;
 
                             FtpDownload ftpDownload = new FtpDownload(this.JniorUpdate.IPAddress.ToString(), ftpFileInfo);
                             ftpDownload.Credentials = this.JniorUpdate.Credentials;
@@ -501,6 +501,11 @@ namespace JniorUpdateLibrary.LoaderTypes
                                 {
                                     this.JniorUpdate.ReportInformation(this.RemoteFile + " Verified!");
                                 }
+                            }
+                            else
+                            {
+                                this.JniorUpdate.ReportError("Verify of " + this.RemoteFile + " Failed!");
+                                return false;
                             }
 
                         }
