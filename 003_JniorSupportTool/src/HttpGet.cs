@@ -82,7 +82,7 @@ class JanosVersion : IComparable
     {
         string ver = version;
         ver = ver.Trim("v".ToCharArray());
-        if (ver.Split(".".ToCharArray()).Length == 2) ver += ".0";
+        if (ver.Split(".".ToCharArray()).Length == 2) ver = ver.Contains("-") ? ver.Replace("-", ".0-") : ver + ".0";
         if (ver.StartsWith("v")) ver = ver.Substring(1);
 
         if (ver.Contains("-a")) ver = ver.Replace("-a", ".0.");

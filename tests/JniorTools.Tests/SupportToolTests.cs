@@ -53,8 +53,9 @@ namespace JniorTools.Tests
             }
         }
 
-        // Serves a release list naming the support tool at version, and the released file, until disposed.
-        static HttpListener ServeReleases(RegistryKey regKey, string version)
+        // Serves a release list naming the product (the support tool unless given) at version, and the released file,
+        // until disposed.
+        static HttpListener ServeReleases(RegistryKey regKey, string version, string product = "support-tool")
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -63,8 +64,8 @@ namespace JniorTools.Tests
             string url = "http://127.0.0.1:" + port + "/";
             regKey.SetValue("ReleasesUrl", url);
 
-            string list = "{\"ProductsByName\":{\"support-tool\":{\"Name\":\"Support Tool Test\",\"Version\":\"" + version +
-                "\",\"ReleaseDate\":\"2026-12-01\",\"FileName\":\"tool.txt\",\"MD5\":\"" + Md5(ReleasedText) + "\"}}}";
+            string list = "{\"ProductsByName\":{\"" + product + "\":{\"Name\":\"Support Tool Test\",\"Version\":\"" + version +
+                "\",\"ReleaseDate\":\"2026-12-01\",\"FileName\":\"tool.txt\",\"URL\":\"" + url + "tool.txt\",\"MD5\":\"" + Md5(ReleasedText) + "\"}}}";
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(url);
             listener.Start();
@@ -132,6 +133,49 @@ namespace JniorTools.Tests
                 }
             }
         });
+
+        [Fact]
+        public void AllInOneDownloadReplacesTheOlderFileOfItsName() => WithRegistry(regKey =>
+        {
+            string path = Path.Combine(Constants.UPDATE_PROJECTS_FOLDER, "tool.txt");
+            File.WriteAllText(path, "older release");
+            try
+            {
+                using (HttpListener listener = ServeReleases(regKey, "99.0", "all-in-one"))
+                using (JniorSupportMain form = new JniorSupportMain())
+                {
+                    IntPtr handle = form.Handle;
+                    UpdateTabTests.Answering(() => Call(form, "CheckReleasedFilesForUpdate"), 20,
+                        f => f.Text == "New All-In-One available" && (f.DialogResult = DialogResult.Yes) == DialogResult.Yes,
+                        f =>
+                        {
+                            // the save dialog, with the file name it was given
+                            if (f.GetType().Name != "DialogForm")
+                                return false;
+                            object dialog = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic).GetField("owner", Private).GetValue(f);
+                            f.BeginInvoke(new MethodInvoker(((Button)typeof(FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick));
+                            return true;
+                        },
+                        f => f.GetType().Name == "MessageBoxForm" && (f.DialogResult = DialogResult.OK) == DialogResult.OK);
+                    for (DateTime end = DateTime.Now.AddSeconds(5); regKey.GetValue("IgnoreRemoteVersion") == null && DateTime.Now < end; Thread.Sleep(10))
+                        Application.DoEvents();
+                }
+                Assert.Equal(ReleasedText, File.ReadAllText(path));
+                Assert.Equal("99.0", regKey.GetValue("IgnoreRemoteVersion"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        });
+
+        [Fact]
+        public void JanosVersionsSortPreReleasesBeforeTheirRelease()
+        {
+            ListViewItem[] items = new[] { "v1.4", "v1.4-rc1", "v1.3.9", "v1.4-b2", "v1.4-a1" }.Select(v => new ListViewItem(v)).ToArray();
+            Array.Sort(items, new AlphaNumericListViewComparer(0, SortOrder.Ascending));
+            Assert.Equal(new[] { "v1.3.9", "v1.4-a1", "v1.4-b2", "v1.4-rc1", "v1.4" }, items.Select(i => i.Text));
+        }
 
         [Fact]
         public void MenuSettingsAreKeptAndAppliedAtTheNextStart() => WithRegistry(regKey =>

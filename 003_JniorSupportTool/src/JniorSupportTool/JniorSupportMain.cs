@@ -873,6 +873,7 @@ namespace JniorSupportTool
                                             saveFileDialog.FileName = filename;
                                             if (DialogResult.OK == saveFileDialog.ShowDialog(this))
                                             {
+                                                File.Delete(saveFileDialog.FileName);
                                                 File.Move(tempFile, saveFileDialog.FileName);
                                                 fileNeeded = false;
                                             }
