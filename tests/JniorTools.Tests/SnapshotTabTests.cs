@@ -1,10 +1,12 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
+using Aga.Controls.Tree;
 using Evraria;
 using ICSharpCode.SharpZipLib.Zip;
 using JniorSupportTool.SnapShot;
@@ -36,7 +38,7 @@ namespace JniorTools.Tests
             {
                 Directory.CreateDirectory(Path.Combine(device.Root, "flash", "www"));
                 File.WriteAllText(Path.Combine(device.Root, "flash", "www", "index.html"), "<html>page</html>");
-                File.WriteAllText(Path.Combine(device.Root, "flash", "jnior.ini"), "[IpConfig]\r\nIPAddress = 10.0.0.5\r\n\r\n[AppData]\r\nName = unit\r\n");
+                File.WriteAllText(Path.Combine(device.Root, "flash", "jnior.ini"), "[IpConfig]\r\nIPAddress = 10.0.0.5\r\n \t\r\n[AppData]\r\nName = unit\r\n");
                 File.WriteAllText(Path.Combine(device.Root, "flash", "app.log.bak"), "01/15/25 10:00:00.000 GMT, old\r\n");
 
                 SnapshotTab tab = new SnapshotTab();
@@ -120,5 +122,33 @@ namespace JniorTools.Tests
                 Assert.Equal(new[] { "/flash/www", "index.html" }, new[] { page.RemoteFolder, page.RemoteFile });
             }
         });
+
+        [Fact]
+        public void FolderInASnapshotIsNoSnapshotToRemoveOrRename()
+        {
+            string zip = Path.Combine(JniorSupportTool.Constants.SNAPSHOTS_FOLDER, "jnior@test-" + Guid.NewGuid().ToString("N") + ".zip");
+            using (ZipOutputStream zipStream = new ZipOutputStream(File.Create(zip)))
+                zipStream.PutNextEntry(new ZipEntry("flash/jnior.ini"));
+            try
+            {
+                using (Form form = new Form())
+                {
+                    SnapshotTab tab = new SnapshotTab();
+                    form.Controls.Add(tab);
+                    form.Show();
+                    TreeViewAdv view = (TreeViewAdv)Field(tab, "tvaSnapshots");
+                    Node snapshot = (Node)Call(tab, "FindNode", zip);
+                    view.FindNodeByTag(snapshot).Expand();
+                    view.FindNodeByTag(snapshot.Nodes.Single(n => n.Text == "flash")).IsSelected = true;
+                    Call(tab, "contextMenuStrip1_Opening", Field(tab, "contextMenuStrip1"), new CancelEventArgs());
+                    Assert.False(((ToolStripMenuItem)Field(tab, "removeSnapshotToolStripMenuItem")).Enabled);
+                    Assert.False(((ToolStripMenuItem)Field(tab, "renameSnapshotToolStripMenuItem")).Enabled);
+                }
+            }
+            finally
+            {
+                File.Delete(zip);
+            }
+        }
     }
 }

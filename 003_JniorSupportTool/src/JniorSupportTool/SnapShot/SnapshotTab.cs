@@ -93,12 +93,15 @@ namespace JniorSupportTool.SnapShot
                     }
                     catch (Exception ex)
                     {
-                        LogOverlayForm lf = new LogOverlayForm();
-                        lf.SetParent(this);
-                        lf.Text = "error converting snapshots to zip files";
-                        lf.AppendLog("Error converting snapshots to zip files");
-                        lf.AppendLog(ex.ToString());
-                        lf.ShowDialog(this);
+                        this.Invoke(new MethodInvoker(() =>
+                        {
+                            LogOverlayForm lf = new LogOverlayForm();
+                            lf.SetParent(this);
+                            lf.Text = "error converting snapshots to zip files";
+                            lf.AppendLog("Error converting snapshots to zip files");
+                            lf.AppendLog(ex.ToString());
+                            lf.ShowDialog(this);
+                        }));
                         AppLog.Error("error converting old snapshots to zip files", ex);
                     }
                 }));
@@ -700,7 +703,7 @@ namespace JniorSupportTool.SnapShot
                                 bool skip = false;
                                 while ((line = sr.ReadLine()) != null)
                                 {
-                                    if (line.Length > 0 && line.Trim()[0] == '[')
+                                    if (line.Trim().Length > 0 && line.Trim()[0] == '[')
                                     {
                                         skip = line.ToLower().Contains("ipconfig");
                                     }
@@ -1055,7 +1058,7 @@ namespace JniorSupportTool.SnapShot
             }
             else
             {
-                SnapshotNode n = (SnapshotNode)tvaSnapshots.SelectedNode.Tag;
+                Node n = (Node)tvaSnapshots.SelectedNode.Tag;
                 FileInfo file = new FileInfo((string)n.Tag);
                 removeSnapshotToolStripMenuItem.Enabled = file.Exists;
                 renameSnapshotToolStripMenuItem.Enabled = file.Exists;
