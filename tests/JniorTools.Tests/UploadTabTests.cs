@@ -56,6 +56,20 @@ namespace JniorTools.Tests
         });
 
         [Fact]
+        public void TargetPickedWithNoLocalFileSelectedUploadsNothing() => InFilesFolder(dir =>
+        {
+            using (UploadFrm form = new UploadFrm())
+            {
+                UploadTab tab = (UploadTab)form.Controls[0];
+                form.Show();
+                ToolStripMenuItem host = new ToolStripMenuItem("127.0.0.25");
+                host.DropDownItems.Add("/flash");
+                Call(tab, "tsmiSubItem_Click", host.DropDownItems[0], EventArgs.Empty);
+                Assert.True(tab.Enabled);
+            }
+        });
+
+        [Fact]
         public void DoubleClickUploadsToTheSetHostAndTheHistoryUploadsAgain() => InFilesFolder(dir =>
         {
             RegistryKey regKey = Registry.CurrentUser.CreateSubKey(Constants.JniorSupportToolKey);
@@ -108,6 +122,14 @@ namespace JniorTools.Tests
                     doubleClick(history, "lvwHistory_DoubleClick");
                     Assert.Equal("OSUPD 0x010a0100\n image", File.ReadAllText(Path.Combine(blockly, "core.upd")));
                     Assert.Equal(device.Address, model.HistoryObjects.Last().RemoteHost);
+
+                    // a file whose attributes are not just Normal (a hidden one here) is uploaded as a file too
+                    string hidden = Path.Combine(dir, ".htaccess");
+                    File.WriteAllText(hidden, "Options -Indexes");
+                    model.AddLocalObject(hidden);
+                    local.Items.Cast<ListViewItem>().Single(i => i.Text == hidden).Selected = true;
+                    doubleClick(local, "lvwLocalObjects_DoubleClick");
+                    Assert.Equal("Options -Indexes", File.ReadAllText(Path.Combine(blockly, ".htaccess")));
                 }
             }
             finally

@@ -282,6 +282,8 @@ namespace JniorSupportTool
 
 		private void tsmiSubItem_Click(object sender, EventArgs e)
 		{
+			if (lvwLocalObjects.SelectedItems.Count == 0)
+				return;
 			ListViewItem						lvi					= lvwLocalObjects.SelectedItems[0];
 			String								fileName			= lvi.Text;
 			ToolStripMenuItem					tsmi				= (ToolStripMenuItem)sender;
@@ -364,7 +366,7 @@ namespace JniorSupportTool
 				{
 					List<FileInfo>				files				= new List<FileInfo>();
 					FileAttributes				attributes			= File.GetAttributes(localFile);
-					if (attributes == FileAttributes.Normal)
+					if ((attributes & FileAttributes.Directory) != FileAttributes.Directory)
 						files.Add(new FileInfo(localFile));
 					else
 					{
@@ -389,7 +391,7 @@ namespace JniorSupportTool
 					bool						success				= true;
 					foreach (var fi in files)
 					{
-						String						remoteName			= fi.FullName.Substring(attributes == FileAttributes.Normal ? fi.DirectoryName.Length : localFile.Length);
+						String						remoteName			= fi.FullName.Substring((attributes & FileAttributes.Directory) != FileAttributes.Directory ? fi.DirectoryName.Length : localFile.Length);
 						remoteName										= remoteName.Replace("\\", "/");
 						String						remoteFile			= remoteFolder + remoteName;
 						if (!FtpFile(fi.FullName, remoteHost, remoteFile, new NetworkCredential(username, password)))
@@ -404,7 +406,7 @@ namespace JniorSupportTool
 						FileInfo						fi					= new FileInfo(localFile);
 						if (success)
 						{
-							if (File.GetAttributes(localFile) == FileAttributes.Normal)
+							if ((File.GetAttributes(localFile) & FileAttributes.Directory) != FileAttributes.Directory)
 							{
 								_model.AddHistoryObject(DateTime.Now.ToString(), localFile, fi.Length, GetFileVersion(localFile), remoteHost, remoteFolder + "/" + fi.Name);
 							}
