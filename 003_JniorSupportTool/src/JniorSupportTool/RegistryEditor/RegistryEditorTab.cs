@@ -117,12 +117,12 @@ namespace JniorSupportTool.RegistryEditor
                             
                             if (registryKey.Key.Equals(_folderAdded))
                             {
-                                Aga.Controls.Tree.TreeNodeAdv tvaNode = tvaRegistry.FindNodeByTag(node);
-                                tvaNode.Expand();
                                 tvaRegistry.Invoke(
                                     new MethodInvoker(
                                         delegate
                                         {
+                                            Aga.Controls.Tree.TreeNodeAdv tvaNode = tvaRegistry.FindNodeByTag(node);
+                                            tvaNode.Expand();
                                             if (tvaRegistry.SelectedNode != null)
                                                 tvaRegistry.SelectedNode.IsSelected = false;
                                             tvaNode.IsSelected = true;
