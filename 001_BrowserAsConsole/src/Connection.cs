@@ -32,7 +32,8 @@ public abstract class Connection
         {
            lock (this._bufferLock)
            {
-              Monitor.Wait(this._bufferLock);
+              if (this.inPtr == this.outPtr)
+                 Monitor.Wait(this._bufferLock);
            }
         }
         else
@@ -56,7 +57,9 @@ public abstract class Connection
     {
         lock (_bufferLock)
         {
-            if (this.inPtr + length <= this._buffer.Length)
+            // Bytes beyond the room left are dropped, so unread bytes are never overwritten.
+            length = Math.Min(length, this._buffer.Length - 1 - GetBufferSize());
+            if (this.inPtr + length < this._buffer.Length)
             {
                 Array.Copy(arr, 0, this._buffer, this.inPtr, length);
                 this.inPtr += length;
