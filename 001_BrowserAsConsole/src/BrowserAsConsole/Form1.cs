@@ -890,16 +890,12 @@ namespace BrowserAsConsole
         }
 
         /// <summary>
-        /// Starts a new thread for each change and recolours only e.ChangedRange, which the
-        /// delegate captures.
+        /// Recolours only e.ChangedRange, on the UI thread that made the change, so no insert runs
+        /// while the styles are set.
         /// </summary>
         private void fastColoredTextBox1_TextChanged(object sender, TextChangedEventArgs e)
         {
-            Thread thread = new Thread(delegate()
-            {
-                SyntaxHighlight(e.ChangedRange);
-            });
-            thread.Start();
+            SyntaxHighlight(e.ChangedRange);
         }
 
         /// <summary>
