@@ -14,9 +14,9 @@ override bool Execute(JniorUpdate jniorUpdate){this.JniorUpdate=jniorUpdate;if(t
 true;}try{DeleteFileProperty
 prop=new DeleteFileProperty("Remove Existing Device Files","/");prop.RemoteFile="device*.csv";bool
 created=prop.Execute(jniorUpdate);if(!created){return
-false;}base.Execute(this.JniorUpdate);}catch(Exception
-e){FileLogger.Error(this.JniorUpdate.IPAddress.ToString(),ExceptionDetail.GetInfo(e));if(m_retries++<3){this.JniorUpdate.ReportInformation("Trying Again: "+e.Message);Execute(this.JniorUpdate);}else{this.JniorUpdate.ReportError(e.Message);}}return
-true;}public
+false;}return base.Execute(this.JniorUpdate);}catch(Exception
+e){FileLogger.Error(this.JniorUpdate.IPAddress.ToString(),ExceptionDetail.GetInfo(e));if(m_retries++<3){this.JniorUpdate.ReportInformation("Trying Again: "+e.Message);return Execute(this.JniorUpdate);}else{this.JniorUpdate.ReportError(e.Message);}}return
+false;}public
 string GetURI(string ipAddress){string URI=RemoteFolder+"/"+RemoteFile;URI=URI.Replace("//","/");if(ipAddress!=null){URI=ipAddress+"/"+URI;URI=URI.Replace("//","/");URI="ftp://"+URI;}return
 URI;}public override string ToString(){return"File Transfer: Local File="+LocalFile+
 ", URI="+GetURI(null)+", Remove First="+RemoveFirst.ToString();}public

@@ -119,9 +119,9 @@ namespace JniorUpdateLibrary.LoaderTypes
 			if( ShouldCancel() )
 				return false;
 
+			var origLocalFile = LocalFile;
 			try
 			{
-				var origLocalFile = LocalFile;
 				UnpackZip();
 				var tmpRemoteFolder = ( RemoteFolder == null ? "" : RemoteFolder );
 
@@ -140,7 +140,8 @@ namespace JniorUpdateLibrary.LoaderTypes
 					if (!base.RemoteFolder.EndsWith("/")) base.RemoteFolder = base.RemoteFolder + "/";
 					base.RemoteFolder = base.RemoteFolder + Path.GetDirectoryName(uf);
 					base.RemoteFolder = "/" + base.RemoteFolder.Replace("\\", "/");
-					base.Execute( jniorUpdate );
+					if( !base.Execute( jniorUpdate ) )
+						return false;
 				}
 				
 				JniorUpdate.ReportInformation( "Transfer Zip " + origLocalFile + " success" );
@@ -152,6 +153,10 @@ namespace JniorUpdateLibrary.LoaderTypes
 				FileLogger.Error( JniorUpdate.IPAddress.ToString(), ExceptionDetail.GetInfo( e ) );
 				JniorUpdate.ReportError( e.Message );
 				return false;
+			}
+			finally
+			{
+				LocalFile = origLocalFile;
 			}
 			return success;
 		}

@@ -73,7 +73,7 @@ namespace JniorUpdateLibrary.LoaderTypes
 						}
 					}
 
-					var projectFolder = System.IO.Path.Combine( JniorUpdate.TEMP_FOLDER, this.JniorUpdate != null ? this.JniorUpdate._loadProps.Title.Replace( ' ', '_' ) : "Files" );
+					var projectFolder = this.JniorUpdate != null ? System.IO.Path.Combine( JniorUpdate.TEMP_FOLDER, this.JniorUpdate._loadProps.Title.Replace( ' ', '_' ) ) : "Files";
 					try
 					{
 						if( !projectFolder.Equals( fileInfo.DirectoryName ) )
@@ -108,6 +108,7 @@ namespace JniorUpdateLibrary.LoaderTypes
 
 		public override bool Execute(JniorUpdate jniorUpdate)
 		{
+			JniorUpdate = jniorUpdate;
 			if( JniorUpdate.Telnet.Model[0] == '3' )
 			{
 				JniorUpdate.ReportInformation( "Registry Update Step not supported on JNIOR 3. Skipping Step" );
@@ -142,6 +143,8 @@ namespace JniorUpdateLibrary.LoaderTypes
 					JniorUpdate.Telnet.SendCommand( "reg -i flash/registry_upload.ini" );
 					JniorUpdate.Telnet.SendCommand( "rm flash/registry_upload.ini" );
 				}
+				else
+					return false;
 			}
 			catch( Exception e )
 			{
