@@ -96,8 +96,8 @@ namespace JniorUpdateLibrary.LoaderTypes
                         // Empty Directory
                         continue;
                     }
-                    // Every pattern is tried against every file in this folder, so a file that
-                    // matches two patterns is added twice.
+                    // Every pattern is tried against every file in this folder; a file that
+                    // matches two patterns is added once.
                     foreach (string property in RemoteFiles)
                     {
                         foreach (TelnetFileInfo file in files)
@@ -115,7 +115,7 @@ namespace JniorUpdateLibrary.LoaderTypes
                             string regexMatchData = "^" + property.Replace("*", ".*") + "$";
                             Regex Rx = new Regex(regexMatchData);
 
-                            if (!Rx.IsMatch(fullname)) continue;
+                            if (!Rx.IsMatch(fullname) || fileList.Contains(fullname)) continue;
 
                             fileList.Add(fullname);
                             JniorUpdate.ReportInformation("Adding " + fullname + " to our list to be downloaded");
@@ -144,7 +144,7 @@ namespace JniorUpdateLibrary.LoaderTypes
                     // download is deleted.
                     if (downlaod.Complete)
                     {
-                        _tempFiles.Add(filename, downlaod.TempFileName);
+                        _tempFiles[filename] = downlaod.TempFileName;
                     }
                     else
                     {
