@@ -70,6 +70,14 @@ namespace JniorUpdateLibrary.LoaderTypes
                 {
                     this.JniorUpdate.ReportError("Could not get list of processes");
                 }
+                string processes = output.ToString();
+                int index = processes.IndexOf(applicationName);
+                if (index >= 0)
+                {
+                    int pidEnd = processes.LastIndexOf(":", index);
+                    int pidStart = processes.LastIndexOf("\n", pidEnd) + 1;
+                    this.JniorUpdate.Telnet.SendCommand("kill -f " + processes.Substring(pidStart, pidEnd - pidStart).Trim());
+                }
                 applicationDone = false;
                 DateTime start = DateTime.Now;
                 while (!applicationDone)
@@ -82,12 +90,14 @@ namespace JniorUpdateLibrary.LoaderTypes
                     }
                     this.JniorUpdate.ReportInformation("Stopping Application in " + (int)(30 - seconds));
                     System.Threading.Thread.Sleep(1000);
+                    applicationDone = this.JniorUpdate.Telnet.SendCommand("ps").IndexOf(applicationName) < 0;
                 }
                 this.JniorUpdate.ReportInformation("Stop Applicaiton Complete");
             }
             catch (Exception e)
             {
                 this.JniorUpdate.ReportInformation(ExceptionDetail.GetInfo(e));
+                return false;
             }
 
             return true;
