@@ -1,8 +1,8 @@
 /*
  * Sets one device registry key over telnet and confirms the result by reading the key back.
  * Execute adapts the value to the device model, writes it, reads the key, and compares the reply
- * with the configured value, or with "not defined" when the value is blank. Verify repeats only
- * the read-back check. A successful write adds this step's reboot flag into the update's shared
+ * with the configured value, or with "not defined" when the value is only spaces; a step with
+ * no value is skipped. Verify repeats only the read-back check. A successful write adds this step's reboot flag into the update's shared
  * reboot flag, and Validating rejects keys at the root of the registry.
  */
 using System;
@@ -82,6 +82,7 @@ namespace JniorUpdateLibrary.LoaderTypes
             if (RegValue == null || RegValue.Equals(String.Empty))
             {
                 JniorUpdate.ReportInformation("Registry Key not defined.  Skipping step");
+                return true;
             }
 
             try
@@ -187,7 +188,7 @@ namespace JniorUpdateLibrary.LoaderTypes
             catch (Exception ex)
             {
 				JniorUpdate.ReportInformation(ExceptionDetail.GetInfo(ex));
-                return true;
+                return false;
             }
             return true;
         }
@@ -223,6 +224,7 @@ namespace JniorUpdateLibrary.LoaderTypes
             if (regValue == null || regValue.Equals(String.Empty))
             {
                 JniorUpdate.ReportInformation("Registry Key not defined.  Skipping step");
+                return true;
             }
 
             string telnetCommand = "registry " + RegKey + "\r\n";
