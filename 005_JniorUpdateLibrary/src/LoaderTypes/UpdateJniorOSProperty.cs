@@ -133,7 +133,7 @@ namespace JniorUpdateLibrary.LoaderTypes
 
             string currentVersion = null;
             currentVersion = GetOSVersion();
-            if (version[0] < '4')
+            if (!string.IsNullOrEmpty(version) && version[0] < '4')
             {
                 this.JniorUpdate.Telnet.Send("registry $Model\r\n");
                 if (!this.JniorUpdate.Telnet.ScanToPrompt("\r\n"))
@@ -220,11 +220,14 @@ namespace JniorUpdateLibrary.LoaderTypes
                             this.JniorUpdate.ReportInformation("OS Update didnt take. Trying again.");
                         }
                     }
+                    else
+                        break;
 
                 } while (--count > 0);
                 if (count == 0)
                 {
                     this.JniorUpdate.ReportError("OS Would not update");
+                    return false;
                 }
 
             }

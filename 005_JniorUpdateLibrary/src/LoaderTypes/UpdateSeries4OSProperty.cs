@@ -1,6 +1,6 @@
 namespace JniorUpdateLibrary.LoaderTypes{using System;using Evraria;using System.Collections.Specialized;using System.IO;using System.Net;using System.ComponentModel;using System.Xml.Serialization;using ICSharpCode.SharpZipLib.Zip;using System.Linq;using System.Text.RegularExpressions;using System.Text;
 public class UpdateSeries4OSProperty:LoadFtpProperty{private
-bool _reboot=true;private bool _connected=true;
+bool _reboot=true;private bool _connected=true;private string _remoteFolder="temp";
 #region Constructors
 public
 UpdateSeries4OSProperty(){}public UpdateSeries4OSProperty(string
@@ -13,7 +13,7 @@ override string GetTypeName(){return"Update JNIOR OS";}public
 override bool RequiresJniorConnection(){return false;}[Category("File Transfer"),
 Description("Name of the Remote Folder where the selected file will be placed"),
 ReadOnly(true)]public
-string RemoteFolder{get{return"temp";}set{}}[Category("Version"),
+string RemoteFolder{get{return _remoteFolder;}set{_remoteFolder=value;}}[Category("Version"),
 Description("Registry Key where the Application Version is located"),
 ReadOnly(true)]public
 override string VersionLocation{get{return"$Version";}set{}}[Category("Options"),
@@ -24,9 +24,9 @@ resultBuffer=new StringBuilder();if(!this.JniorUpdate.Telnet.ScanToPrompt(">",re
 index=resultBuffer.ToString().IndexOf(" = ");if(index==-1){this.JniorUpdate.ReportError("Error Getting Version");return"";}string
 currentOSVersion=resultBuffer.ToString().Substring(index+3);if(currentOSVersion.IndexOf("\r\n")>=0){currentOSVersion=currentOSVersion.Substring(0,currentOSVersion.IndexOf("\r\n")).Trim();return
 currentOSVersion;}else
-return"";}public override bool Execute(JniorUpdate jniorUpdate){if(ShouldCancel())return
+return"";}public override bool Execute(JniorUpdate jniorUpdate){this.JniorUpdate=jniorUpdate;if(ShouldCancel())return
 false;if(this.JniorUpdate.Telnet.Model[0]=='3'){this.JniorUpdate.ReportInformation("Wrong Model for OS Update. Skipping Step");return
-true;}this.JniorUpdate=jniorUpdate;String
+true;}String
 desiredOSVersion=Version;string currentOSVersion=null;currentOSVersion=GetOSVersion();try{this.JniorUpdate.Telnet.Send("rm "+RemoteFolder+"/"+RemoteFile+"\r");while(this.JniorUpdate.Telnet.ScanToPrompt(new string[]{"(y/n)",">"})==0){this.JniorUpdate.Telnet.Send("y");}if(Version!=null&&!Version.Equals(String.Empty)){this.JniorUpdate.ReportInformation("Checking Version");if(!currentOSVersion.Equals(String.Empty)){this.JniorUpdate.ReportInformation("Current OS Version: "+currentOSVersion);}}if(currentOSVersion.Equals(desiredOSVersion)){string
 result=this.JniorUpdate.Telnet.SendCommand("reg $BuildTag");if(!"".Equals(result)){result=result.Substring(result.IndexOf("0x"));result=result.Split(new char[]{'\r'})[0];currentOSVersion=JniorSupportTool.JanosUpd.GetVersionFromBuildTag(result);var
 file=new FileInfo(GetFullLocalFileName());var
