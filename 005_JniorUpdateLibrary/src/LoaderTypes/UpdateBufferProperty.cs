@@ -20,7 +20,7 @@ namespace JniorUpdateLibrary.LoaderTypes
             : this(name)
         {
             this.LocalFile = localFile;
-            FileInfo fi = new FileInfo(Path.Combine(this.JniorUpdate.TEMP_FILES_FOLDER, this.LocalFile));
+            FileInfo fi = new FileInfo(localFile);
             this.Version = this.readUpdateVersion(fi.FullName);
         }
 
@@ -37,7 +37,7 @@ namespace JniorUpdateLibrary.LoaderTypes
         [Category("Version")]
         [ReadOnly(true)]
         [Description("Registry Key where the Application Version is located")]
-        public string VersionLocation
+        public override string VersionLocation
         {
             get { return "AppData/Buffer/Version"; }
             set { }

@@ -20,7 +20,7 @@ namespace JniorUpdateLibrary.LoaderTypes
             : this(name)
         {
             this.LocalFile = localFile;
-            FileInfo fi = new FileInfo(Path.Combine(this.JniorUpdate.TEMP_FILES_FOLDER, this.LocalFile));
+            FileInfo fi = new FileInfo(localFile);
             this.Version = LoadProperty.readUpdateVersion(fi.FullName);
         }
 

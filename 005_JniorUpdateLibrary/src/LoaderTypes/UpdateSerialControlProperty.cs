@@ -36,7 +36,7 @@ namespace JniorUpdateLibrary.LoaderTypes
             this(name)
         {
             this.LocalFile = localFile;
-            FileInfo fi = new FileInfo(Path.Combine(JniorUpdate.TEMP_FILES_FOLDER, this.LocalFile));
+            FileInfo fi = new FileInfo(localFile);
             this.Version = this.readUpdateVersion(fi.FullName);
         }
 
@@ -60,7 +60,7 @@ namespace JniorUpdateLibrary.LoaderTypes
         /// </summary>
         [CategoryAttribute("Version"), DescriptionAttribute("Registry Key where the Application Version is located"),
         ReadOnlyAttribute(true)]
-        public string VersionLocation
+        public override string VersionLocation
         {
             get { return "AppData/SerialControl/Version"; }
             set { }

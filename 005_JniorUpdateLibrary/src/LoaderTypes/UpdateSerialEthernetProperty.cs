@@ -35,7 +35,7 @@ namespace JniorUpdateLibrary.LoaderTypes
             this(name)
         {
             this.LocalFile = localFile;
-            FileInfo fi = new FileInfo(Path.Combine(JniorUpdate.TEMP_FILES_FOLDER, this.LocalFile));
+            FileInfo fi = new FileInfo(localFile);
             this.Version = this.readUpdateVersion(fi.FullName);
         }
 
@@ -59,7 +59,7 @@ namespace JniorUpdateLibrary.LoaderTypes
         /// </summary>
         [CategoryAttribute("Version"), DescriptionAttribute("Registry Key where the Application Version is located"),
         ReadOnlyAttribute(true)]
-        public string VersionLocation
+        public override string VersionLocation
         {
             get { return "AppData/TCP_TO_SERIAL/Version"; }
             set { }

@@ -34,10 +34,8 @@ namespace JniorUpdateLibrary.LoaderTypes
             this(name)
         {
             this.LocalFile = localFile;
-            // The file is resolved in the JniorUpdate temporary files folder, so it must already
-            // be there; if it cannot be read, readUpdateVersion logs the error and Version becomes
-            // empty.
-            FileInfo localFileInfo = new FileInfo(Path.Combine(this.JniorUpdate.TEMP_FILES_FOLDER, LocalFile));
+            // The file is read where the given path points, as JniorUpdate is not set yet.
+            FileInfo localFileInfo = new FileInfo(localFile);
             this.Version = readUpdateVersion(localFileInfo.FullName);
         }
 
@@ -54,7 +52,7 @@ namespace JniorUpdateLibrary.LoaderTypes
         [Category("Version")]
         [Description("Registry Key where the Application Version is located")]
         [ReadOnly(true)]
-        public string VersionLocation
+        public override string VersionLocation
         {
             get
             {
