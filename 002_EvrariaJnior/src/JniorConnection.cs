@@ -459,7 +459,7 @@ namespace Evraria.Jnior
             _loginEvent.Reset();
             if (!SendCommand(new JniorLogin(userName, password)))
                 return false;
-            return _loginEvent.WaitOne(30000);
+            return _loginEvent.WaitOne(30000) && LoginLevel != LOGIN_LEVEL.None;
         }
         public bool Login(string userName, string password, LoginType loginType)
         {
@@ -483,7 +483,7 @@ namespace Evraria.Jnior
             _loginEvent.Reset();
             if (!SendCommand(new JniorLogin(userName, password)))
                 return false;
-            return _loginEvent.WaitOne(30000);
+            return _loginEvent.WaitOne(30000) && LoginLevel != LOGIN_LEVEL.None;
         }
         private void ParseLogin(JniorPacket packet)
         {
@@ -622,10 +622,12 @@ namespace Evraria.Jnior
             for (int i = 0; i < keys.Length; i++)
             {
                 JniorRegistryKey registryKey = Registry.GetRegistryKeyByName(keys[i]);
+                registryKey.Value = null;
                 registryKeys[i] = new JniorReadRegistryKey(registryKey.UniqueId, registryKey.Key.TrimStart(new char[] { '/' }));
                 _pendingRegistryKeyValues[registryKey.UniqueId]=registryKey;
             }
-            SendCommand(new JniorReadRegistryKeys(registryKeys));
+            bool sent = SendCommand(new JniorReadRegistryKeys(registryKeys));
+            System.DateTime timeout = DateTime.Now.AddSeconds(10);
             bool valuesFilled;
             do
             {
@@ -638,7 +640,9 @@ namespace Evraria.Jnior
                         break; 
                     }
                 }
-            } while (!valuesFilled);
+                if (!valuesFilled)
+                    Thread.Sleep(10);
+            } while (!valuesFilled && sent && DateTime.Now < timeout);
             JniorRegistryKey[] resultKeys = new JniorRegistryKey[keys.Length];
             _pendingRegistryKeyValues.Values.CopyTo(resultKeys,0);
             return resultKeys;
@@ -780,6 +784,10 @@ namespace Evraria.Jnior
                         else
                             br.ReadByte();
                     }
+                    for (int i = 8; i < InternalInputs.Length; i++)
+                        InternalInputs[i] = new JniorInputs();
+                    for (int i = 8; i < InternalOutputs.Length; i++)
+                        InternalOutputs[i] = new JniorOutputs();
                     _time = IPAddress.NetworkToHostOrder((Int64)br.ReadUInt64());
                     _jniorTime = Utils.FromUnixTime(_time);
                 }
@@ -866,7 +874,7 @@ namespace Evraria.Jnior
                     {
                         lock (_tcpClient)
                         {
-                            _tcpClient.GetStream().WriteByte(0x06);
+                            _bw.Write((byte)0x06);
                         }
                         UpdateKeepAliveTimeout();
                     }
@@ -941,12 +949,15 @@ namespace Evraria.Jnior
                     catch (Exception ex)
                     {
                         Console.WriteLine(Utils.PrintObject(ex));
+                        if (_securing)
+                            break;
                     }
                 }
                 else
                     Thread.Sleep(10);
             }
             _tcpClient.Close();
+            _securing = false;
             FireConnectionEventAsync(ConnectionLost, new EventArgs());
         }
         #endregion

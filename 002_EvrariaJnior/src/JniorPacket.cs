@@ -32,6 +32,7 @@ namespace Evraria.Jnior
 			}
 			Command = (JniorPacketsTypes)Data[0];
 			Array.Copy(Data, 1, Data, 0, Data.Length-1);
+			Array.Resize(ref _data, _data.Length-1);
 		}
 
 		public DateTime ReceivedTime

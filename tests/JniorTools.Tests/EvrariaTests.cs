@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -21,6 +23,7 @@ namespace JniorTools.Tests
             readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
             Socket _socket;
             public JniorConnection Connection;
+            public Socket Socket { get { return _socket; } }
 
             public ProtocolPeer()
             {
@@ -70,21 +73,25 @@ namespace JniorTools.Tests
             return new[] { (byte)s.Length }.Concat(Bytes(s)).ToArray();
         }
 
-        static async Task LogIn(ProtocolPeer peer)
+        static async Task<bool> LogIn(ProtocolPeer peer, byte level = 0x80)
         {
             Task<bool> login = Task.Run(() => peer.Connection.Login("jnior", "secret"));
             byte[] expected = new byte[] { 0x01, 0x00, 0x0E, 0xFF, 0xFF, 0x7E }.Concat(Str("jnior")).Concat(Str("secret")).ToArray();
             Assert.Equal(expected, peer.Frame());
-            peer.Reply(0x7D, 0x80);
-            Assert.True(await login);
-            Assert.Equal(JniorConnection.LOGIN_LEVEL.Administrator, peer.Connection.LoginLevel);
+            peer.Reply(0x7D, level);
+            return await login;
         }
 
-        [Fact]
-        public async Task LoginSendsTheUserAndPasswordFrameAndTakesTheLevel()
+        [Theory]
+        [InlineData(0x80, true, JniorConnection.LOGIN_LEVEL.Administrator)]
+        [InlineData(0xFF, false, JniorConnection.LOGIN_LEVEL.None)]
+        public async Task LoginSendsTheUserAndPasswordFrameAndTakesTheLevel(byte reply, bool loggedIn, JniorConnection.LOGIN_LEVEL level)
         {
             using (ProtocolPeer peer = new ProtocolPeer())
-                await LogIn(peer);
+            {
+                Assert.Equal(loggedIn, await LogIn(peer, reply));
+                Assert.Equal(level, peer.Connection.LoginLevel);
+            }
         }
 
         [Fact]
@@ -92,7 +99,7 @@ namespace JniorTools.Tests
         {
             using (ProtocolPeer peer = new ProtocolPeer())
             {
-                await LogIn(peer);
+                Assert.True(await LogIn(peer));
 
                 Task<bool> write = Task.Run(() => peer.Connection.WriteRegistryKey("/IpConfig/NTPServer", "ntp.local"));
                 byte[] data = new byte[] { 0x0D, 0x00, 0x01 }.Concat(Str("IpConfig/NTPServer")).Concat(Str("ntp.local")).ToArray();
@@ -100,15 +107,103 @@ namespace JniorTools.Tests
                 peer.Reply(0x0E, 0x00, 0x01);
                 Assert.True(await write);
 
-                Task<JniorRegistryKey[]> read = Task.Run(() => peer.Connection.ReadRegistryKeys(new[] { "/Device/Desc" }));
+                // the key written just before is read from the device, not from what was written
+                Task<JniorRegistryKey[]> read = Task.Run(() => peer.Connection.ReadRegistryKeys(new[] { "/IpConfig/NTPServer" }));
                 byte[] frame = peer.Frame();
                 byte[] id = frame.Skip(8).Take(2).ToArray();
-                Assert.Equal(new byte[] { 0x0B, 0x00, 0x01 }.Concat(id).Concat(Str("Device/Desc")), frame.Skip(5));
-                peer.Reply(new byte[] { 0x0C, 0x00, 0x01 }.Concat(id).Concat(Str("lobby")).ToArray());
+                Assert.Equal(new byte[] { 0x0B, 0x00, 0x01 }.Concat(id).Concat(Str("IpConfig/NTPServer")), frame.Skip(5));
+                Assert.NotSame(read, await Task.WhenAny(read, Task.Delay(300)));
+                peer.Reply(new byte[] { 0x0C, 0x00, 0x01 }.Concat(id).Concat(Str("pool.ntp.org")).ToArray());
                 Assert.Same(read, await Task.WhenAny(read, Task.Delay(10000)));
                 JniorRegistryKey key = (await read)[0];
-                Assert.Equal("/Device/Desc", key.Key);
-                Assert.Equal("lobby", key.Value);
+                Assert.Equal("/IpConfig/NTPServer", key.Key);
+                Assert.Equal("pool.ntp.org", key.Value);
+
+                // once the connection is gone the read returns, with no value
+                peer.Connection.Disconnect();
+                read = Task.Run(() => peer.Connection.ReadRegistryKeys(new[] { "/Device/Desc" }));
+                Assert.Same(read, await Task.WhenAny(read, Task.Delay(5000)));
+                Assert.Null((await read)[0].Value);
+            }
+        }
+
+        [Fact]
+        public void ParsedPacketKeepsTheDataAfterTheCommand()
+        {
+            byte[] frame = { 0x01, 0x00, 0x03, 0x00, 0x00, 0x0E, 0x00, 0x01 };
+            JniorPacket packet = new JniorPacket();
+            BinaryReader reader = new BinaryReader(new MemoryStream(frame));
+            reader.ReadByte();
+            packet.Parse(reader);
+            Assert.Equal(JniorPacketsTypes.WriteRegistryResponse, packet.Command);
+            Assert.Equal(new byte[] { 0x00, 0x01 }, packet.Data);
+            Assert.Equal(frame, packet.ToArray());
+        }
+
+        [Theory]
+        [InlineData("jr312", 0x0F, 0x0FF)]
+        [InlineData("jr314", 0x0FF, 0x0F)]
+        public async Task MonitorOfA312Or314GivesItsInputsAndOutputs(string model, int inputs, int outputs)
+        {
+            using (ProtocolPeer peer = new ProtocolPeer())
+            {
+                TaskCompletionSource<bool> monitor = new TaskCompletionSource<bool>();
+                peer.Connection.MonitorReceived += (s, e) => monitor.TrySetResult(true);
+                // all 8 inputs (8 bytes each) and all 8 outputs on
+                byte[] slots = Enumerable.Range(0, 8).SelectMany(i => new byte[] { 1, 0, 0, 0, 0, 0, 0, 0 }).Concat(Enumerable.Repeat((byte)1, 8)).ToArray();
+                peer.Reply(new byte[] { 0x01 }.Concat(Str(model + " 1.9.0")).Concat(slots).Concat(new byte[8]).ToArray());
+                Assert.Same(monitor.Task, await Task.WhenAny(monitor.Task, Task.Delay(10000)));
+                Assert.Equal(inputs, peer.Connection.Inputs);
+                Assert.Equal(outputs, peer.Connection.Outputs);
+            }
+        }
+
+        // The device answers the upgrade request; the client then starts TLS on the connection.
+        static void Upgrade(ProtocolPeer peer)
+        {
+            Assert.True(peer.Connection.UpgradeTLS());
+            Assert.Equal(new byte[] { 0x01, 0x00, 0x01, 0xFF, 0xFF, 0x03 }, peer.Frame());
+            peer.Reply(0x03);
+        }
+
+        [Fact]
+        public void KeepAliveGoesThroughTheSecuredConnection()
+        {
+            using (ProtocolPeer peer = new ProtocolPeer())
+            {
+                Upgrade(peer);
+                using (SslStream stream = new SslStream(new NetworkStream(peer.Socket)))
+                {
+                    stream.AuthenticateAsServer(TelnetSocketTests.SelfSignedCertificate(), false, SslProtocols.Tls, false);
+                    typeof(JniorConnection).GetField("_keepAliveTimeout", Members.Private).SetValue(peer.Connection, DateTime.Now);
+                    Assert.Equal(0x06, stream.ReadByte());
+                    Assert.True(peer.Connection.SendCommand(new NonceRequest()));
+                    byte[] frame = new byte[6];
+                    for (int n = 0; n < 6; )
+                        n += stream.Read(frame, n, 6 - n);
+                    Assert.Equal(new byte[] { 0x01, 0x00, 0x01, 0xFF, 0xFF, 0x80 }, frame);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task RejectedTlsHandshakeEndsTheConnection()
+        {
+            using (ProtocolPeer peer = new ProtocolPeer())
+            {
+                TaskCompletionSource<bool> lost = new TaskCompletionSource<bool>();
+                peer.Connection.ConnectionLost += (s, e) => lost.TrySetResult(true);
+                Upgrade(peer);
+                byte[] head = new byte[5];
+                peer.Socket.Receive(head);
+                byte[] hello = new byte[head[3] << 8 | head[4]];
+                for (int n = 0; n < hello.Length; )
+                    n += peer.Socket.Receive(hello, n, hello.Length - n, SocketFlags.None);
+                peer.Socket.Send(new byte[] { 0x15, 0x03, 0x01, 0x00, 0x02, 0x02, 0x28 }); // alert: handshake failure
+                Task<bool> send = Task.Run(() => peer.Connection.SendCommand(new NonceRequest()));
+                Assert.Same(send, await Task.WhenAny(send, Task.Delay(5000)));
+                Assert.False(await send);
+                Assert.Same(lost.Task, await Task.WhenAny(lost.Task, Task.Delay(5000)));
             }
         }
 

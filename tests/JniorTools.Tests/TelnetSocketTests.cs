@@ -111,14 +111,7 @@ namespace JniorTools.Tests
         [Fact]
         public void SecureLinkAcceptsASelfSignedCertificateAndReportsItsStrength()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string key = Path.Combine(dir, "k"), crt = Path.Combine(dir, "c"), pfx = Path.Combine(dir, "p");
-            Run("req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=device -keyout " + key + " -out " + crt);
-            Run("pkcs12 -export -passout pass:x -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1 -in " + crt + " -inkey " + key + " -out " + pfx);
-            X509Certificate2 certificate = new X509Certificate2(pfx, "x");
-            Directory.Delete(dir, true);
-
+            X509Certificate2 certificate = SelfSignedCertificate();
             Open(true).Connect();
             using (TcpClient server = listener.AcceptTcpClient())
             using (SslStream stream = new SslStream(server.GetStream()))
@@ -129,6 +122,19 @@ namespace JniorTools.Tests
             }
             Assert.Equal("Connected", events[0]);
             Assert.Matches(@"^\d+-bit Encrypted Connection$", events[1]);
+        }
+
+        // A certificate made for the run, signed by itself as a device's is.
+        internal static X509Certificate2 SelfSignedCertificate()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string key = Path.Combine(dir, "k"), crt = Path.Combine(dir, "c"), pfx = Path.Combine(dir, "p");
+            Run("req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=device -keyout " + key + " -out " + crt);
+            Run("pkcs12 -export -passout pass:x -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1 -in " + crt + " -inkey " + key + " -out " + pfx);
+            X509Certificate2 certificate = new X509Certificate2(pfx, "x");
+            Directory.Delete(dir, true);
+            return certificate;
         }
 
         static void Run(string arguments)
