@@ -57,21 +57,18 @@ namespace Evraria
 
                         // BeginInvoke queues the handlers to a thread-pool thread, so the worker
                         // thread ends without waiting for them.
-                        RunWorkerCompleted?.BeginInvoke(this,
-                                                        args,
-                                                        null,
-                                                        null);
+                        foreach (RunWorkerCompletedEventHandler handler in RunWorkerCompleted?.GetInvocationList() ?? new Delegate[0])
+                            handler.BeginInvoke(this, args, null, null);
                     }
                     catch (Exception ex)
                     {
+                        IsBusy = false;
                         var args = new RunWorkerCompletedEventArgs(false,
                                                                    ex,
                                                                    CancellationPending);
 
-                        RunWorkerCompleted?.BeginInvoke(this,
-                                                        args,
-                                                        null,
-                                                        null);
+                        foreach (RunWorkerCompletedEventHandler handler in RunWorkerCompleted?.GetInvocationList() ?? new Delegate[0])
+                            handler.BeginInvoke(this, args, null, null);
                     }
                 });
 
@@ -97,10 +94,8 @@ namespace Evraria
             var progressChanged = new ProgressChangedEventArgs(percentProgress,
                                                                userState);
 
-            ProgressChanged?.BeginInvoke(this,
-                                         progressChanged,
-                                         null,
-                                         null);
+            foreach (ProgressChangedEventHandler handler in ProgressChanged?.GetInvocationList() ?? new Delegate[0])
+                handler.BeginInvoke(this, progressChanged, null, null);
         }
     }
 

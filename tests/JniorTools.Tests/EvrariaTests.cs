@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.ComponentModel;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -205,6 +206,33 @@ namespace JniorTools.Tests
                 Assert.False(await send);
                 Assert.Same(lost.Task, await Task.WhenAny(lost.Task, Task.Delay(5000)));
             }
+        }
+
+        class FailingWork : MyBackgroundWorker
+        {
+            protected override void OnDoWork(DoWorkEventArgs obj)
+            {
+                throw new InvalidOperationException("work failed");
+            }
+        }
+
+        [Fact]
+        public void WorkerThatThrowsTellsEachHandlerAndIsNoLongerBusy()
+        {
+            FailingWork worker = new FailingWork();
+            CountdownEvent handlers = new CountdownEvent(2);
+            bool busy = true;
+            RunWorkerCompletedEventHandler completed = (s, e) =>
+            {
+                Assert.IsType<InvalidOperationException>(e.Error);
+                busy = worker.IsBusy;
+                handlers.Signal();
+            };
+            worker.RunWorkerCompleted += completed;
+            worker.RunWorkerCompleted += completed;
+            worker.RunWorkerAsync();
+            Assert.True(handlers.Wait(5000));
+            Assert.False(busy);
         }
 
         [Fact]
