@@ -70,6 +70,30 @@ namespace JniorTools.Tests
         });
 
         [Fact]
+        public void DoubleClickOnALocalEntryThatIsGoneLeavesTheTabEnabled() => InFilesFolder(dir =>
+        {
+            using (UploadFrm form = new UploadFrm())
+            {
+                UploadTab tab = (UploadTab)form.Controls[0];
+                form.Show();
+                UploadTabModel model = (UploadTabModel)typeof(UploadTab).GetField("_model", Private).GetValue(tab);
+                ListView local = (ListView)typeof(UploadTab).GetField("lvwLocalObjects", Private).GetValue(tab);
+                model.AddLocalObject(Path.Combine(dir, "gone.upd"));
+                local.Items[0].Selected = true;
+                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    // Answers a login, should one be asked for.
+                    timer.Tick += (s, e) => { foreach (LoginDialog login in Application.OpenForms.OfType<LoginDialog>().ToList()) login.DialogResult = DialogResult.OK; };
+                    timer.Start();
+                    Call(tab, "lvwLocalObjects_DoubleClick", local, EventArgs.Empty);
+                    for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end; Thread.Sleep(10))
+                        Application.DoEvents();
+                }
+                Assert.True(tab.Enabled);
+            }
+        });
+
+        [Fact]
         public void DoubleClickUploadsToTheSetHostAndTheHistoryUploadsAgain() => InFilesFolder(dir =>
         {
             RegistryKey regKey = Registry.CurrentUser.CreateSubKey(Constants.JniorSupportToolKey);

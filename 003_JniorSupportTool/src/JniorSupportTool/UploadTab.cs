@@ -350,6 +350,8 @@ namespace JniorSupportTool
 		{
 			ListViewItem						lvi					= lvwLocalObjects.SelectedItems[0];
 			String								localFile			= lvi.SubItems[columnHeader1.DisplayIndex].Text;
+			if (!File.Exists(localFile) && !Directory.Exists(localFile))
+				return;
 			String								remoteFolder		= "/flash/www/blockly";
 			String								remoteHost			= GetUploadHost("10.0.0.63");
 			LoginDialog							dlg					= new LoginDialog(remoteHost);
