@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Aga.Controls.Tree;
 using Aga.Controls.Tree.NodeControls;
 using JniorSupportTool;
@@ -82,5 +84,42 @@ namespace JniorTools.Tests
             Assert.Equal(new[] { "Sound", "Projector", "New_Device_1" }, Devices(control).Select(d => d.Text));
             Assert.Equal("\\r", Shown(control, "ncbTerminationString", Devices(control)[0]));
         });
+
+        const string Header = "Device Name,Device Type,IP Address,Port,Baud,Data Bits,Parity,Stop Bits,Termination String";
+
+        [Fact]
+        public void LongFileWithWideBlankAndUntypedRowsLoadsWholeAndItsLastDeviceIsRemoved() => WithTab<DeviceControl>((control, dir) =>
+        {
+            string path = Path.Combine(dir, "devices.csv");
+            string[] lines = new[] { Header + ",Note", "Wide,CHRISTIE,10.0.0.5,5000,,,,,,spare", "", "Odd,UNKNOWN,,,,,,,," }
+                .Concat(Enumerable.Range(1, 60).Select(i => "Dev" + i + ",CHRISTIE,10.0.0.6,5000,,,,,,")).ToArray();
+            File.WriteAllLines(path, lines);
+            Call(control, "LoadFile", path);
+            Assert.Equal(63, Devices(control).Length);
+            Assert.Equal("Dev60", Devices(control).Last().Text);
+
+            Devices(control).Last().Parent = null;
+            Assert.True((bool)Call(control, "SaveFile", path));
+            Assert.Equal(lines.Take(lines.Length - 1).Select((l, i) => i == 2 ? ",,,,,,,,," : l), File.ReadAllLines(path));
+        });
+
+        [Theory]
+        [InlineData("Projector,CHRISTIE,10.0.0.300,5000,,,,,")]
+        [InlineData("Projector,CHRISTIE,10.0.0.5,abc,,,,,")]
+        public void FileWithAnInvalidDeviceIsReportedAndNotKeptOpen(string device) => WithTab<DeviceControl>((control, dir) =>
+        {
+            string path = Path.Combine(dir, "devices.csv");
+            File.WriteAllLines(path, new[] { Header, "Sound,CHRISTIE,10.0.0.6,5000,,,,,", device, "Screen,CHRISTIE,10.0.0.7,5000,,,,," });
+            UpdateTabTests.Answering(() => Call(control, "LoadFile", path), 20, Reply("Cannot open file", DialogResult.OK));
+            Assert.Empty(Devices(control));
+            Assert.Null(Field(control, "m_openFileName"));
+            // With no file open, Publish asks for one to be saved first.
+            UpdateTabTests.Answering(() => Call(control, "PublishToJnior"), 20, Reply("Save Changes", DialogResult.No));
+        });
+
+        static Func<Form, bool> Reply(string caption, DialogResult result)
+        {
+            return f => f.Text == caption && (f.DialogResult = result) == result;
+        }
     }
 }

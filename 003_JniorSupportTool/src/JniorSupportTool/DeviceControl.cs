@@ -247,11 +247,11 @@ namespace JniorSupportTool
                 int row = node.Row;
                 deivceNodesByRow.Remove(row);
                 deviceModel.Nodes.Remove(node);
-                while (!(row > usedRows))
+                while (row < usedRows)
                 {
                     for (int col = 0; col < usedCols; col++)
                     {
-                        dataGridView1[col, row].Value = dataGridView1[col, row + 1].Value;
+                        dataGridView1[col, row].Value = (row + 1 < dataGridView1.RowCount) ? dataGridView1[col, row + 1].Value : null;
                     }
 
                     if (deivceNodesByRow.ContainsKey(row + 1))
@@ -306,7 +306,7 @@ namespace JniorSupportTool
                     int row = devNode.Row;
                     dataGridView1.Rows[row].DefaultCellStyle.BackColor = System.Drawing.Color.LightGray;
                     highlightedRow = row;
-                    if ( !devNode.Type.Equals(String.Empty))
+                    if (devNode.Type != null && Devices.KnownDevices.ContainsKey(devNode.Type))
                     {
                         if (Devices.KnownDevices[devNode.Type] is Devices.EXTERNAL_DEVICE_INFO)
                         {
@@ -435,7 +435,7 @@ namespace JniorSupportTool
             DeviceNode n = (DeviceNode)args.Node.Tag;
 
             bool retVal = true;
-            if ((n.Type.Equals("RAW SERIAL") || n.Type.Equals("NEC VT700 SERIAL")))
+            if (("RAW SERIAL".Equals(n.Type) || "NEC VT700 SERIAL".Equals(n.Type)))
             {
                 args.Value = args.Value.ToString().ToUpper();
                 retVal = (args.Value.Equals("RS232") || args.Value.Equals("AUX"));
@@ -584,6 +584,9 @@ namespace JniorSupportTool
             {
                 MessageBox.Show(this, ex.Message, "Cannot open file", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 AppLog.Error(ex);
+                LoadTemplateFile();
+                m_openFileName = null;
+                FormUtils.SetControlText(this, lblWorkingFile, "Working File : < New File >");
             }
         }
 
@@ -607,8 +610,8 @@ namespace JniorSupportTool
                 int row = 0;
                 while (line != null)
                 {
-                    string[] values = new string[9];
                     string[] temp = line.Split(',');
+                    string[] values = new string[Math.Max(9, temp.Length)];
                     for (int i = 0; i < temp.Length; i++)
                     {
                         values[i] = temp[i];
@@ -619,6 +622,10 @@ namespace JniorSupportTool
                         usedCols = values.Length;
                     }
 
+                    if (row >= dataGridView1.RowCount)
+                    {
+                        dataGridView1.RowCount++;
+                    }
                     for (int col = 0; col < values.Length; col++)
                     {
                         this.dataGridView1.Rows[row].Cells[col].Value = values[col];
@@ -647,6 +654,8 @@ namespace JniorSupportTool
             catch (Exception ex)
             {
                 AppLog.Error(ex);
+                streamReader.Close();
+                throw;
             }
         }
 
@@ -1036,7 +1045,7 @@ namespace JniorSupportTool
         }
         private void PublishToJnior(){
              DialogResult result = DialogResult.No;
-            if (FileChanged)
+            if (FileChanged || m_openFileName == null)
             {
                 result = MessageBox.Show(this.Parent, "You must save your changes before the file can be uploaded to the JNIOR?", "Save Changes", MessageBoxButtons.YesNo);
                 if (result == DialogResult.Yes)

@@ -162,12 +162,12 @@ namespace JniorSupportTool
 							{
 								//Parse and safe convert
 								int valueInt = 0;
-								// The parsed number must lie in 0 to 65535; for example "502" is
-								// stored, while "70000" throws and the old port stays.
-								Int32.TryParse(value, out valueInt);
+								// The value must parse as a number in 0 to 65535; for example "502" is
+								// stored, while "70000" or "abc" throws and the old port stays.
+								bool parsed = Int32.TryParse(value, out valueInt);
 
 								//Validate range
-								if (valueInt < 0 || valueInt > 65535)
+								if (!parsed || valueInt < 0 || valueInt > 65535)
 								{
 									//Raise exception to alert the UI we didn't accept the new IP port value
 									throw (new Exception("Invalid Port"));
