@@ -1,9 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Aga.Controls.Tree;
 using Aga.Controls.Tree.NodeControls;
+using Common;
+using Evraria;
+using Evraria.Telnet;
 using JniorSupportTool;
 using Xunit;
 using static JniorTools.Tests.Members;
@@ -117,9 +121,66 @@ namespace JniorTools.Tests
             UpdateTabTests.Answering(() => Call(control, "PublishToJnior"), 20, Reply("Save Changes", DialogResult.No));
         });
 
+        [Fact]
+        public void CloseKeepsTheChangesWhenTheirSaveIsCancelled() => WithTab<DeviceControl>((control, dir) =>
+        {
+            Call(control, "AddDevice");
+            UpdateTabTests.Answering(() => Call(control, "CloseFile"), 20,
+                Reply("Save Changes", DialogResult.Yes), f => f.GetType().Name == "DialogForm" && (f.DialogResult = DialogResult.Cancel) == DialogResult.Cancel);
+            Assert.Equal("New_Device_1", Devices(control).Single().Text);
+            Assert.True(control.FileChanged);
+        });
+
         static Func<Form, bool> Reply(string caption, DialogResult result)
         {
             return f => f.Text == caption && (f.DialogResult = result) == result;
         }
+
+        // Runs a job of the tab on the unit at address with the given answers; the tab must be usable again after.
+        static void OnUnit(DeviceControl control, string address, string job, params Func<Form, bool>[] answers)
+        {
+            JniorCollection.Add(new JniorInfo { IPAddress = address });
+            Func<Form, bool> select = f =>
+            {
+                if (!(f is JniorSelection))
+                    return false;
+                foreach (ListViewItem item in f.Controls.OfType<ListView>().First().Items)
+                    item.Selected = ((JniorInfo)item.Tag).IPAddress == address;
+                f.DialogResult = DialogResult.OK;
+                return true;
+            };
+            UpdateTabTests.Answering(() => Call(control, job), 30, new[] { select }.Concat(answers).ToArray());
+            for (DateTime end = DateTime.Now.AddSeconds(10); !control.Enabled && DateTime.Now < end; Thread.Sleep(20))
+                Application.DoEvents();
+            Assert.True(control.Enabled, job + " left the tab disabled");
+        }
+
+        [Fact]
+        public void OpeningOrPublishingOnAnUnreachableUnitGivesTheTabBack() => WithTab<DeviceControl>((control, dir) =>
+        {
+            OnUnit(control, "127.0.0.61", "OpenRemoteFile", Reply("Unable to connect", DialogResult.OK));
+            Assert.True((bool)Call(control, "SaveFile", Path.Combine(dir, "devices.csv")));
+            OnUnit(control, "127.0.0.61", "PublishToJnior", Reply("Unable to connect", DialogResult.OK));
+        });
+
+        [Fact]
+        public void PublishingToAnOldAppWithNoVersionKeyOffersItsRestart() => WithTab<DeviceControl>((control, dir) =>
+        {
+            using (StandInDevice device = new StandInDevice("127.0.0.60", "--tls-port 0 --protocol-port 0"))
+            {
+                File.WriteAllText(Path.Combine(device.Root, "flash", "cinema.jnior"), "");
+                using (TelnetConnection tc = new TelnetConnection(device.Address, 23))
+                {
+                    Assert.NotNull(tc.ReadTo(5000, "login:"));
+                    Assert.True(tc.Login("jnior", "jnior"));
+                    tc.WriteLine("java /flash/cinema.jnior &");
+                    Assert.Contains("started", tc.ReadTo(5000, ">"));
+                }
+                Call(control, "AddDevice");
+                Assert.True((bool)Call(control, "SaveFile", Path.Combine(dir, "devices.csv")));
+                OnUnit(control, device.Address, "PublishToJnior", Reply("Restart Application?", DialogResult.No));
+                Assert.True(File.Exists(Path.Combine(device.Root, "devices.csv")));
+            }
+        });
     }
 }

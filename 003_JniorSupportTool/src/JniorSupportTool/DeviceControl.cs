@@ -848,6 +848,7 @@ namespace JniorSupportTool
             {
                 MessageBox.Show(this, "Unable to connect to " + jnior.IPAddress, "Unable to connect",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
+                CloseOverlay();
                 return;
             }
             while (true)
@@ -1010,7 +1011,7 @@ namespace JniorSupportTool
                 result = MessageBox.Show(this.Parent, "Would you like to Save Changes?", "Save Changes", MessageBoxButtons.YesNoCancel);
                 if (result == DialogResult.Yes)
                 {
-                    SaveFile(m_openFileName);
+                    if (!SaveFile(m_openFileName)) return;
                 }
             }
 
@@ -1101,7 +1102,8 @@ namespace JniorSupportTool
             {
                 MessageBox.Show(this, "Unable to connect to " + jnior.IPAddress, "Unable to connect",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
-
+                CloseOverlay();
+                return;
             }
             if (worker.CancellationPending)
             {
@@ -1219,7 +1221,7 @@ namespace JniorSupportTool
                 string verStr = client.SendCommand("registry AppData/Cinema/Version");
                 if (verStr.IndexOf("=") != -1)
                     version = new Version(verStr.Substring(verStr.IndexOf(" = ") + 3));
-                if (!v2 && (version.CompareTo(new Version("2.11")) < 0))
+                if (!v2 && (version == null || version.CompareTo(new Version("2.11")) < 0))
                 {
                     this.Invoke(new MethodInvoker(() =>
                     {
