@@ -149,7 +149,7 @@ namespace JniorTools.Tests
                 f.DialogResult = DialogResult.OK;
                 return true;
             };
-            UpdateTabTests.Answering(() => Call(control, job), 30, new[] { select }.Concat(answers).ToArray());
+            UpdateTabTests.Answering(() => Call(control, job), 90, new[] { select }.Concat(answers).ToArray());
             for (DateTime end = DateTime.Now.AddSeconds(10); !control.Enabled && DateTime.Now < end; Thread.Sleep(20))
                 Application.DoEvents();
             Assert.True(control.Enabled, job + " left the tab disabled");
@@ -163,16 +163,23 @@ namespace JniorTools.Tests
             OnUnit(control, "127.0.0.61", "PublishToJnior", Reply("Unable to connect", DialogResult.OK));
         });
 
-        [Fact]
-        public void PublishingToAnOldAppWithNoVersionKeyOffersItsRestart() => WithTab<DeviceControl>((control, dir) =>
+        // An older application with no version key is offered a restart at once; from 2.11 on, with an empty cinema.log,
+        // once the wait for its log ends (60 s).
+        [Theory]
+        [InlineData("")]
+        [InlineData("2.11")]
+        public void PublishingToTheAppOffersItsRestart(string version) => WithTab<DeviceControl>((control, dir) =>
         {
             using (StandInDevice device = new StandInDevice("127.0.0.60", "--tls-port 0 --protocol-port 0"))
             {
                 File.WriteAllText(Path.Combine(device.Root, "flash", "cinema.jnior"), "");
+                File.WriteAllText(Path.Combine(device.Root, "cinema.log"), "");
                 using (TelnetConnection tc = new TelnetConnection(device.Address, 23))
                 {
                     Assert.NotNull(tc.ReadTo(5000, "login:"));
                     Assert.True(tc.Login("jnior", "jnior"));
+                    tc.WriteLine("registry AppData/Cinema/Version = " + version);
+                    tc.ReadTo(5000, ">");
                     tc.WriteLine("java /flash/cinema.jnior &");
                     Assert.Contains("started", tc.ReadTo(5000, ">"));
                 }

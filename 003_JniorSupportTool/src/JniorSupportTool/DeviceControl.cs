@@ -1170,7 +1170,7 @@ namespace JniorSupportTool
 
             string catResult = client.SendCommand("cat cinema.log");
             DateTime lastTime = DateTime.MinValue;
-            string lastLine = null;
+            string lastLine = String.Empty;
 
             string[] cinemaLines = catResult.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
 
