@@ -235,6 +235,52 @@ namespace JniorTools.Tests
             }
         }
 
+        // Two steps sending the same file; Up and Down once no step is selected; a package that cannot be written.
+        [Fact]
+        public void DialogPackagesStepsSharingAFileAndStaysUsableAfterAFailedPackage()
+        {
+            string dir = NewFolder();
+            try
+            {
+                using (UpdateTab tab = new UpdateTab())
+                {
+                    string files = Path.Combine(dir, "files");
+                    Directory.CreateDirectory(files);
+                    File.WriteAllText(Path.Combine(files, "index.html"), "<html>site</html>");
+                    string zip = Path.Combine(dir, "Shared.zip");
+                    bool[] upDown = null;
+                    bool enabled = false;
+                    Answering(() => Call(tab.UI, "EditProject"), 30,
+                        Builder(lbm =>
+                        {
+                            ((TextBox)Field(lbm, "txtTitle")).Text = "Shared";
+                            StepCollection<LoadProperties, LoadProperty> steps = lbm.JniorUpdate._loadProps.Steps;
+                            foreach (string folder in new[] { "/flash/www", "/flash/backup" })
+                            {
+                                AddStep(lbm, "fileTransferToolStripMenuItem");
+                                ((LoadFtpProperty)steps.Last()).LocalFile = Path.Combine(files, "index.html");
+                                ((LoadFtpProperty)steps.Last()).RemoteFolder = folder;
+                            }
+                            ((ListView)Field(lbm, "lvwSteps")).SelectedItems.Clear();
+                            upDown = new[] { ((Button)Field(lbm, "btnUp")).Enabled, ((Button)Field(lbm, "btnDown")).Enabled };
+                        }, "btnPackage"),
+                        SaveAs(Path.Combine(dir, "missing", "Shared.zip")),
+                        Reply("Unable to package project", DialogResult.OK),
+                        Builder(lbm => enabled = lbm.Enabled && lbm.Cursor == Cursors.Default, "btnPackage"),
+                        SaveAs(zip));
+
+                    Assert.Equal(new[] { false, false }, upDown);
+                    Assert.True(enabled);
+                    Assert.Equal(zip, ((ToolStripLabel)Field(tab.UI, "tslCurrentFile")).Text);
+                    Assert.Equal(new[] { "/flash/www", "/flash/backup" }, tab.Project.Steps.Cast<LoadFtpProperty>().Select(s => s.RemoteFolder));
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
         [Fact]
         public void PublishUpdatesTwoDevicesAndSkipsTheOsDowngradeOnlyWhereDeclined()
         {

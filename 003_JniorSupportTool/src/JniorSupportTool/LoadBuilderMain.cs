@@ -133,11 +133,12 @@ namespace JniorSupportTool
                     foreach (FileInfo tfile in new DirectoryInfo(directoryName).GetFiles())
                         fileList.Add(tfile.Name.ToLower());
                     fileList.Remove(updateFile.Name);
+                    List<string> existingFiles = new List<string>(fileList);
                     foreach (LoadProperty prop in JniorUpdate._loadProps.Steps)
                         if (prop.Files != null)
                             foreach (string file in prop.Files)
                                 if (file != null)
-                                    if (fileList.Contains(file.ToLower()))
+                                    if (existingFiles.Contains(file.ToLower()))
                                         fileList.Remove(file.ToLower());
                                     else
                                     {
@@ -194,6 +195,8 @@ namespace JniorSupportTool
                 catch (Exception ex)
                 {
                     AppLog.Error("Error saving update project", ex);
+                    fs.Close();
+                    throw;
                 }
                 fs.Close();
 
@@ -578,8 +581,8 @@ namespace JniorSupportTool
                     {
                         string file = Path.Combine(_tempDirectory.FullName, txtTitle.Text.Replace(" ", "_") + ".ldr");
 
-                        this.JniorUpdate = new JniorUpdate(System.Net.IPAddress.Parse("0.0.0.0"));
-                        JniorUpdate.OpenUpdate(file);
+                        JniorUpdate check = new JniorUpdate(System.Net.IPAddress.Parse("0.0.0.0"));
+                        check.OpenUpdate(file);
                     }
                     catch (Exception t)
                     {
@@ -611,6 +614,8 @@ namespace JniorSupportTool
             }
             catch (Exception t)
             {
+                Enabled = true;
+                Cursor = Cursors.Default;
                 MessageBox.Show(this, t.ToString(), "Unable to package project", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -705,6 +710,7 @@ namespace JniorSupportTool
             if (lvwSteps.SelectedItems.Count == 0)
             {
                 btnRemove.Enabled = false;
+                btnUp.Enabled = btnDown.Enabled = false;
                 btnUpdateReference.Visible = false;
                 propGrid.SelectedObject = null;
                 return;
