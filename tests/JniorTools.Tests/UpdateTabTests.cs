@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -274,6 +275,35 @@ namespace JniorTools.Tests
                     Assert.Equal(zip, ((ToolStripLabel)Field(tab.UI, "tslCurrentFile")).Text);
                     Assert.Equal(new[] { "/flash/www", "/flash/backup" }, tab.Project.Steps.Cast<LoadFtpProperty>().Select(s => s.RemoteFolder));
                 }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // A draft project made from a folder holding the project's folder: a jnior.ini with a line of spaces, and an
+        // earlier draft's .ldr beside the project's folder.
+        [Fact]
+        public void DraftProjectTakesTheFilesOfItsFolderWithoutTheIpConfig()
+        {
+            string dir = NewFolder();
+            try
+            {
+                string flash = Path.Combine(dir, "Backup", "flash");
+                Directory.CreateDirectory(Path.Combine(flash, "www"));
+                File.WriteAllText(Path.Combine(flash, "jnior.ini"), "[IpConfig]\r\nIPAddress = 10.0.0.5\r\n   \r\n[AppData]\r\nGreeting = hi\r\n");
+                File.WriteAllText(Path.Combine(flash, "www", "index.html"), "<html>site</html>");
+                File.WriteAllText(Path.Combine(dir, "Backup.ldr"), "earlier draft");
+                object project = FormatterServices.GetUninitializedObject(typeof(LoaderUI).Assembly.GetType("JniorSupportTool.Loader.UpdateProject"));
+
+                string ldr = (string)Call(project, "CreateUpdateProject", dir, "Backup");
+                LoadProperties draft;
+                using (FileStream fs = File.OpenRead(ldr))
+                    draft = (LoadProperties)new XmlSerializer(typeof(LoadProperties), new Type[] { typeof(LoadProperty) }).Deserialize(fs);
+                Assert.Equal(new[] { "flash__jnior.ini -> /flash/jnior.ini", "flash__www__index.html -> /flash/www/index.html" },
+                    draft.Steps.OfType<LoadFtpProperty>().Select(s => s.LocalFile + " -> " + s.RemoteFolder + "/" + s.RemoteFile));
+                Assert.Equal("[AppData]\nGreeting = hi\n", File.ReadAllText(Path.Combine(dir, "Backup", "flash__jnior.ini")).Replace("\r", ""));
             }
             finally
             {

@@ -42,7 +42,7 @@ namespace JniorSupportTool.Loader
             String movePath = Path.Combine(path, projectName);
 
             List<DirectoryInfo> toDo = new List<DirectoryInfo>();
-            toDo.Add(new DirectoryInfo(path));
+            toDo.Add(new DirectoryInfo(movePath));
             // if we have a LDZ archive we can read directories in it
             ZipFile archive = null;
             try
@@ -90,7 +90,7 @@ namespace JniorSupportTool.Loader
                                 while ((line = sr.ReadLine()) != null)
                                 {
                                     // if first character is '[', then we've reached a new section
-                                    if (line.Length > 0 && line.Trim()[0] == '[')
+                                    if (line.Trim().Length > 0 && line.Trim()[0] == '[')
                                     {
                                         skipLines = line.ToLower().Contains("ipconfig");
                                     }
@@ -114,9 +114,9 @@ namespace JniorSupportTool.Loader
                     String stripped = fi.FullName.Substring(path.Length);
                     String dir = "";
                     // split
-                    if (stripped.LastIndexOf('\\') != -1)
+                    if (stripped.LastIndexOf(Path.DirectorySeparatorChar) != -1)
                     {
-                        dir = stripped.Substring(0, stripped.LastIndexOf('\\'));
+                        dir = stripped.Substring(0, stripped.LastIndexOf(Path.DirectorySeparatorChar));
                     }
                     LoadFtpProperty prop;
                     if (fi.Name.ToLower().Equals("cinema.jnior"))
@@ -147,15 +147,15 @@ namespace JniorSupportTool.Loader
                     {
                         prop = new LoadFtpProperty(GetNextValidName("Transfer " + fi.Name));
                     }
-                    String localName = fi.FullName.Substring(movePath.Length).Trim("\\".ToCharArray());
-                    localName = localName.Replace("\\", "__");
+                    String localName = fi.FullName.Substring(movePath.Length).Trim(Path.DirectorySeparatorChar);
+                    localName = localName.Replace(Path.DirectorySeparatorChar.ToString(), "__");
                     String destination = Path.Combine(movePath, localName);
                     prop.LocalFile = localName;
                     if (prop.LocalFile.Contains("__"))
                     {
                         prop.RemoteFile = prop.LocalFile.Substring(prop.LocalFile.LastIndexOf("__") + 2);
                     }
-                    prop.RemoteFolder = dir.Replace('\\', '/');
+                    prop.RemoteFolder = dir.Replace(Path.DirectorySeparatorChar, '/');
                     prop.RemoteFolder = prop.RemoteFolder.TrimStart("/".ToCharArray());
    
                     prop.RemoteFolder = prop.RemoteFolder.Substring(projectName.Length);
