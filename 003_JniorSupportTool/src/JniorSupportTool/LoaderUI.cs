@@ -208,18 +208,21 @@ namespace JniorSupportTool
       {
          this.cancelToolStripMenuItem.Enabled = false;
          this.quit = true;
-         foreach (KeyValuePair<string, JniorUpdate> kvp in this._jniorUpdates)
+         lock (this._jniorsInProgress)
          {
-            JniorUpdate ju = kvp.Value;
-            ju.CancelAsync();
-         }
-         while (this._jniorsInProgress.Count > 0)
-         {
-            this._jniorsInProgress.RemoveAt(0);
-         }
-         while (this._ipAddressesInProgress.Count > 0)
-         {
-            this._ipAddressesInProgress.RemoveAt(0);
+            foreach (KeyValuePair<string, JniorUpdate> kvp in this._jniorUpdates)
+            {
+               JniorUpdate ju = kvp.Value;
+               ju.CancelAsync();
+            }
+            while (this._jniorsInProgress.Count > 0)
+            {
+               this._jniorsInProgress.RemoveAt(0);
+            }
+            while (this._ipAddressesInProgress.Count > 0)
+            {
+               this._ipAddressesInProgress.RemoveAt(0);
+            }
          }
       }
 
@@ -304,6 +307,7 @@ namespace JniorSupportTool
                   LoadFtpProperty transferProp = (LoadFtpProperty)prop;
 
                   Stream stream = UpdateProject.OpenStream(transferProp.Files[0]);
+                  stream.Close();
 
                   if (transferProp.LocalFile != null)
                   {
@@ -1057,36 +1061,41 @@ namespace JniorSupportTool
             {
                System.Threading.Thread.Sleep(100);
             }
-            if (this._ipAddressesInProgress.Count == 0)
+            string ipAddress;
+            JniorUpdate ju;
+            lock (this._jniorsInProgress)
             {
-               break;
-            }
-            string ipAddress = this._ipAddressesInProgress[0];
-            this._ipAddressesInProgress.RemoveAt(0);
-            JniorUpdate ju = new JniorUpdate(IPAddress.Parse(ipAddress));
-            ju.TEMP_FOLDER = this._jniorUpdates["0.0.0.0"].TEMP_FOLDER;
-            ju.TEMP_FILES_FOLDER = this._jniorUpdates["0.0.0.0"].TEMP_FILES_FOLDER;
-            if (this._jniorUpdates.ContainsKey(ipAddress))
-               this._jniorUpdates[ipAddress] = ju;
-            else
-               this._jniorUpdates.Add(ipAddress, ju);
-            ju.FileComparison = true;
-            JniorInfo jniorInfo = JniorCollection.GetByIpAddress(ipAddress.ToString());
-            if (jniorInfo != null)
-            {
-               ju.Credentials = new NetworkCredential(jniorInfo.UserName, jniorInfo.Password);
-            }
-            ju.ProgressChanged += new ProgressChangedEventHandler(ju_ProgressChanged);
-            ju.RunWorkerCompleted += new RunWorkerCompletedEventHandler(ju_RunWorkerCompleted);
-            ju.RequestCredentials += new JniorUpdateLibrary.JniorUpdate.RequestCredentialsHandler(ju_RequestCredentials);
-            ju.Information += new JniorUpdateLibrary.Delegates.InformationHandler(ju_Info);
-            foreach (Aga.Controls.Tree.Node n in this.stepModel.Nodes)
-            {
-               if (n.Text.Equals(ipAddress))
+               if (this._ipAddressesInProgress.Count == 0)
                {
-                  n.Tag = ju;
-                  this._jniorsInProgress.Add((StepNode)n);
                   break;
+               }
+               ipAddress = this._ipAddressesInProgress[0];
+               this._ipAddressesInProgress.RemoveAt(0);
+               ju = new JniorUpdate(IPAddress.Parse(ipAddress));
+               ju.TEMP_FOLDER = this._jniorUpdates["0.0.0.0"].TEMP_FOLDER;
+               ju.TEMP_FILES_FOLDER = this._jniorUpdates["0.0.0.0"].TEMP_FILES_FOLDER;
+               if (this._jniorUpdates.ContainsKey(ipAddress))
+                  this._jniorUpdates[ipAddress] = ju;
+               else
+                  this._jniorUpdates.Add(ipAddress, ju);
+               ju.FileComparison = true;
+               JniorInfo jniorInfo = JniorCollection.GetByIpAddress(ipAddress.ToString());
+               if (jniorInfo != null)
+               {
+                  ju.Credentials = new NetworkCredential(jniorInfo.UserName, jniorInfo.Password);
+               }
+               ju.ProgressChanged += new ProgressChangedEventHandler(ju_ProgressChanged);
+               ju.RunWorkerCompleted += new RunWorkerCompletedEventHandler(ju_RunWorkerCompleted);
+               ju.RequestCredentials += new JniorUpdateLibrary.JniorUpdate.RequestCredentialsHandler(ju_RequestCredentials);
+               ju.Information += new JniorUpdateLibrary.Delegates.InformationHandler(ju_Info);
+               foreach (Aga.Controls.Tree.Node n in this.stepModel.Nodes)
+               {
+                  if (n.Text.Equals(ipAddress))
+                  {
+                     n.Tag = ju;
+                     this._jniorsInProgress.Add((StepNode)n);
+                     break;
+                  }
                }
             }
             // Start the update for this JNIOR.
@@ -1102,8 +1111,11 @@ namespace JniorSupportTool
                {
                   MessageBox.Show(this, ExceptionDetail.GetInfo(e), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                }));
-               this._jniorsInProgress.Clear();
-               this._ipAddressesInProgress.Clear();
+               lock (this._jniorsInProgress)
+               {
+                  this._jniorsInProgress.Clear();
+                  this._ipAddressesInProgress.Clear();
+               }
                break;
             }
          }
@@ -1308,7 +1320,7 @@ namespace JniorSupportTool
                   }
                   if (n != null)
                   {
-                     lock (n)
+                     lock (this._jniorsInProgress)
                      {
                         this._jniorsInProgress.Remove(n);
                      }
@@ -1365,23 +1377,26 @@ namespace JniorSupportTool
 		/// <param name="e"></param>
 		private void timer1_Tick( object sender, EventArgs e )
 		{
-			DateTime dtNow = DateTime.Now;
-			StepNode n = GetStepNode( this._jniorUpdates[ "0.0.0.0" ]._loadProps.Title );
-			TimeSpan ts = dtNow.Subtract( this.updateStart );
-			n.Status = "Updating: " + (this._ipAddressesInProgress.Count + this._jniorsInProgress.Count) + "     Successful: " + this._successful + "     Failed: " + this._failed;
-			n.Elapsed = String.Format( "{0:D2}:{1:D2}", ts.Minutes, ts.Seconds );
-			foreach (StepNode node in this._jniorsInProgress)
+			lock (this._jniorsInProgress)
 			{
-				if (node.Tag != null)
+				DateTime dtNow = DateTime.Now;
+				StepNode n = GetStepNode( this._jniorUpdates[ "0.0.0.0" ]._loadProps.Title );
+				TimeSpan ts = dtNow.Subtract( this.updateStart );
+				n.Status = "Updating: " + (this._ipAddressesInProgress.Count + this._jniorsInProgress.Count) + "     Successful: " + this._successful + "     Failed: " + this._failed;
+				n.Elapsed = String.Format( "{0:D2}:{1:D2}", ts.Minutes, ts.Seconds );
+				foreach (StepNode node in this._jniorsInProgress)
 				{
-					JniorUpdate ju = (JniorUpdate)node.Tag;
-					ts = dtNow.Subtract(ju.UpdateStartTime);
-					node.Elapsed = String.Format("{0:D2}:{1:D2}", ts.Minutes, ts.Seconds);
-					StepNode gonnaBe = GetLoadPropertyNode(ju.IPAddress.ToString(), ju.CurrentProperty);
-					if (gonnaBe != null)
+					if (node.Tag != null)
 					{
-						node.Progress = ((gonnaBe.Index + 1) + "/" + node.Nodes.Count);
-						gonnaBe.Elapsed = String.Format("{0:D2}:{1:D2}", ts.Minutes, ts.Seconds);
+						JniorUpdate ju = (JniorUpdate)node.Tag;
+						ts = dtNow.Subtract(ju.UpdateStartTime);
+						node.Elapsed = String.Format("{0:D2}:{1:D2}", ts.Minutes, ts.Seconds);
+						StepNode gonnaBe = GetLoadPropertyNode(ju.IPAddress.ToString(), ju.CurrentProperty);
+						if (gonnaBe != null)
+						{
+							node.Progress = ((gonnaBe.Index + 1) + "/" + node.Nodes.Count);
+							gonnaBe.Elapsed = String.Format("{0:D2}:{1:D2}", ts.Minutes, ts.Seconds);
+						}
 					}
 				}
 			}
