@@ -2,8 +2,9 @@
  * Sets one device registry key over telnet and confirms the result by reading the key back.
  * Execute adapts the value to the device model, writes it, reads the key, and compares the reply
  * with the configured value, or with "not defined" when the value is only spaces; a step with
- * no value is skipped. Verify repeats only the read-back check. A successful write adds this step's reboot flag into the update's shared
- * reboot flag, and Validating rejects keys at the root of the registry.
+ * no value is skipped. Verify repeats only the read-back check. A successful write adds this
+ * step's reboot flag into the update's shared reboot flag, and Validating rejects keys at the
+ * root of the registry.
  */
 using System;
 using System.Xml.Serialization;

@@ -34,7 +34,7 @@ info=JniorSupportTool.JanosUpd.GetInformation(file);desiredOSVersion=JniorSuppor
 freeRam=this.JniorUpdate.Telnet.SendCommand("stats\r");int
 size=0;foreach(string
 line in freeRam.Split("\r\n".ToCharArray(),StringSplitOptions.RemoveEmptyEntries)){if(line.StartsWith("Free RAM:")){int.TryParse(line.Substring(9).Replace("KB","").Trim(),out
-size);break;}}if(size<1000)RemoteFolder="flash";RemoveFirst=true;base.RemoteFolder=RemoteFolder;if(!base.Execute(this.JniorUpdate)){return
+size);break;}}RemoteFolder=size<1000?"flash":"temp";RemoveFirst=true;base.RemoteFolder=RemoteFolder;if(!base.Execute(this.JniorUpdate)){return
 false;}if(ShouldCancel())return
 false;this.JniorUpdate.ReportInformation("Issue Update Command");this.JniorUpdate.Telnet.Send("jrupdate -u "+RemoteFolder+"/"+RemoteFile+"\r");this.JniorUpdate.Telnet.ScanToPrompt("Update to");this.JniorUpdate.Telnet.Send("y");this.JniorUpdate.Telnet.ScanToPrompt(">");if(Reboot){RebootProperty
 rep=new RebootProperty("OS Update Reboot");rep.MustReboot=true;rep.Execute(this.JniorUpdate);}if(desiredOSVersion!=null&&!desiredOSVersion.Equals(String.Empty)){this.JniorUpdate.ReportInformation("Checking Version");currentOSVersion=GetOSVersion();string
