@@ -63,7 +63,6 @@ namespace JniorSupportTool
             {
                 int min = (int)(totalSeconds / 60);
                 int sec = (int)(totalSeconds % 60);
-                double fraction = totalSeconds - (int)totalSeconds;
                 return String.Format("{0:00}:{1:00}", min, (sec%60));
             }
         }
@@ -125,9 +124,9 @@ namespace JniorSupportTool
                     if (maX.Parent != maY.Parent)
                         return 0; // Don't compare if not the same MacroNode
                     
-                    if (((MacroActionNode)x).TotalSeconds > ((MacroActionNode)y).TotalSeconds)
+                    if (maX.TotalSeconds > maY.TotalSeconds)
                         return 1;
-                    else if (((MacroActionNode)x).TotalSeconds < ((MacroActionNode)y).TotalSeconds)
+                    else if (maX.TotalSeconds < maY.TotalSeconds)
                         return -1;
 
                     return 0;
