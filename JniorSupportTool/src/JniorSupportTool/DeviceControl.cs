@@ -142,7 +142,7 @@ namespace JniorSupportTool
             {
                 if (item.Value is Devices.EXTERNAL_DEVICE_INFO)
                 {
-                    Devices.DEVICE_INFO di = (Devices.DEVICE_INFO)item.Value;
+                    Devices.DEVICE_INFO di = item.Value;
                     nctbType.DropDownItems.Add(di.TypeName);
                 }
             }
@@ -418,7 +418,7 @@ namespace JniorSupportTool
 
                 if ((n.Port != null))
                 {
-                    args.Value = n.Port.ToString();
+                    args.Value = n.Port;
                 }
                 else
                 {
@@ -464,7 +464,7 @@ namespace JniorSupportTool
             {
                 if (((DeviceNode)args.Node.Tag).Type != null)
                 {
-                    args.Value = ((DeviceNode)args.Node.Tag).Type.ToString();
+                    args.Value = ((DeviceNode)args.Node.Tag).Type;
                 }
             }
         }
@@ -877,7 +877,7 @@ namespace JniorSupportTool
                     _overlay.AppendLog(outText);
                     this.Invoke(new MethodInvoker(() =>
                     {
-                        DialogResult messageResult = MessageBox.Show(this, outText, null, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        MessageBox.Show(this, outText, null, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }));
 
                     CloseOverlay();  
@@ -1370,7 +1370,7 @@ namespace JniorSupportTool
             string result = (string)e.Result;
             if (!String.IsNullOrEmpty(result))
             {
-                MessageBox.Show(this, (string)e.Result);
+                MessageBox.Show(this, result);
             }
             MessageBox.Show("The Device file will be available shortly");
             CloseOverlay();
