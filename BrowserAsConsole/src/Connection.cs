@@ -25,7 +25,7 @@ public abstract class Connection
     public event ReceivedDataHandler ReceivedData;
     public event Console.InformationHandler Information;
 
-    public int ReadFromdBuffer(ref byte[] arr)
+    public int ReadFromBuffer(ref byte[] arr)
     {
         Int32 readenBytes = 0;
         if (this.inPtr == this.outPtr)

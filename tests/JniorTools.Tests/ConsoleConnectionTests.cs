@@ -30,7 +30,7 @@ namespace JniorTools.Tests
             byte[] all = new byte[count], part = new byte[count];
             for (int n = 0; n < count; )
             {
-                int got = link.ReadFromdBuffer(ref part);
+                int got = link.ReadFromBuffer(ref part);
                 Array.Copy(part, 0, all, n, Math.Min(got, count - n));
                 n += got;
             }
@@ -71,7 +71,7 @@ namespace JniorTools.Tests
             {
                 byte[] part = new byte[16];
                 while (got == 0)
-                    got = link.ReadFromdBuffer(ref part);
+                    got = link.ReadFromBuffer(ref part);
             }) { IsBackground = true };
             lock (link.Lock)
             {
