@@ -255,11 +255,11 @@ namespace BrowserAsConsole
                     ipList.RemoveAt(index);
                 }
          
-                ((JArray)JsonSettings["IPList"]).Add(hostname + ":" + port + (secure == true ? " *" : ""));
+                ipList.Add(hostname + ":" + port + (secure == true ? " *" : ""));
                 // Caps the list at 30 by dropping from the front, which holds the least recently
                 // used hosts.
                 while (ipList.Count > 30)
-                    ((JArray)JsonSettings["IPList"]).RemoveAt(0);
+                    ipList.RemoveAt(0);
 
                 // Write errors and a malformed IPList are swallowed, so a failed save never stops
                 // the connection already started.
@@ -629,9 +629,9 @@ namespace BrowserAsConsole
                     }
                     ips.Sort(new IPAddressComparer());
 
-                    foreach (object ip in ips)
+                    foreach (string ip in ips)
                     {
-                        ToolStripMenuItem button = new ToolStripMenuItem(ip.ToString());
+                        ToolStripMenuItem button = new ToolStripMenuItem(ip);
                         button.Click += TelnetClient_Click;
                         tCPIPToolStripMenuItem.DropDownItems.Insert(3, button);
                     }
@@ -852,7 +852,7 @@ namespace BrowserAsConsole
             {
                 foreach (KeyValuePair<string, string> port in ports)
                 {
-                    ToolStripMenuItem button = new ToolStripMenuItem(port.Value.ToString());
+                    ToolStripMenuItem button = new ToolStripMenuItem(port.Value);
                     button.Click += SerialPort_Click;
                     menuItem.DropDownItems.Insert(2, button);
                 }
