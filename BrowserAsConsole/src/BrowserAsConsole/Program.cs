@@ -62,8 +62,7 @@ namespace BrowserAsConsole
                     {
                         var assemblyData = new Byte[stream.Length];
                         stream.Read(assemblyData, 0, assemblyData.Length);
-                        var asm = Assembly.Load(assemblyData);
-                        return asm;
+                        return Assembly.Load(assemblyData);
                     }
                 }
                 else
