@@ -405,9 +405,9 @@ namespace BrowserAsConsole
         /// </summary>
         private void _connection_ReceivedData(object sender, byte[] data, int receivedBytes)
         {
-            string t = Encoding.ASCII.GetString(data, 0, receivedBytes);
-            if (_appendLf) t = t.Replace("\r", "\r\n");
-            DisplayText(t);
+            string text = Encoding.ASCII.GetString(data, 0, receivedBytes);
+            if (_appendLf) text = text.Replace("\r", "\r\n");
+            DisplayText(text);
         }
         #endregion
 
