@@ -14,7 +14,7 @@ namespace JniorSupportTool.RegistryEditor
         #region Member variables
         public System.Net.NetworkCredential Credentials { get; set; }
         private JniorConnection _jniorConnection;
-        public JniorInfo _jniorInfo { get; private set; }
+        public JniorInfo JniorInfo { get; private set; }
         private RegistryModel _registryModel;
         private readonly Aga.Controls.Tree.TreeModel _treeModel;
         private string _folderAdded;
@@ -39,7 +39,7 @@ namespace JniorSupportTool.RegistryEditor
             }));
 
             JniorConnection j = (JniorConnection)sender;
-            j.Login(_jniorInfo.UserName, _jniorInfo.Password);
+            j.Login(JniorInfo.UserName, JniorInfo.Password);
             if (_registryModel != null) _registryModel.Reset();
         }
 
@@ -217,7 +217,7 @@ namespace JniorSupportTool.RegistryEditor
         {
             if (jniorInfo == null)
                 throw new ArgumentNullException("jniorInfo");
-            _jniorInfo = jniorInfo;
+            JniorInfo = jniorInfo;
             _jniorConnection = new JniorConnection(jniorInfo.IPAddress, jniorInfo.ProtocolPort);
             _jniorConnection.ConnectionSuccess += jniorConnection_ConnectionSuccess;
             _jniorConnection.ConnectionFailed += jniorConnection_ConnectionFailed;
