@@ -38,8 +38,8 @@ namespace JniorSupportTool.RegistryEditor
                 disconnectToolStripMenuItem.Enabled = true;
             }));
 
-            JniorConnection j = (JniorConnection)sender;
-            j.Login(JniorInfo.UserName, JniorInfo.Password);
+            JniorConnection jniorConnection = (JniorConnection)sender;
+            jniorConnection.Login(JniorInfo.UserName, JniorInfo.Password);
             if (_registryModel != null) _registryModel.Reset();
         }
 
@@ -167,9 +167,9 @@ namespace JniorSupportTool.RegistryEditor
                         return (RegistryKeyNode)child;
                     else if (childNode.RegistryKeyName.EndsWith("/"))
                     {
-                        RegistryKeyNode parentNode2 = FindRegistryNode(childNode, registryNode);
-                        if (parentNode2 != null)
-                            return parentNode2;
+                        RegistryKeyNode foundNode = FindRegistryNode(childNode, registryNode);
+                        if (foundNode != null)
+                            return foundNode;
                     }
                 }
                 return null;
@@ -349,9 +349,9 @@ namespace JniorSupportTool.RegistryEditor
                     parent.Nodes.Remove(regKeyNode);
                     while(parent.Nodes.Count == 0)
                     {
-                        Aga.Controls.Tree.Node tmp = parent;
-                        parent = tmp.Parent;
-                        parent.Nodes.Remove(tmp);
+                        Aga.Controls.Tree.Node emptyFolder = parent;
+                        parent = emptyFolder.Parent;
+                        parent.Nodes.Remove(emptyFolder);
                     }
                 }
             }
@@ -579,14 +579,14 @@ namespace JniorSupportTool.RegistryEditor
                 lock(_treeModel)
                 {
                     Aga.Controls.Tree.TreeNodeAdv node = tvaRegistry.SelectedNode;
-                    Aga.Controls.Tree.Node node2 = (Aga.Controls.Tree.Node)node.Tag;
+                    Aga.Controls.Tree.Node folderNode = (Aga.Controls.Tree.Node)node.Tag;
 
-                    node2.Nodes.Clear();
-                    while(node2.Nodes.Count == 0)
+                    folderNode.Nodes.Clear();
+                    while(folderNode.Nodes.Count == 0)
                     {
-                        Aga.Controls.Tree.Node parent = node2.Parent;
-                        node2.Parent = null;
-                        node2 = parent;
+                        Aga.Controls.Tree.Node parent = folderNode.Parent;
+                        folderNode.Parent = null;
+                        folderNode = parent;
                     }
                     Console.WriteLine(_treeModel);
                 }
