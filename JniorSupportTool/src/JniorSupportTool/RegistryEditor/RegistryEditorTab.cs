@@ -164,7 +164,7 @@ namespace JniorSupportTool.RegistryEditor
                         continue;
                     RegistryKeyNode childNode = ((RegistryKeyNode)child);
                     if (childNode.RegistryKeyName.Equals(registryNode))
-                        return (RegistryKeyNode)child;
+                        return childNode;
                     else if (childNode.RegistryKeyName.EndsWith("/"))
                     {
                         RegistryKeyNode foundNode = FindRegistryNode(childNode, registryNode);
