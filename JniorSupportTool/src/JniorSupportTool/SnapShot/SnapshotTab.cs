@@ -806,10 +806,10 @@ namespace JniorSupportTool.SnapShot
 
             using (FileStream fs = new FileStream(loaderFile, FileMode.Create))
             {
-                System.Xml.Serialization.XmlSerializer s1 = new System.Xml.Serialization.XmlSerializer(typeof(LoadProperties), new Type[] { typeof(LoadProperty) });
+                System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(LoadProperties), new Type[] { typeof(LoadProperty) });
                 try
                 {
-                    s1.Serialize(fs, _loadProps);
+                    serializer.Serialize(fs, _loadProps);
                 }
                 catch (Exception ex)
                 {
@@ -1123,8 +1123,8 @@ namespace JniorSupportTool.SnapShot
                 string newName = id.Value;
                 if (!newName.EndsWith(".zip")) newName += ".zip";
                 FileInfo fi = new FileInfo((string)n.Tag);
-                FileInfo fi2 = new FileInfo(Path.Combine(fi.Directory.FullName, newName));
-                fi.MoveTo(fi2.FullName);
+                FileInfo newFile = new FileInfo(Path.Combine(fi.Directory.FullName, newName));
+                fi.MoveTo(newFile.FullName);
                 displaySnapshots();
             }
         }
