@@ -33,7 +33,7 @@ namespace Evraria
 
         public bool WorkerSupportsCancellation { get; set; }
 
-        public void RunWorkerAsync(object obj = null)
+        public void RunWorkerAsync(object argument = null)
         {
             // Only the first call starts work; _thread is never set back to null, so later calls
             // return without doing anything.
@@ -45,7 +45,7 @@ namespace Evraria
                 {
                     try
                     {
-                        OnDoWork(new DoWorkEventArgs(obj));
+                        OnDoWork(new DoWorkEventArgs(argument));
                         IsBusy = false;
 
                         // The result is true after OnDoWork returns and false when it threw, with
@@ -81,7 +81,7 @@ namespace Evraria
             CancellationPending = true;
         }
 
-        protected virtual void OnDoWork(DoWorkEventArgs obj)
+        protected virtual void OnDoWork(DoWorkEventArgs e)
         {
         }
 
