@@ -25,8 +25,8 @@ namespace Evraria.Jnior
 			Crc = (UInt16)IPAddress.NetworkToHostOrder(br.ReadInt16());
 			Data = br.ReadBytes(Size);
 			Crc16 crc = new Crc16();
-			UInt16 c2 = (UInt16)crc.computeCRC(Data);
-			if(Crc != c2)
+			UInt16 computedCrc = crc.computeCRC(Data);
+			if(Crc != computedCrc)
 			{
 				Console.WriteLine("crc failed");
 			}
