@@ -225,24 +225,24 @@ namespace Evraria.Jnior
         #endregion
         #region Private Methods
 
-        private void LoadType(object type, BinaryWriter bw)
+        private void LoadType(object value, BinaryWriter bw)
         {
-            string typeName = type.GetType().FullName;
+            string typeName = value.GetType().FullName;
             if (typeName == null) return;
             if (typeName.Equals("System.Byte"))
-                bw.Write((byte)type);
+                bw.Write((byte)value);
             else if (typeName.Equals("System.Int16"))
-                bw.Write(IPAddress.HostToNetworkOrder((Int16)type));
+                bw.Write(IPAddress.HostToNetworkOrder((Int16)value));
             else if (typeName.Equals("System.Int32"))
-                bw.Write(IPAddress.HostToNetworkOrder((Int32)type));
+                bw.Write(IPAddress.HostToNetworkOrder((Int32)value));
             else if (typeName.Equals("System.Int64"))
-                bw.Write(IPAddress.HostToNetworkOrder((Int64)type));
+                bw.Write(IPAddress.HostToNetworkOrder((Int64)value));
             else if (typeName.Equals("System.Double"))
-                bw.Write(IPAddress.HostToNetworkOrder(BitConverter.DoubleToInt64Bits((Double)type)));
+                bw.Write(IPAddress.HostToNetworkOrder(BitConverter.DoubleToInt64Bits((Double)value)));
             else if (typeName.Equals("System.String"))
-                bw.Write((string)type);
+                bw.Write((string)value);
             else if (typeName.Equals("System.Byte[]"))
-                bw.Write((byte[])type);
+                bw.Write((byte[])value);
         }
         private void LoadStruct(object cmd, BinaryWriter bw)
         {
