@@ -411,10 +411,10 @@ namespace Evraria.Jnior
                 incomingDataHandler.RunWorkerAsync();
                 return true;
             }
-            int test = GetProtocolPort(this._host);
-            if (this._port != test)
+            int protocolPort = GetProtocolPort(this._host);
+            if (this._port != protocolPort)
             {
-                this._port = test;
+                this._port = protocolPort;
                 _tcpClient.Close();
                 return this.Connect();
             }
