@@ -393,7 +393,6 @@ namespace Evraria.Jnior
 
             _tcpClient = new System.Net.Sockets.TcpClient();
             IAsyncResult asyncResult = _tcpClient.BeginConnect(this.Host, this.Port, null, null);
-            WaitHandle asyncWaitHandle = asyncResult.AsyncWaitHandle;
             if (!asyncResult.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(15), false))
             {
                 FireConnectionEventAsync(ConnectionFailed, new EventArgs());
@@ -848,7 +847,7 @@ namespace Evraria.Jnior
                     Int16 totalCount = IPAddress.NetworkToHostOrder(br.ReadInt16());
                     lock (_externalDevices)
                     {
-                        this._externalDevices = new long[(int)totalCount];
+                        this._externalDevices = new long[totalCount];
                         for (int i = 0; i < totalCount; i++)
                         {
                             this._externalDevices[i] = IPAddress.NetworkToHostOrder(br.ReadInt64());
