@@ -1,4 +1,17 @@
-namespace JniorUpdateLibrary.LoaderTypes{using System;using Evraria;using System.Collections.Specialized;using System.IO;using System.Net;using System.ComponentModel;using System.Xml.Serialization;using ICSharpCode.SharpZipLib.Zip;using System.Linq;using System.Text.RegularExpressions;using System.Collections.Generic;
+using System;
+using Evraria;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using ICSharpCode.SharpZipLib.Zip;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Collections.Generic;
+
+namespace JniorUpdateLibrary.LoaderTypes
+{
 public class DeleteFileProperty:LoadProperty{private
 string _directory;private string remoteFile;
 #region Constructors

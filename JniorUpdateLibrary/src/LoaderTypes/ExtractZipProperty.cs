@@ -1,4 +1,15 @@
-namespace JniorUpdateLibrary.LoaderTypes{using System;using Evraria;using System.Collections.Specialized;using System.IO;using System.Net;using System.ComponentModel;using System.Xml.Serialization;using ICSharpCode.SharpZipLib.Zip;using System.Text;
+using System;
+using Evraria;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using ICSharpCode.SharpZipLib.Zip;
+using System.Text;
+
+namespace JniorUpdateLibrary.LoaderTypes
+{
 public class ExtractZipProperty:LoadFtpProperty{int retries=0;public
 ExtractZipProperty(){m_files=new string[1];}public
 ExtractZipProperty(string name){Name=name;m_files=new string[1];}public

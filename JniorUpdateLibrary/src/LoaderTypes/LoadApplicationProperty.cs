@@ -1,4 +1,14 @@
-namespace JniorUpdateLibrary.LoaderTypes{using System;using Evraria;using System.Collections.Specialized;using System.IO;using System.Net;using System.ComponentModel;using System.Xml.Serialization;using ICSharpCode.SharpZipLib.Zip;
+using System;
+using Evraria;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using ICSharpCode.SharpZipLib.Zip;
+
+namespace JniorUpdateLibrary.LoaderTypes
+{
 public class LoadApplicationProperty:LoadFtpProperty{private
 string _versionLocation;private bool _reboot;
 #region Constructors

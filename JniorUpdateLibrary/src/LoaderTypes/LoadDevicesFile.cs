@@ -1,4 +1,14 @@
-namespace JniorUpdateLibrary.LoaderTypes{using System;using Evraria;using System.Collections.Specialized;using System.IO;using System.Net;using System.ComponentModel;using System.Xml.Serialization;using ICSharpCode.SharpZipLib.Zip;
+using System;
+using Evraria;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using ICSharpCode.SharpZipLib.Zip;
+
+namespace JniorUpdateLibrary.LoaderTypes
+{
 public class LoadDevicesFile:LoadFtpProperty{int m_retries=0;public
 LoadDevicesFile(){m_files=new string[1];}public LoadDevicesFile(string
 name){Name=name;m_files=new string[1];}public

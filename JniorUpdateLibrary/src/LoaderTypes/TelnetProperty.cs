@@ -1,4 +1,11 @@
-namespace JniorUpdateLibrary.LoaderTypes{using System;using Evraria;using System.Collections.Specialized;using System.ComponentModel;using System.Text;
+using System;
+using Evraria;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Text;
+
+namespace JniorUpdateLibrary.LoaderTypes
+{
 public class TelnetProperty:LoadProperty{string _command=null;
 #region Constructors
 public TelnetProperty(){}public

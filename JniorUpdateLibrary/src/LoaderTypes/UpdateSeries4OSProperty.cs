@@ -1,4 +1,17 @@
-namespace JniorUpdateLibrary.LoaderTypes{using System;using Evraria;using System.Collections.Specialized;using System.IO;using System.Net;using System.ComponentModel;using System.Xml.Serialization;using ICSharpCode.SharpZipLib.Zip;using System.Linq;using System.Text.RegularExpressions;using System.Text;
+using System;
+using Evraria;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using ICSharpCode.SharpZipLib.Zip;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Text;
+
+namespace JniorUpdateLibrary.LoaderTypes
+{
 public class UpdateSeries4OSProperty:LoadFtpProperty{private
 bool _reboot=true;private bool _connected=true;private string _remoteFolder="temp";
 #region Constructors
