@@ -516,8 +516,8 @@ namespace JniorUpdateLibrary
 			if( result.ToLower().Contains( "does not exist" ) )
 				return foundFiles;
 
-			var html = SendCommand( "ls -l" ).Trim( new char[] { '\r', '\n' } );
-			var files = TelnetFileInfo.GetFileInfo( html );
+			var listing = SendCommand( "ls -l" ).Trim( new char[] { '\r', '\n' } );
+			var files = TelnetFileInfo.GetFileInfo( listing );
 			if( files != null )
 			{
 				foreach( var tf in files )

@@ -64,8 +64,8 @@ namespace JniorUpdateLibrary.LoaderTypes
 				if( result.ToLower().Contains( "does not exist" ) )
 					continue;
 
-				var html = JniorUpdate.Telnet.SendCommand( "ls -l" ).Trim( new char[] { '\r', '\n' } );
-				var files = TelnetFileInfo.GetFileInfo( html );
+				var listing = JniorUpdate.Telnet.SendCommand( "ls -l" ).Trim( new char[] { '\r', '\n' } );
+				var files = TelnetFileInfo.GetFileInfo( listing );
 				if( files != null )
 				{
 					foreach( var rf in RemoteFiles )

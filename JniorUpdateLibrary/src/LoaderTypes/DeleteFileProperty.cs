@@ -38,7 +38,7 @@ readDirResponse=this.JniorUpdate.Telnet.SendCommand("cd "+RemoteFolder);if(readD
 false;}var
 listResponse=this.JniorUpdate.Telnet.SendCommand("ls");var
 fileInfo=TelnetFileInfo.GetFileInfo(listResponse);if(fileInfo!=null){var
-zippedFound=false;foreach(var
+matchFound=false;foreach(var
 file in fileInfo){if(this.JniorUpdate.CancellationPending){return
 false;}string currentFile=RemoteFolder+"/"+file.Name;if(!RemoteFile.StartsWith
 ("/")){currentFile=currentFile.Trim(new char[]{'/'});}currentFile=currentFile.Replace("//","/");var
@@ -46,7 +46,7 @@ regexTmp="(^|/)"+Regex.Escape(RemoteFile).Replace("\\*",".*")+"$";var
 regex=
 new
 Regex(regexTmp);if(regex.IsMatch(currentFile)){var
-result=this.JniorUpdate.Telnet.SendCommand("rm "+file.Name);this.JniorUpdate.ReportInformation("Deleted "+currentFile);zippedFound=true;}}if(!zippedFound){this.JniorUpdate.ReportInformation("No matches found for "+RemoteFile);}}FileLogger.Info(this.JniorUpdate.IPAddress.ToString(),"Ftp Delete Done");if(this.JniorUpdate.CancellationPending){this.JniorUpdate.ReportInformation("Cancelled");}else{this.JniorUpdate.ReportInformation("Deletion Complete");}}catch(Exception
+result=this.JniorUpdate.Telnet.SendCommand("rm "+file.Name);this.JniorUpdate.ReportInformation("Deleted "+currentFile);matchFound=true;}}if(!matchFound){this.JniorUpdate.ReportInformation("No matches found for "+RemoteFile);}}FileLogger.Info(this.JniorUpdate.IPAddress.ToString(),"Ftp Delete Done");if(this.JniorUpdate.CancellationPending){this.JniorUpdate.ReportInformation("Cancelled");}else{this.JniorUpdate.ReportInformation("Deletion Complete");}}catch(Exception
 e){FileLogger.Error(this.JniorUpdate.IPAddress.ToString(),ExceptionDetail.GetInfo(e));this.JniorUpdate.ReportInformation(e.Message);return false;}
                 return true;}public
 string GetURI(string ipAddress){string URI=RemoteFolder;if(URI==null)

@@ -907,13 +907,13 @@ namespace JniorUpdateLibrary.LoaderTypes
         void ftpUpload_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
             //send a cancel command if the cancel button was pressed
-            FtpUpload fileDownloader = (FtpUpload)sender;
+            FtpUpload fileUploader = (FtpUpload)sender;
             if (JniorUpdate.CancellationPending)
-                fileDownloader.CancelAsync();
+                fileUploader.CancelAsync();
 
             if (e.ProgressPercentage/10 != this._lastUploadProgress)
             {
-                JniorUpdate.ReportInformation(e.UserState.ToString() + ": " + fileDownloader.FtpFileInfo.Name + " - " + e.ProgressPercentage + "%");
+                JniorUpdate.ReportInformation(e.UserState.ToString() + ": " + fileUploader.FtpFileInfo.Name + " - " + e.ProgressPercentage + "%");
                 _lastUploadProgress = e.ProgressPercentage / 10;
             }
         }

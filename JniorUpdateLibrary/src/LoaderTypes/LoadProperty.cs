@@ -358,11 +358,11 @@ DescriptionAttribute("Name Used to Identify the Property")]
                 return "";
             }
 
-            string regKey = sb.ToString().Substring(index + 3);
-            if (regKey.IndexOf("\r\n") >= 0)
+            string version = sb.ToString().Substring(index + 3);
+            if (version.IndexOf("\r\n") >= 0)
             {
-                regKey = regKey.Substring(0, regKey.IndexOf("\r\n")).Trim();
-                return regKey;
+                version = version.Substring(0, version.IndexOf("\r\n")).Trim();
+                return version;
             }
             return "";
         }

@@ -163,17 +163,17 @@ namespace JniorUpdateLibrary.LoaderTypes
                         return false;
                     }
 
-                    string regKey = capture.ToString().Substring(index + 3);
-                    if (regKey.IndexOf("\r\n") >= 0)
+                    string readValue = capture.ToString().Substring(index + 3);
+                    if (readValue.IndexOf("\r\n") >= 0)
                     {
-                        regKey = regKey.Substring(0, regKey.IndexOf("\r\n")).Trim();
+                        readValue = readValue.Substring(0, readValue.IndexOf("\r\n")).Trim();
                     }
 
                     // Now see if the value we wrote is correct.  Telnet does a really good
                     // job of keeping the password obfuscated so we just have to let it
                     // slide.  ;p
-                    if (!RegValue.Equals(regKey)
-                        && !"*****".Equals(regKey)
+                    if (!RegValue.Equals(readValue)
+                        && !"*****".Equals(readValue)
                         )
                     {
                         // Reached when the read-back differs from the configured value before
@@ -270,13 +270,13 @@ namespace JniorUpdateLibrary.LoaderTypes
                     return false;
                 }
 
-                string regKey = capture.ToString().Substring(index + 3);
-                if (regKey.IndexOf("\r\n") >= 0)
+                string readValue = capture.ToString().Substring(index + 3);
+                if (readValue.IndexOf("\r\n") >= 0)
                 {
-                    regKey = regKey.Substring(0, regKey.IndexOf("\r\n")).Trim();
+                    readValue = readValue.Substring(0, readValue.IndexOf("\r\n")).Trim();
                 }
 
-                if (!RegValue.Equals(regKey))
+                if (!RegValue.Equals(readValue))
                 {
                     JniorUpdate.ReportError("Error Setting Registry Key");
                     return false;
