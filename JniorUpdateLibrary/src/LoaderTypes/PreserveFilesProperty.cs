@@ -98,7 +98,7 @@ namespace JniorUpdateLibrary.LoaderTypes
                     }
                     // Every pattern is tried against every file in this folder; a file that
                     // matches two patterns is added once.
-                    foreach (string property in RemoteFiles)
+                    foreach (string pattern in RemoteFiles)
                     {
                         foreach (TelnetFileInfo file in files)
                         {
@@ -107,12 +107,12 @@ namespace JniorUpdateLibrary.LoaderTypes
 
                             // determine permanent path
                             string fullname = dir + "/" + file.Name;
-                            if (!property.StartsWith("/")) fullname = fullname.Trim(new char[] { '/' });
+                            if (!pattern.StartsWith("/")) fullname = fullname.Trim(new char[] { '/' });
 
                             // Only '*' is translated, into .*; other characters keep their regex
                             // meaning, so the dot in *.json matches any character. The anchors
                             // mean the pattern must cover the whole path.
-                            string regexMatchData = "^" + property.Replace("*", ".*") + "$";
+                            string regexMatchData = "^" + pattern.Replace("*", ".*") + "$";
                             Regex Rx = new Regex(regexMatchData);
 
                             if (!Rx.IsMatch(fullname) || fileList.Contains(fullname)) continue;
@@ -131,25 +131,25 @@ namespace JniorUpdateLibrary.LoaderTypes
                     // name cfg.json.
                     fileInfo.ParentDirectory = filename.Substring(0, filename.LastIndexOf('/') + 1);
                     fileInfo.Name = filename.Substring(filename.LastIndexOf('/') + 1);
-                    FtpDownload downlaod = new FtpDownload(jniorUpdate.IPAddress.ToString(), fileInfo);
-                    downlaod.Credentials = jniorUpdate.Credentials;
-                    downlaod.ProgressChanged += new ProgressChangedEventHandler(downlaod_ProgressChanged);
+                    FtpDownload download = new FtpDownload(jniorUpdate.IPAddress.ToString(), fileInfo);
+                    download.Credentials = jniorUpdate.Credentials;
+                    download.ProgressChanged += new ProgressChangedEventHandler(download_ProgressChanged);
                     // The download runs asynchronously. Polling IsBusy every 500 ms holds this
                     // step until the download ends, while the progress handler can still cancel
                     // it.
-                    downlaod.Download();
-                    while (downlaod.IsBusy)
+                    download.Download();
+                    while (download.IsBusy)
                         System.Threading.Thread.Sleep(500);
                     // Only complete downloads are recorded; the temp file of an incomplete
                     // download is deleted.
-                    if (downlaod.Complete)
+                    if (download.Complete)
                     {
-                        _tempFiles[filename] = downlaod.TempFileName;
+                        _tempFiles[filename] = download.TempFileName;
                     }
                     else
                     {
-                        if (File.Exists(downlaod.TempFileName))
-                            File.Delete(downlaod.TempFileName);
+                        if (File.Exists(download.TempFileName))
+                            File.Delete(download.TempFileName);
                     }
                 }
             }
@@ -164,7 +164,7 @@ namespace JniorUpdateLibrary.LoaderTypes
         /// Runs on each progress report. It cancels the transfer when the user has cancelled the
         /// update, then reports the state, the file name and the percentage.
         /// </summary>
-        private void downlaod_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void download_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             FtpDownload download = (FtpDownload)sender;
 
