@@ -366,7 +366,7 @@ namespace JniorUpdateLibrary.FTP
         }
 
         // Get the file
-        private bool FtpGetFile(string _uri, string _LocalFile, int fileLength)
+        private bool FtpGetFile(string uri, string localFile, int fileLength)
         {
             bool ret = false;
 
@@ -376,7 +376,7 @@ namespace JniorUpdateLibrary.FTP
 
                 ReportProgress(0, "Opening Connection");
 
-                FtpWebRequest request = _request = (FtpWebRequest)WebRequest.Create(new Uri(_uri));
+                FtpWebRequest request = _request = (FtpWebRequest)WebRequest.Create(new Uri(uri));
                 // With no credentials, this exception falls into the catch below and returns false
                 // without asking the handler, so each retry fails the same way.
                 if (Credentials == null) throw new Exception("Creadentials have not been defined");
@@ -396,7 +396,7 @@ namespace JniorUpdateLibrary.FTP
                 {
                     using (Stream responseStream = response.GetResponseStream())
                     {
-                        using (FileStream target = new FileStream(_LocalFile, FileMode.Create))
+                        using (FileStream target = new FileStream(localFile, FileMode.Create))
                         {
                             try
                             {

@@ -64,11 +64,11 @@ namespace JniorUpdateLibrary.FTP
             while (!m_complete && attempts < 3);
         }
 
-        private bool FtpPutFile(string _uri, string _LocalFile)
+        private bool FtpPutFile(string uri, string localFile)
         {
             try
             {
-                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(_uri));
+                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(uri));
                 if (Credentials == null) throw new Exception("Credentials have not been defined");
                 request.UsePassive = true;
                 request.KeepAlive = false;
@@ -78,7 +78,7 @@ namespace JniorUpdateLibrary.FTP
                 request.Timeout = 60000;
                 request.Proxy = GlobalProxySelection.GetEmptyWebProxy();
 
-                using (FileStream source = File.OpenRead(_LocalFile))
+                using (FileStream source = File.OpenRead(localFile))
                 {
                     using (Stream requestStream = request.GetRequestStream())
                     {
