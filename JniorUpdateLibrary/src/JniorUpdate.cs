@@ -237,8 +237,8 @@ namespace JniorUpdateLibrary
                             // Sleeps only for what is left of the 15-second slot. For example, a
                             // failure after 4 s sleeps about 11 s, while an attempt that took 20 s
                             // gives a negative value and no sleep.
-                            int os = (int)loopTime.Subtract(DateTime.Now).TotalMilliseconds;
-                            if (os > 0) System.Threading.Thread.Sleep(os);
+                            int remainingMs = (int)loopTime.Subtract(DateTime.Now).TotalMilliseconds;
+                            if (remainingMs > 0) System.Threading.Thread.Sleep(remainingMs);
                         }
                     } while (!connected && DateTime.Now < finishTime);
 
@@ -625,7 +625,7 @@ namespace JniorUpdateLibrary
                     }
                     else
                     {
-                        string tmp = null;
+                        string foundDeviceFile = null;
                         string[] lines = sb.ToString().Split(new string[] { "\r\n" }, StringSplitOptions.None);
                         // We are looking for line containing only "%2f???device????.csv"
                         // lets look for something with device in it and .csv
@@ -636,17 +636,17 @@ namespace JniorUpdateLibrary
                             // match.
                             if (line.Contains("device") && line.Contains(".csv"))
                             {
-                                tmp = line.Replace("\r\n", "").Trim();
+                                foundDeviceFile = line.Replace("\r\n", "").Trim();
                                 break;
                             }
                         }
-                        if (tmp != null)
+                        if (foundDeviceFile != null)
                         {
-                            deviceFileName = tmp;
+                            deviceFileName = foundDeviceFile;
                             //We found the list lets download it
-                            ReportInformation("Downloading existing device file: " + tmp);
+                            ReportInformation("Downloading existing device file: " + foundDeviceFile);
                             FtpFileInfo finfo = new FtpFileInfo();
-                            finfo.Name = tmp;
+                            finfo.Name = foundDeviceFile;
                             finfo.ParentDirectory = "/%2f";
                             // DownloadFiles starts the transfer in the background; the loop below
                             // polls IsBusy once a second, calling DoEvents between polls, until
@@ -662,7 +662,7 @@ namespace JniorUpdateLibrary
                                 Application.DoEvents();
                             }
                             downloadedDeviceFile = Path.Combine(Path.GetTempPath(), IPAddress.ToString());
-                            downloadedDeviceFile = Path.Combine(downloadedDeviceFile, tmp);
+                            downloadedDeviceFile = Path.Combine(downloadedDeviceFile, foundDeviceFile);
                             
                             dl.SaveAs(downloadedDeviceFile);
                         }
@@ -681,7 +681,7 @@ namespace JniorUpdateLibrary
                 }
 
                 // for each step, do it assuming it is of type JCommand
-                bool tmpSuccess = true;
+                bool firstExecutedStep = true;
                 _currentStepIndex = 0;
                 // Cancellation is checked before each step and again before each attempt, so a
                 // request takes effect only between them. It sets e.Cancel and returns at once,
@@ -768,10 +768,10 @@ namespace JniorUpdateLibrary
                     // success takes the first executed step's result and is then ANDed with each
                     // later one; because a failed step throws just below, every step that reaches
                     // this point has succeeded.
-                    if (tmpSuccess)
+                    if (firstExecutedStep)
                     {
                         success = stepSuccess;
-                        tmpSuccess = false;
+                        firstExecutedStep = false;
                     }
                     else
                         success &= stepSuccess;
@@ -836,7 +836,7 @@ namespace JniorUpdateLibrary
                     }
                     else
                     {
-                        string tmp = null;
+                        string foundDeviceFile = null;
                         string[] lines = sb.ToString().Split(new string[] { "\r\n" }, StringSplitOptions.None);
                         // We are looking for line containing only "%2f???device????.csv"
                         // lets look for something with device in it and .csv
@@ -844,14 +844,14 @@ namespace JniorUpdateLibrary
                         {
                             if (line.Contains("device") && line.Contains(".csv"))
                             {
-                                tmp = line.Replace("\r\n", "").Trim();
+                                foundDeviceFile = line.Replace("\r\n", "").Trim();
                                 break;
                             }
                         }
                         // The unit lists no device file, so the saved copy is uploaded under the
                         // name it had before the update; if the unit still has one, nothing is
                         // uploaded.
-                        if (tmp == null)
+                        if (foundDeviceFile == null)
                         {
                             // Need to re upload the device file that we downloaded
                             ReportInformation(" A devices file does not exist on the JNIOR  Upload " + deviceFileName);
@@ -884,7 +884,7 @@ namespace JniorUpdateLibrary
                             }
                             else
                             {
-                                tmp = null;
+                                foundDeviceFile = null;
                                 lines = sb.ToString().Split(new string[] { "\r\n" }, StringSplitOptions.None);
                                 // We are looking for line containing only "%2f???device????.csv"
                                 // lets look for something with device in it and .csv
@@ -892,11 +892,11 @@ namespace JniorUpdateLibrary
                                 {
                                     if (line.Contains("device") && line.Contains(".csv"))
                                     {
-                                        tmp = line.Replace("\r\n", "").Trim();
+                                        foundDeviceFile = line.Replace("\r\n", "").Trim();
                                         break;
                                     }
                                 }
-                                if (tmp == null)
+                                if (foundDeviceFile == null)
                                 {
                                     ReportInformation("Device file still does not exist");
                                 }//if(device file not found after upload)
