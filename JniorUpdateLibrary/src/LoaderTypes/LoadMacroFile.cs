@@ -64,7 +64,7 @@ namespace JniorUpdateLibrary.LoaderTypes
         public override bool Execute(JniorUpdate jniorUpdate)
         {
             JniorUpdate = jniorUpdate;
-            bool b = false;
+            bool success = false;
 
             if (JniorUpdate.CancellationPending)
             {
@@ -81,7 +81,7 @@ namespace JniorUpdateLibrary.LoaderTypes
                     return false;
                 }
 
-                b = base.Execute(JniorUpdate);
+                success = base.Execute(JniorUpdate);
             }
             catch (Exception ex)
             {
@@ -89,7 +89,7 @@ namespace JniorUpdateLibrary.LoaderTypes
                 JniorUpdate.ReportError(ex.Message);
                 return false;
             }
-            return b;
+            return success;
 
         }
 

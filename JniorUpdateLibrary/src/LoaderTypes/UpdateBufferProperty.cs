@@ -103,15 +103,15 @@ namespace JniorUpdateLibrary.LoaderTypes
                                 while ((buffer[i - 1] >= '0' && buffer[i - 1] <= '9') || buffer[i - 1] == '.')
                                     i--;
                                 char[] chars = new char[32];
-                                int ibc = 0;
+                                int length = 0;
                                 while ((buffer[i] >= '0' && buffer[i] <= '9') || buffer[i] == '.' || buffer[i] == '/' || buffer[i] == '*' || buffer[i] == '+')
                                 {
                                     if (buffer[i] != '/' && buffer[i] != '*' && buffer[i] != '+')
-                                        chars[ibc++] = (char)buffer[i];
+                                        chars[length++] = (char)buffer[i];
                                     i++;
                                 }
-                                chars[ibc] = '\0';
-                                version = new string(chars, 0, ibc);
+                                chars[length] = '\0';
+                                version = new string(chars, 0, length);
                                 break;
                             }
                         }

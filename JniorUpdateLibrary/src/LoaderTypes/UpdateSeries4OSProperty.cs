@@ -44,13 +44,13 @@ desiredOSVersion=Version;string currentOSVersion=null;currentOSVersion=GetOSVers
 result=this.JniorUpdate.Telnet.SendCommand("reg $BuildTag");if(!"".Equals(result)){result=result.Substring(result.IndexOf("0x"));result=result.Split(new char[]{'\r'})[0];currentOSVersion=JniorSupportTool.JanosUpd.GetVersionFromBuildTag(result);var
 file=new FileInfo(GetFullLocalFileName());var
 info=JniorSupportTool.JanosUpd.GetInformation(file);desiredOSVersion=JniorSupportTool.JanosUpd.GetVersionFromBuildTag(info.BuildTag);}}if(currentOSVersion==null||!currentOSVersion.Equals(desiredOSVersion)){string
-freeRam=this.JniorUpdate.Telnet.SendCommand("stats\r");int
-size=0;foreach(string
-line in freeRam.Split("\r\n".ToCharArray(),StringSplitOptions.RemoveEmptyEntries)){if(line.StartsWith("Free RAM:")){int.TryParse(line.Substring(9).Replace("KB","").Trim(),out
-size);break;}}RemoteFolder=size<1000?"flash":"temp";RemoveFirst=true;base.RemoteFolder=RemoteFolder;if(!base.Execute(this.JniorUpdate)){return
+stats=this.JniorUpdate.Telnet.SendCommand("stats\r");int
+freeRamKb=0;foreach(string
+line in stats.Split("\r\n".ToCharArray(),StringSplitOptions.RemoveEmptyEntries)){if(line.StartsWith("Free RAM:")){int.TryParse(line.Substring(9).Replace("KB","").Trim(),out
+freeRamKb);break;}}RemoteFolder=freeRamKb<1000?"flash":"temp";RemoveFirst=true;base.RemoteFolder=RemoteFolder;if(!base.Execute(this.JniorUpdate)){return
 false;}if(ShouldCancel())return
 false;this.JniorUpdate.ReportInformation("Issue Update Command");this.JniorUpdate.Telnet.Send("jrupdate -u "+RemoteFolder+"/"+RemoteFile+"\r");this.JniorUpdate.Telnet.ScanToPrompt("Update to");this.JniorUpdate.Telnet.Send("y");this.JniorUpdate.Telnet.ScanToPrompt(">");if(Reboot){RebootProperty
-rep=new RebootProperty("OS Update Reboot");rep.MustReboot=true;rep.Execute(this.JniorUpdate);}if(desiredOSVersion!=null&&!desiredOSVersion.Equals(String.Empty)){this.JniorUpdate.ReportInformation("Checking Version");currentOSVersion=GetOSVersion();string
+rebootStep=new RebootProperty("OS Update Reboot");rebootStep.MustReboot=true;rebootStep.Execute(this.JniorUpdate);}if(desiredOSVersion!=null&&!desiredOSVersion.Equals(String.Empty)){this.JniorUpdate.ReportInformation("Checking Version");currentOSVersion=GetOSVersion();string
 result=this.JniorUpdate.Telnet.SendCommand("reg $BuildTag");if(!"".Equals(result)){result=result.Substring(result.IndexOf("0x"));result=result.Split(new char[]{'\r'})[0];currentOSVersion=JniorSupportTool.JanosUpd.GetVersionFromBuildTag(result);}if(!currentOSVersion.Equals(String.Empty)){this.JniorUpdate.ReportInformation("Current OS Version: "+currentOSVersion);}if(currentOSVersion.Equals(desiredOSVersion)){this.JniorUpdate.Telnet.Send("rm "+RemoteFolder+"/"+RemoteFile+"\r");while(this.JniorUpdate.Telnet.ScanToPrompt(new string[]{"(y/n)",">"})==0){this.JniorUpdate.Telnet.Send("y");}this.JniorUpdate.ReportInformation("Update Successful!");}else{this.JniorUpdate.ReportInformation("OS Update didnt take. Trying again.");this.JniorUpdate.ReportError("OS Would not update");return
 false;}}}else{this.JniorUpdate.ReportInformation("Update Not Needed");}}catch(Exception
 e){AppLog.Error(ExceptionDetail.GetInfo(e),e);this.JniorUpdate._couldNotConnect=true;return
