@@ -87,7 +87,7 @@ namespace JniorUpdateLibrary.LoaderTypes
 							Regex regex = new Regex( pattern );
 							if( regex.IsMatch( relFile ) )
 							{
-								var deleteResult = JniorUpdate.Telnet.SendCommand( "rm " + tf.Name );
+								JniorUpdate.Telnet.SendCommand( "rm " + tf.Name );
 								JniorUpdate.ReportInformation( "Deleted " + relFile );
 								foundFile = true;
 							}

@@ -606,7 +606,6 @@ namespace JniorUpdateLibrary.LoaderTypes
             //only process the results if we didn't encounter an error.
             if (e.Error == null)
             {
-                FtpDownload f = (FtpDownload)sender;
                 _downloadSaved = true;
             }
             _savingDownload = false;

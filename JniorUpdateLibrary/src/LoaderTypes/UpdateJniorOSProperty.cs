@@ -131,8 +131,7 @@ namespace JniorUpdateLibrary.LoaderTypes
 
             string version = this.Version;
 
-            string currentVersion = null;
-            currentVersion = GetOSVersion();
+            string currentVersion = GetOSVersion();
             if (!string.IsNullOrEmpty(version) && version[0] < '4')
             {
                 this.JniorUpdate.Telnet.Send("registry $Model\r\n");
