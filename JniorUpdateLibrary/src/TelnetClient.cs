@@ -150,7 +150,7 @@ namespace JniorUpdateLibrary
 					{
 						ReportInformation("Checking for Boot Completion");
 						DateTime endTime = DateTime.Now.AddMinutes( 4 );
-						string model = "";
+						string lastProgress = "";
 						do
 						{
 							string stats = SendCommand( "cat jniorboot.log" );
@@ -198,7 +198,7 @@ namespace JniorUpdateLibrary
 									progress = progress.Replace( "\r", string.Empty );
 									progress = progress.Replace( "\n", string.Empty );
 									ReportInformation( "Checking for Boot Completion (" + progress + ")" );
-									model = progress;
+									lastProgress = progress;
 								}
 								if( stats.ToLower().Contains( "boot complete" ) )
 								{

@@ -239,7 +239,7 @@ namespace JniorUpdateLibrary.FTP
             {
                 try
                 {
-                    DateTime s = DateTime.Now;
+                    DateTime start = DateTime.Now;
                     while (true)
                     {
                         try
@@ -258,7 +258,7 @@ namespace JniorUpdateLibrary.FTP
                         catch (System.IO.IOException ie)
                         {
                             FileLogger.Error("FTP " + _ipAddress.ToString(), ExceptionDetail.GetInfo(ie));
-                            if (ie.Message.Contains("because it is being used by another process") && DateTime.Now.Subtract(s).TotalSeconds < 10)
+                            if (ie.Message.Contains("because it is being used by another process") && DateTime.Now.Subtract(start).TotalSeconds < 10)
                             {
                                 Thread.Sleep(1000);
                             }

@@ -109,8 +109,8 @@ namespace JniorUpdateLibrary.LoaderTypes
                 {
                     byte[] buf = new byte[4096];
                     int len;
-                    string line = "";
-                    while ((len = br.Read(buf, 2048, 2048)) > 0 && line == "")
+                    string version = "";
+                    while ((len = br.Read(buf, 2048, 2048)) > 0 && version == "")
                     {
                         for (int i = 3838 - 1800; i < 4086; i++)
                         {
@@ -125,7 +125,7 @@ namespace JniorUpdateLibrary.LoaderTypes
                                     i++;
                                 }
                                 nbuf[n] = '\0';
-                                line = new string(nbuf, 0, n);
+                                version = new string(nbuf, 0, n);
                                 break;
                             }
                         }
@@ -134,7 +134,7 @@ namespace JniorUpdateLibrary.LoaderTypes
 
                     br.Close();
 
-                    return line;
+                    return version;
                 }
             }
             catch (Exception ex)
