@@ -61,8 +61,7 @@ namespace JniorUpdateLibrary.FTP
             // changes the handler made to that object are what the caller gets.
             if (RequestCredentials != null)
             {
-                bool ret = RequestCredentials(m_ipAddress, Credentials);
-                if (!ret)
+                if (!RequestCredentials(m_ipAddress, Credentials))
                 {
                     return null;
                 }

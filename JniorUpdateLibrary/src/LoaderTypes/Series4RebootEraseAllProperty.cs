@@ -77,8 +77,7 @@ namespace JniorUpdateLibrary.LoaderTypes
 
             this.JniorUpdate.TelnetClose();
 
-            int sleep = 15 * 1000;
-            Thread.Sleep(sleep);
+            Thread.Sleep(15 * 1000);
             int retries = 1;
             while (true)
             {
