@@ -426,7 +426,7 @@ namespace JniorUpdateLibrary
 			byte[] rcvBuffer = new byte[2048];
 			int rcvLength = 0;
 
-			DateTime lastSendTime = DateTime.Now;
+			DateTime lastLineTime = DateTime.Now;
 
 			try
 			{
@@ -456,7 +456,7 @@ namespace JniorUpdateLibrary
 						{
 							if( rcvBuffer[i] == 13 )
 							{
-								lastSendTime = DateTime.Now;
+								lastLineTime = DateTime.Now;
 								break;
 							}
 						}
@@ -479,7 +479,7 @@ namespace JniorUpdateLibrary
 						}
 					}
 
-					if( DateTime.Now.Subtract( lastSendTime ).TotalSeconds > timeout )
+					if( DateTime.Now.Subtract( lastLineTime ).TotalSeconds > timeout )
 					{
 						ReportInformation("Timeout reached:" + result.ToString(), SourceLevels.Error);
 						Console.WriteLine( _telnetStream.ToString() + " return -1" );

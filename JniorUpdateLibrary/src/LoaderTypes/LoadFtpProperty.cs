@@ -137,9 +137,9 @@ namespace JniorUpdateLibrary.LoaderTypes
                     
                     using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
                     {
-                        using (FileStream fileSteam = System.IO.File.OpenRead(value))
+                        using (FileStream fileStream = System.IO.File.OpenRead(value))
                         {
-                            byte[] hash = md5.ComputeHash(fileSteam);
+                            byte[] hash = md5.ComputeHash(fileStream);
                             this.Md5 = BitConverter.ToString(hash).Replace("-", "");
                         }
                     }
@@ -216,9 +216,9 @@ namespace JniorUpdateLibrary.LoaderTypes
             {
                 using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
                 {
-                    using (FileStream fileSteam = System.IO.File.OpenRead( this.GetFullLocalFileName()))
+                    using (FileStream fileStream = System.IO.File.OpenRead( this.GetFullLocalFileName()))
                     {
-                        byte[] hash = md5.ComputeHash(fileSteam);
+                        byte[] hash = md5.ComputeHash(fileStream);
                         return BitConverter.ToString(hash).Replace("-", "");
                     }
                 }
