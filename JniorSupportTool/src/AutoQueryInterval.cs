@@ -35,11 +35,7 @@ public class AutoQueryInterval : System.Windows.Forms.Form
     private System.ComponentModel.IContainer components = null;
     internal System.Windows.Forms.TableLayoutPanel TableLayoutPanel1;
     internal System.Windows.Forms.Button OK_Button;
-    /// <summary>
-    /// updnSeconds is the Cancel button, wired to Cancel_Button_Click and set as the form's
-    /// CancelButton.
-    /// </summary>
-    internal System.Windows.Forms.Button updnSeconds;
+    internal System.Windows.Forms.Button Cancel_Button;
     internal System.Windows.Forms.NumericUpDown updnMinutes;
     internal System.Windows.Forms.Label Label2;
     internal System.Windows.Forms.ComboBox ComboBox1;
@@ -52,7 +48,7 @@ public class AutoQueryInterval : System.Windows.Forms.Form
     {
         TableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
         OK_Button = new System.Windows.Forms.Button();
-        updnSeconds = new System.Windows.Forms.Button();
+        Cancel_Button = new System.Windows.Forms.Button();
         updnMinutes = new System.Windows.Forms.NumericUpDown();
         Label2 = new System.Windows.Forms.Label();
         ComboBox1 = new System.Windows.Forms.ComboBox();
@@ -68,7 +64,7 @@ public class AutoQueryInterval : System.Windows.Forms.Form
         TableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50.0f));
         TableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50.0f));
         TableLayoutPanel1.Controls.Add(OK_Button, 0, 0);
-        TableLayoutPanel1.Controls.Add(updnSeconds, 1, 0);
+        TableLayoutPanel1.Controls.Add(Cancel_Button, 1, 0);
         TableLayoutPanel1.Location = new System.Drawing.Point(87, 51);
         TableLayoutPanel1.Name = "TableLayoutPanel1";
         TableLayoutPanel1.RowCount = 1;
@@ -86,16 +82,16 @@ public class AutoQueryInterval : System.Windows.Forms.Form
         OK_Button.Text = "OK";
         OK_Button.Click += OK_Button_Click;
         //
-        //updnSeconds
+        //Cancel_Button
         //
-        updnSeconds.Anchor = System.Windows.Forms.AnchorStyles.None;
-        updnSeconds.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-        updnSeconds.Location = new System.Drawing.Point(76, 3);
-        updnSeconds.Name = "updnSeconds";
-        updnSeconds.Size = new System.Drawing.Size(67, 23);
-        updnSeconds.TabIndex = 1;
-        updnSeconds.Text = "Cancel";
-        updnSeconds.Click += Cancel_Button_Click;
+        Cancel_Button.Anchor = System.Windows.Forms.AnchorStyles.None;
+        Cancel_Button.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+        Cancel_Button.Location = new System.Drawing.Point(76, 3);
+        Cancel_Button.Name = "Cancel_Button";
+        Cancel_Button.Size = new System.Drawing.Size(67, 23);
+        Cancel_Button.TabIndex = 1;
+        Cancel_Button.Text = "Cancel";
+        Cancel_Button.Click += Cancel_Button_Click;
         //
         //updnMinutes
         //
@@ -158,7 +154,7 @@ public class AutoQueryInterval : System.Windows.Forms.Form
         AcceptButton = OK_Button;
         AutoScaleDimensions = new System.Drawing.SizeF(6.0f, 13.0f);
         AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-        CancelButton = updnSeconds;
+        CancelButton = Cancel_Button;
         ClientSize = new System.Drawing.Size(245, 92);
         Controls.Add(Label1);
         Controls.Add(ComboBox1);
