@@ -14,7 +14,7 @@ namespace JniorSupportTool
     public class LVFindItem
     {
         private const int LVM_FIRST = 0x1000;
-        private const int LVM_GETSUBITEMRECT = 0x1000 + 56;
+        private const int LVM_GETSUBITEMRECT = LVM_FIRST + 56;
         private const int LVM_FINDITEM = (LVM_FIRST + 83);
 
         public const int LVIR_BOUNDS = 0;
