@@ -8,7 +8,7 @@ namespace Common
 		public static bool IsNumeric( string numberString ) 
         {
             double d;
-            return Double.TryParse(System.Convert.ToString(numberString), NumberStyles.Any, NumberFormatInfo.InvariantInfo, out d);
+            return Double.TryParse(numberString, NumberStyles.Any, NumberFormatInfo.InvariantInfo, out d);
 		}
     }
 }
