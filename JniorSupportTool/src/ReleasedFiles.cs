@@ -21,8 +21,7 @@ public class ReleasedFiles
 
             if (!string.IsNullOrEmpty(getter.Content))
             {
-                JObject getReleaseFileInfo = JObject.Parse(getter.Content);
-                return getReleaseFileInfo;
+                return JObject.Parse(getter.Content);
             }
 
         }

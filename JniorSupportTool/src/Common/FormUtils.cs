@@ -188,7 +188,6 @@ namespace Common
                 {
                     if (dgv[col, i].Value != null)
                     {
-                        string sTemp = dgv[col, i].Value.ToString();
                         System.Drawing.SizeF size = g.MeasureString(dgv[col, i].Value.ToString(), dgv.Font, 500, fmt);
                         if (size.Width > width)
                             width = size.Width;

@@ -39,8 +39,7 @@ namespace LogAggregator
                     {
                         time = time.ToUniversalTime();
                     }
-                    LOG_ENTRY m = new LOG_ENTRY(fileName, time, line.Substring(line.IndexOf(",")+1));
-                    return m;
+                    return new LOG_ENTRY(fileName, time, line.Substring(line.IndexOf(",")+1));
                 }
                 else
                 {
