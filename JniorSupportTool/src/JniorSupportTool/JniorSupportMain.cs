@@ -924,7 +924,7 @@ namespace JniorSupportTool
             {
                 localPath = Path.Combine(di.FullName, fileName.Substring(fileName.LastIndexOf("/") + 1));
             }
-            bool download = false;
+            bool alreadyDownloaded = false;
             if (File.Exists(localPath))
             {
                 using (var md5 = MD5.Create())
@@ -936,12 +936,12 @@ namespace JniorSupportTool
                         Console.WriteLine(fileName + "   " + md5String + "   " + remoteMd5);
                         if (md5String.Equals(remoteMd5, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            download = true;
+                            alreadyDownloaded = true;
                         }
                     }
                 }
             }
-            if (!download)
+            if (!alreadyDownloaded)
             {
                 try
                 {
