@@ -183,7 +183,7 @@ namespace LogAggregator
             this.linkAggregateSavedLogs.TabIndex = 7;
             this.linkAggregateSavedLogs.TabStop = true;
             this.linkAggregateSavedLogs.Text = "Aggregate Saved Logs";
-            this.linkAggregateSavedLogs.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel6_LinkClicked);
+            this.linkAggregateSavedLogs.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkAggregateSavedLogs_LinkClicked);
             // 
             // linkFilter
             // 
@@ -206,7 +206,7 @@ namespace LogAggregator
             this.linkAggregateRemoteLogs.TabIndex = 6;
             this.linkAggregateRemoteLogs.TabStop = true;
             this.linkAggregateRemoteLogs.Text = "Aggregate Logs from JNIOR";
-            this.linkAggregateRemoteLogs.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel4_LinkClicked);
+            this.linkAggregateRemoteLogs.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkAggregateRemoteLogs_LinkClicked);
             // 
             // linkPrint
             // 

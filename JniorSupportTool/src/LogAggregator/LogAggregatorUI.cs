@@ -550,7 +550,7 @@ namespace LogAggregator
             }
         }
 
-        private void linkLabel4_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void linkAggregateRemoteLogs_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             AggregateRemoteLogs();
         }
@@ -808,7 +808,7 @@ namespace LogAggregator
             }
         }
 
-        private void linkLabel6_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void linkAggregateSavedLogs_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             AggregateSavedLogs();
         }
