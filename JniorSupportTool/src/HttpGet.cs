@@ -72,9 +72,9 @@ class JanosVersion : IComparable
 
     public int CompareTo(object obj)
     {
-        JanosVersion temp = (JanosVersion)obj;
+        JanosVersion other = (JanosVersion)obj;
 
-        return _version.CompareTo(temp._version);
+        return _version.CompareTo(other._version);
 
     }
 

@@ -10,15 +10,15 @@ namespace JniorSupportTool
       bool usePutty = false;
       try
       {
-	object obj = null;
+	object value = null;
 	RegistryKey jniorSubKey = Registry.CurrentUser.OpenSubKey(@"Software\EVRARIA\JniorSupportTool", true) ??
 		         Registry.CurrentUser.CreateSubKey(@"Software\EVRARIA\JniorSupportTool");
 
 	if(jniorSubKey != null)
 	{
-	  obj = jniorSubKey.GetValue("UsePuttyAsDefault");
-	  if(obj != null)
-	    bool.TryParse(obj.ToString(), out usePutty);   
+	  value = jniorSubKey.GetValue("UsePuttyAsDefault");
+	  if(value != null)
+	    bool.TryParse(value.ToString(), out usePutty);   
 	}
       }
       catch(Exception e)
