@@ -269,21 +269,20 @@ namespace JniorSupportTool
         {
             try
             {
-                PropertyInfo fi = grid.GetType().GetProperty("Controls");
+                PropertyInfo property = grid.GetType().GetProperty("Controls");
 
-                object y = fi.GetValue(grid, null);
-                Control.ControlCollection cc = (Control.ControlCollection)y;
-                foreach (Control z in cc)
+                Control.ControlCollection cc = (Control.ControlCollection)property.GetValue(grid, null);
+                foreach (Control control in cc)
                 {
-                    Type o = z.GetType();
-                    String x = o.Name;
-                    Console.WriteLine(x);
-                    if (x == "DocComment")
+                    Type controlType = control.GetType();
+                    String typeName = controlType.Name;
+                    Console.WriteLine(typeName);
+                    if (typeName == "DocComment")
                     {
-                        fi = o.GetProperty("Lines");
-                        fi.SetValue(z, nNumLines, null);
-                        FieldInfo fisUserSet = o.BaseType.GetField("userSized", BindingFlags.Instance | BindingFlags.NonPublic);
-                        fisUserSet.SetValue(z, true);
+                        property = controlType.GetProperty("Lines");
+                        property.SetValue(control, nNumLines, null);
+                        FieldInfo fisUserSet = controlType.BaseType.GetField("userSized", BindingFlags.Instance | BindingFlags.NonPublic);
+                        fisUserSet.SetValue(control, true);
                     }
                 }
                 return true;
@@ -445,9 +444,9 @@ namespace JniorSupportTool
 
         private void SetDescriptionWindowSize(int size)
         {
-            PropertyInfo fi2 = propGrid.GetType().GetProperty("Controls");
+            PropertyInfo controls = propGrid.GetType().GetProperty("Controls");
 
-            Control.ControlCollection cc = (Control.ControlCollection)fi2.GetValue(propGrid, null);
+            Control.ControlCollection cc = (Control.ControlCollection)controls.GetValue(propGrid, null);
             foreach (Control c in cc)
             {
                 Type t = c.GetType();
