@@ -363,9 +363,7 @@ namespace JniorSupportTool
                     }
                 }
 
-                bool different = !tempHash.Equals(fileHash);
-
-                return different;
+                return !tempHash.Equals(fileHash);
             } catch (Exception e2)
             {
                 AppLog.Error(e2.ToString());
@@ -431,8 +429,7 @@ namespace JniorSupportTool
                        + strMethod + "' for type '" + t.ToString() + "'");
                 }
 
-                object objRet = m.Invoke(objInstance, aobjParams);
-                return objRet;
+                return m.Invoke(objInstance, aobjParams);
             }
             catch (Exception e)
             {
