@@ -44,9 +44,9 @@ namespace JniorSupportTool.Loader
             return String.Empty;
         }
 
-        internal static MemoryStream OpenFileStream(String _filename, String filenameToOpen)
+        internal static MemoryStream OpenFileStream(String zipFilename, String filenameToOpen)
         {
-            ZipFile zipFile = new ZipFile(_filename);
+            ZipFile zipFile = new ZipFile(zipFilename);
             try
             {
                 foreach (ZipEntry zipEntry in zipFile)
