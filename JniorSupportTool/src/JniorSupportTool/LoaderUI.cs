@@ -835,14 +835,14 @@ namespace JniorSupportTool
             Aga.Controls.Tree.Node actionRoot = this.stepModel.Nodes[0];
             this._actionNodes = new StepNode[actionRoot.Nodes.Count];
 
-            int a = 0;
+            int stepIndex = 0;
             foreach (StepNode item in actionRoot.Nodes)
             {
                if (item.Checked)
-                  this._actionNodes[a] = item;
+                  this._actionNodes[stepIndex] = item;
                else
-                  this._actionNodes[a] = null;
-               a++;
+                  this._actionNodes[stepIndex] = null;
+               stepIndex++;
             }
 
             Version requestedOsVersion = null;
