@@ -382,7 +382,7 @@ namespace JniorSupportTool
             foreach (FileInfo fi in source.GetFiles())
             {
                 Console.WriteLine(@"Copying {0}\{1}", target.FullName, fi.Name);
-                fi.CopyTo(Path.Combine(target.FullName.ToString(), fi.Name), true);
+                fi.CopyTo(Path.Combine(target.FullName, fi.Name), true);
             }
 
             // Copy each subdirectory using recursion.
@@ -716,7 +716,7 @@ namespace JniorSupportTool
             btnUp.Enabled = item != null && item.Index > 0;
             btnDown.Enabled = item != null && item.Index < (lvwSteps.Items.Count - 1);
             if (item != null)
-                propGrid.SelectedObject = GetProp(item.Text.ToString());
+                propGrid.SelectedObject = GetProp(item.Text);
             else
                 propGrid.SelectedObject = null;
 

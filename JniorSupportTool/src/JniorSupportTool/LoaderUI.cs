@@ -1079,7 +1079,7 @@ namespace JniorSupportTool
                else
                   this._jniorUpdates.Add(ipAddress, ju);
                ju.FileComparison = true;
-               JniorInfo jniorInfo = JniorCollection.GetByIpAddress(ipAddress.ToString());
+               JniorInfo jniorInfo = JniorCollection.GetByIpAddress(ipAddress);
                if (jniorInfo != null)
                {
                   ju.Credentials = new NetworkCredential(jniorInfo.UserName, jniorInfo.Password);
