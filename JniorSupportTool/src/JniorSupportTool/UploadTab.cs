@@ -186,7 +186,7 @@ namespace JniorSupportTool
 			Evraria.Ftp.Ftp						ftp = (Evraria.Ftp.Ftp)sender;
 			this.progressBar1.Invoke(new MethodInvoker(() => 
 			{
-				this.progressBar1.Value = (int)ftp.TransferInfo.PercentDone;
+				this.progressBar1.Value = ftp.TransferInfo.PercentDone;
 			}));
 		}
 
