@@ -1204,10 +1204,10 @@ namespace JniorSupportTool
 
 
             string telnetRetVal = client.SendCommand("ps");
-            bool v1 = telnetRetVal.ToLower().Contains("cinema.jnior");
-            bool v2 = telnetRetVal.ToLower().Contains("cinema.jar");
+            bool runsCinemaJnior = telnetRetVal.ToLower().Contains("cinema.jnior");
+            bool runsCinemaJar = telnetRetVal.ToLower().Contains("cinema.jar");
             Version version = null;
-            if (!(v1 || v2))
+            if (!(runsCinemaJnior || runsCinemaJar))
             {
                 this.Invoke(new MethodInvoker(() =>
                 {
@@ -1221,7 +1221,7 @@ namespace JniorSupportTool
                 string verStr = client.SendCommand("registry AppData/Cinema/Version");
                 if (verStr.IndexOf("=") != -1)
                     version = new Version(verStr.Substring(verStr.IndexOf(" = ") + 3));
-                if (!v2 && (version == null || version.CompareTo(new Version("2.11")) < 0))
+                if (!runsCinemaJar && (version == null || version.CompareTo(new Version("2.11")) < 0))
                 {
                     this.Invoke(new MethodInvoker(() =>
                     {
@@ -1294,7 +1294,7 @@ namespace JniorSupportTool
                         if (catResult.IndexOf(lastLine) == -1)
                         {
                             string temp;
-                            if (v1)
+                            if (runsCinemaJnior)
                             {
                                 temp = client.SendCommand("cat cinema.log.bak");
                             }
