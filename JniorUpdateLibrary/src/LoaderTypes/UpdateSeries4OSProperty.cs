@@ -110,8 +110,7 @@ namespace JniorUpdateLibrary.LoaderTypes
                 return true;
             }
             String desiredOSVersion = Version;
-            string currentOSVersion = null;
-            currentOSVersion = GetOSVersion();
+            string currentOSVersion = GetOSVersion();
             try
             {
                 this.JniorUpdate.Telnet.Send("rm " + RemoteFolder + "/" + RemoteFile + "\r");
